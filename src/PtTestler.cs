@@ -1,0 +1,575 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using CY.Veri;
+using PV = GalvaTro.Pt;
+
+namespace GalvaTro;
+
+/// <summary>
+/// Modülün davranış testleri: kapasite, kanal kontenjanı, belgeli komisyon, kanal bakiyesi, döviz bozma,
+/// sayım farkı, hava iptali, charter, MRZ, opsiyon ve acente portalı akışları.
+/// </summary>
+public static class PtTestler
+{
+    private static int _sayac;
+
+    /// <summary>Bugüne göre gün farkından tarih.</summary>
+    private static string G(int fark) => Tr.TarihEkle(Tr.Bugun(), fark);
+
+    /// <summary>Test için tekne + ürün + sefer oluşturulup seferin kimliğini döndürür.</summary>
+    private static (long Tekne, long Urun, long Sefer) Hazirla(Uygulama app, long kapasite, int gun, Kayit? ek = null)
+    {
+        // Interlocked keeps the running number unique if tests run in parallel, so boat and
+        // product names do not clash.
+        int no = Interlocked.Increment(ref _sayac);
+        long tekne = app.Kaydet(
+            "tekne",
+            new Kayit
+            {
+                ["ad"] = $"Test teknesi {no}",
+                ["tur"] = "gunluk_tur",
+                ["yolcu_kapasitesi"] = kapasite,
+                ["asgari_murettebat"] = 1,
+                ["aktif"] = 1,
+            },
+            secenek: KaydetSecenek.SessizSecenek);
+        long urun = app.Kaydet(
+            "urun",
+            new Kayit
+            {
+                ["ad"] = $"Test turu {no}",
+                ["kategori"] = "gunluk_tur",
+                ["tekne_id"] = tekne,
+                ["kalkis_saati"] = "10:00",
+                ["donus_saati"] = "16:00",
+                ["doviz"] = "eur",
+                ["yetiskin_fiyat"] = 30,
+                ["cocuk_fiyat"] = 15,
+                ["bebek_fiyat"] = 0,
+                ["aktif"] = 1,
+            },
+            secenek: KaydetSecenek.SessizSecenek);
+        var sefer = new Kayit
+        {
+            ["tarih"] = G(gun),
+            ["urun_id"] = urun,
+            ["tekne_id"] = tekne,
+            ["durum"] = "satista",
+        };
+        // Extra fields such as captain or departure time overwrite or add to the voyage fields
+        // before it is saved.
+        if (ek is not null)
+        {
+            foreach (var (anahtar, deger) in ek)
+            {
+                sefer[anahtar] = deger;
+            }
+        }
+        long seferKimlik = app.Kaydet("sefer", sefer, secenek: KaydetSecenek.SessizSecenek);
+        return (tekne, urun, seferKimlik);
+    }
+
+    /// <summary>Kuralı ihlal eden kaydın reddedildiğini sınar.</summary>
+    private static bool Reddedildi(Action fn)
+    {
+        // Only the system's own Hata counts as a rejection; any other exception escapes and fails
+        // the test.
+        try
+        {
+            fn();
+            return false;
+        }
+        catch (Hata)
+        {
+            return true;
+        }
+    }
+
+    /// <summary>
+    /// Children default to 0 and the status to confirmed; the channel may be null for office sales.
+    /// </summary>
+    private static long Rez(Uygulama app, long sefer, long? kanal, long yetiskin,
+        long cocuk = 0, string durum = "kesin") =>
+        app.Kaydet("rezervasyon", new Kayit
+        {
+            ["sefer_id"] = sefer,
+            ["satis_kanali_id"] = kanal,
+            ["lider_yolcu"] = "Test Yolcu",
+            ["yetiskin"] = yetiskin,
+            ["cocuk"] = cocuk,
+            ["bebek"] = 0,
+            ["durum"] = durum,
+        }, secenek: KaydetSecenek.SessizSecenek);
+
+    public static void Kaydet(Davranis d)
+    {
+        // ------------------------------------------------------- kapasite & havuz
+        d.Test("Kapasite, belge sınırı ve release saatli kanal kontenjanı", app =>
+        {
+            var (tekne, urun, sefer) = Hazirla(app, kapasite: 20, gun: 5);
+
+            // 1) Belgeli tekne kapasitesinden fazla sefer reddedilir.
+            app.Dogrula(Reddedildi(() => app.Kaydet("sefer", new Kayit
+            {
+                ["tarih"] = G(6), ["urun_id"] = urun, ["tekne_id"] = tekne, ["kapasite"] = 25,
+            }, secenek: null)),
+                "Belgedeki yolcu kapasitesini aşan sefer reddedilmeli.");
+
+            // 2) Kanal kontenjanı 8, 24 saat release — bugünden aktif.
+            long kanal = app.Kaydet("satis_kanali", new Kayit
+            {
+                ["unvan"] = "Test acentesi K", ["tur"] = "acente", ["komisyon_tipi"] = "yok",
+                ["tahsilat_modeli"] = "teknede_tahsil", ["havuzdan_satabilir"] = 0, ["aktif"] = 1,
+            });
+            long kontenjan = app.Kaydet("kanal_kontenjan", new Kayit
+            {
+                ["satis_kanali_id"] = kanal, ["urun_id"] = urun, ["tekne_id"] = tekne,
+                ["baslangic_tarihi"] = Tr.Bugun(), ["bitis_tarihi"] = G(30),
+                ["gunluk_koltuk"] = 8, ["release_saat"] = 24, ["aktif"] = 1,
+            });
+
+            // 3) Ofis 12 koltuk satar; kalan 8 koltuk kanal payı olarak bloke kalır.
+            Rez(app, sefer, null, 12);
+            app.Dogrula(Reddedildi(() => Rez(app, sefer, null, 1)),
+                "Kanal payı (8) bloke iken ofis 13. koltuğu satamamalı.");
+
+            // 4) Kanal kullanmadığı koltukları release öncesi serbest bırakmaz.
+            Rez(app, sefer, kanal, 5);
+            app.Dogrula(Reddedildi(() => Rez(app, sefer, null, 1)),
+                "Kanalın kullanılmayan 3 koltuğu release öncesi bloke kalmalı.");
+            var ozet = PV.SeferDurum(app, app.Bul("sefer", sefer)!, null);
+            app.Dogrula(ozet.Bloke == 3 && ozet.Havuz == 0,
+                $"Bloke 3, havuz 0 olmalı; bulunan bloke {ozet.Bloke}, havuz {ozet.Havuz}.");
+
+            // 5) Release süresi 200 saate çekilince havuzdan satış yetkisi olmayan kanal satamaz.
+            app.Kaydet("kanal_kontenjan", new Kayit { ["release_saat"] = 200 }, kontenjan);
+            app.Dogrula(Reddedildi(() => Rez(app, sefer, kanal, 1)),
+                "Release sonrası havuzdan satış yetkisi olmayan kanal satamamalı.");
+            // After release the 3 blocked seats return to the pool, and the office sells them,
+            // bringing the total to 12 + 5 + 3 = 20.
+            Rez(app, sefer, null, 3);
+
+            // 6) Dolu sefere satış yapılamaz.
+            var sonDurum = app.Bul("sefer", sefer)!;
+            app.Dogrula(sonDurum.Tam("satilan_pax") == 20,
+                "Satılan koltuk 20 olmalı, bulunan: " + sonDurum.Tam("satilan_pax"));
+            app.Dogrula(Reddedildi(() => Rez(app, sefer, null, 1)), "Dolu sefere satış yapılamamalı.");
+        });
+
+        // ------------------------------------------------------- komisyon modelleri, bozdurma, sayım farkı
+        d.Test("Komisyon modelleri, kanal bakiyesi ve döviz kasası", app =>
+        {
+            // Üç komisyon modeli de belgeli kayıttan hesaplanır.
+            app.Dogrula(PV.Komisyon(new Kayit { ["komisyon_tipi"] = "yuzde", ["komisyon_orani"] = 15 }, 2, 1, 200m) == 30m,
+                "Yüzde komisyon 200 × %15 = 30 olmalı.");
+            app.Dogrula(PV.Komisyon(new Kayit { ["komisyon_tipi"] = "kisi_basi", ["kisi_basi_komisyon"] = 5 }, 2, 1, 75m) == 15m,
+                "Kişi başı komisyon (2 yetişkin + 1 çocuk) × 5 = 15 olmalı.");
+            app.Dogrula(PV.Komisyon(new Kayit { ["komisyon_tipi"] = "net_fiyat", ["net_yetiskin_fiyat"] = 24, ["net_cocuk_fiyat"] = 12 }, 2, 1, 75m) == 15m,
+                "Net fiyat komisyonu 75 − (2×24 + 12) = 15 olmalı.");
+
+            // Kanal tahsilli rezervasyon: kanal işletmeye borçlanır, teknede para alınmaz.
+            var (_, _, sefer) = Hazirla(app, kapasite: 30, gun: 4);
+            long kanal = app.Kaydet("satis_kanali", new Kayit
+            {
+                ["unvan"] = "Test net fiyat acentesi", ["tur"] = "acente",
+                ["komisyon_tipi"] = "net_fiyat", ["net_yetiskin_fiyat"] = 24, ["net_cocuk_fiyat"] = 12,
+                ["tahsilat_modeli"] = "kanal_tahsil", ["havuzdan_satabilir"] = 1, ["aktif"] = 1,
+            });
+            // Two adults at 30 and one child at 15 give a gross of 75; the net prices 2 × 24 + 12
+            // = 60 are what the channel owes, leaving 15 as its commission.
+            long rez = Rez(app, sefer, kanal, 2, 1);
+            var r = app.Bul("rezervasyon", rez)!;
+            app.Dogrula(r.Ondalik("brut_tutar") == 75m && r.Ondalik("komisyon_tutari") == 15m,
+                "Brüt 75, komisyon 15 olmalı; bulunan " + r.Metin("brut_tutar") + " / " + r.Metin("komisyon_tutari"));
+            app.Dogrula(r.Metin("tahsil_eden") == "kanal" && r.Ondalik("teknede_tahsil") == 0m,
+                "Kanal tahsilli rezervasyonda teknede tahsil edilecek 0 olmalı.");
+
+            // The channel balance is kept in lira, so the expected debt is 60 euros times the
+            // current euro rate, compared within 0.05 to allow for rounding.
+            decimal eurKuru = PV.Kur(app, "eur");
+            var ozet = PV.KanalOzet(app, kanal)!;
+            app.Dogrula(Math.Abs(ozet.Bakiye - 60m * eurKuru) < 0.05m,
+                "Kanal işletmeye 60 € (TL karşılığı) borçlu olmalı; bulunan " + ozet.Bakiye.ToString(Inv));
+
+            // Mahsuplaşma: kanal ödeyince işletmeye olan borç kapanır.
+            app.Kaydet("kasa_hareket", new Kayit
+            {
+                ["kasa"] = "banka_eur", ["tur"] = "kanal_tahsilat", ["tutar"] = 60,
+                ["satis_kanali_id"] = kanal, ["aciklama"] = "Test kanal ödemesi",
+            });
+            app.Dogrula(Math.Abs(PV.KanalOzet(app, kanal)!.Bakiye) < 0.05m,
+                "Kanal ödemesinden sonra bakiye kapanmalı.");
+
+            // Till balances are read before and after the exchange so the check depends only on
+            // the difference, not on movements made earlier in the same run.
+            var kasalarOnce = PV.KasaOzet(app, Tr.Bugun());
+
+            // 100 € bozduruldu, kur 48,50: nakit TL +4.850, nakit € −100.
+            var sonuc = PV.Bozdur(app, "nakit_eur", "nakit_try", 100m, 48.5m);
+            var kasalarSonra = PV.KasaOzet(app, Tr.Bugun());
+
+            // Both legs of the exchange share one linked transaction number, so exactly two
+            // movements must carry it.
+            long hareket = app.Say("kasa_hareket", new Kosul { ["bagli_islem_no"] = sonuc.No });
+            app.Dogrula(hareket == 2, "Bozdurma aynı bağlı işlem numaralı iki hareket oluşturmalı.");
+            app.Dogrula(
+                Math.Abs(PV.KasaOzetBul(kasalarSonra, "nakit_try")!.Bakiye - PV.KasaOzetBul(kasalarOnce, "nakit_try")!.Bakiye - 4850m) < 0.01m &&
+                Math.Abs(PV.KasaOzetBul(kasalarOnce, "nakit_eur")!.Bakiye - PV.KasaOzetBul(kasalarSonra, "nakit_eur")!.Bakiye - 100m) < 0.01m,
+                "TL kasası 4.850 artmalı, EUR kasası 100 azalmalı.");
+
+            // Gün sonu sayımı: açıklama olmadan fark işlenmez, açıklamayla işlenir.
+            decimal olmasiGereken = PV.KasaOzetBul(kasalarSonra, "nakit_try")!.Bakiye;
+            // The counted amount is 10 above the system balance; with an empty explanation the
+            // difference must be rejected rather than posted.
+            app.Dogrula(Reddedildi(() => PV.GunSonu(app, Tr.Bugun(), new Dictionary<string, object>
+            {
+                ["nakit_try"] = olmasiGereken + 10m,
+            }, "")), "Sayım farkı açıklamasız kaydedilmemeli.");
+
+            var farklar = PV.GunSonu(app, Tr.Bugun(), new Dictionary<string, object>
+            {
+                ["nakit_try"] = olmasiGereken + 10m,
+            }, "Test sayımı");
+            app.Dogrula(Math.Abs(farklar["nakit_try"] - 10m) < 0.01m, "Sayım farkı +10 olmalı.");
+
+            // Fark işlenince sistem bakiyesi fiziksel sayıma eşit olur.
+            decimal nakitTry = PV.KasaOzetBul(PV.KasaOzet(app, Tr.Bugun()), "nakit_try")!.Bakiye;
+            app.Dogrula(Math.Abs(nakitTry - (olmasiGereken + 10m)) < 0.01m,
+                "Sayım farkı işlendikten sonra sistem bakiyesi sayılan tutara eşit olmalı.");
+        });
+
+        // ------------------------------------------------------- hava iptali
+        d.Test("Hava iptali: erteleme, iade ve komisyon", app =>
+        {
+            var (tekne, urun, iptalEdilecek) = Hazirla(app, kapasite: 10, gun: 4);
+            long hedefSeferId = app.Kaydet("sefer", new Kayit
+            {
+                ["tarih"] = G(5), ["urun_id"] = urun, ["tekne_id"] = tekne, ["durum"] = "satista",
+            });
+            long kanal = app.Kaydet("satis_kanali", new Kayit
+            {
+                ["unvan"] = "Test otel resepsiyonu", ["tur"] = "otel", ["komisyon_tipi"] = "yuzde",
+                ["komisyon_orani"] = 10, ["tahsilat_modeli"] = "teknede_tahsil",
+                ["havuzdan_satabilir"] = 1, ["aktif"] = 1,
+            });
+
+            // Four adults at 30 give 120; with a 10% rate the commission is 12, and since this
+            // booking has no prepayment it is expected to move to the target voyage.
+            long kesinRez = Rez(app, iptalEdilecek, kanal, 4);
+            // This office booking gets a 30 euro cash payment below; the paid booking is the one
+            // expected to be cancelled with a refund instead of being moved.
+            long pesinRez = Rez(app, iptalEdilecek, null, 3);
+            // Peşin ödenmiş rezervasyon: kasaya ödeme kaydı.
+            app.Kaydet("kasa_hareket", new Kayit
+            {
+                ["kasa"] = "nakit_eur", ["tur"] = "rezervasyon_tahsilat", ["tutar"] = 30, ["rezervasyon_id"] = pesinRez,
+            });
+            // Four seats are already sold on the target voyage, so after the move of the 4-seat
+            // booking it should show 8.
+            Rez(app, hedefSeferId, null, 4);
+
+            // The shown outcome is one booking postponed and one cancelled; the split follows
+            // whether a payment was recorded, not the channel.
+            var sonuc = PV.HavaIptali(app, iptalEdilecek, hedefSeferId);
+            app.Dogrula(sonuc.Ertelenen == 1 && sonuc.Iptal == 1,
+                $"Bir rezervasyon ertelenmeli, biri iptal edilmeli; bulunan ertelenen {sonuc.Ertelenen}, iptal {sonuc.Iptal}");
+
+            var kesinSonra = app.Bul("rezervasyon", kesinRez)!;
+            app.Dogrula(kesinSonra.Tam("sefer_id") == hedefSeferId && kesinSonra.Tam("onceki_sefer_id") == iptalEdilecek &&
+                        kesinSonra.Metin("durum") == "kesin",
+                "Ertelenen rezervasyon hedef sefere taşınmalı ve kesin kalmalı.");
+            app.Dogrula(kesinSonra.Ondalik("komisyon_tutari") == 12m,
+                "Ertelenen rezervasyonun komisyonu korunmalı (120 × %10 = 12).");
+
+            var pesinSonra = app.Bul("rezervasyon", pesinRez)!;
+            app.Dogrula(pesinSonra.Metin("durum") == "iptal_hava" && pesinSonra.Ondalik("komisyon_tutari") == 0m &&
+                        pesinSonra.Ondalik("iade_tutari") == 30m,
+                "İptal edilen rezervasyon iptal_hava olmalı, komisyon 0, iade 30 €; bulunan " +
+                pesinSonra.Metin("durum") + " / " + pesinSonra.Metin("komisyon_tutari") + " / " + pesinSonra.Metin("iade_tutari"));
+
+            // İptal seferin satılan koltuk sayısını 0'a çeker, hedef sefere 4 koltuk ekler.
+            var iptalSefer = app.Bul("sefer", iptalEdilecek)!;
+            app.Dogrula(iptalSefer.Metin("durum") == "iptal_hava" && iptalSefer.Tam("satilan_pax") == 0,
+                "İptal edilen seferde satılan koltuk 0 olmalı.");
+            app.Dogrula(app.Bul("sefer", hedefSeferId)!.Tam("satilan_pax") == 8, "Hedef seferde satılan 8 olmalı.");
+
+            var mesaj = PV.IptalMesaji(app, pesinSonra, iptalSefer);
+            app.Dogrula(mesaj.Contains("iptal", StringComparison.Ordinal), "İptal mesajı üretilmeli.");
+        });
+
+        // ------------------------------------------------------- charter
+        d.Test("Charter: gün bazlı fiyat, çakışma ve depozito iadesi", app =>
+        {
+            long tekne = app.Kaydet("tekne", new Kayit
+            {
+                ["ad"] = "Test guleti", ["tur"] = "gulet", ["yolcu_kapasitesi"] = 12,
+                ["kabin_sayisi"] = 6, ["asgari_murettebat"] = 2, ["aktif"] = 1,
+            });
+            // İki fiyat dönemi: haftalık fiyattan gecelik 900 ve 1.200.
+            app.Kaydet("fiyat_donemi", new Kayit
+            {
+                ["donem_adi"] = "Test dönemi 1", ["tekne_id"] = tekne, ["baslangic"] = G(100),
+                ["bitis"] = G(105), ["doviz"] = "eur", ["gunluk_kiralama"] = 1000,
+                ["haftalik_kiralama"] = 6300, ["min_gun"] = 3,
+            });
+            app.Kaydet("fiyat_donemi", new Kayit
+            {
+                ["donem_adi"] = "Test dönemi 2", ["tekne_id"] = tekne, ["baslangic"] = G(106),
+                ["bitis"] = G(130), ["doviz"] = "eur", ["gunluk_kiralama"] = 1500,
+                ["haftalik_kiralama"] = 8400, ["min_gun"] = 3,
+            });
+
+            // 103 → 110 = 7 gece: 3 gece dönem 1'e kadar, 4 gece dönem 2'den.
+            long charter = app.Kaydet("charter", new Kayit
+            {
+                ["tekne_id"] = tekne, ["tur"] = "murettebatli", ["kiraci_ad"] = "Test Kiracı",
+                ["baslangic"] = G(103), ["bitis"] = G(110), ["misafir_sayisi"] = 6, ["doviz"] = "eur",
+                ["broker_komisyon_orani"] = 10, ["depozito"] = 500, ["depozito_kesinti"] = 50,
+                ["durum"] = "kesin",
+            });
+            var c = app.Bul("charter", charter)!;
+            app.Dogrula(c.Tam("gun_sayisi") == 7 && c.Ondalik("kiralama_bedeli") == 7500m,
+                "7 gece: 3 × 900 + 4 × 1.200 = 7.500 olmalı; bulunan " + c.Tam("gun_sayisi") + " gün / " + c.Metin("kiralama_bedeli"));
+            // Broker commission is 10% of 7500 = 750 and the advance payment is half of the
+            // charter fee, 3750.
+            app.Dogrula(c.Ondalik("broker_komisyonu") == 750m && c.Ondalik("on_odeme_tutari") == 3750m,
+                "Broker komisyonu 750, ön ödeme (%50) 3.750 olmalı.");
+            // The balance falls due 30 days before boarding: day 103 − 30 = day 73.
+            app.Dogrula(c.Metin("bakiye_vade") == G(73), "Bakiye vadesi binişten 30 gün önce olmalı.");
+
+            // Çakışan kiralama reddedilir.
+            app.Dogrula(Reddedildi(() => app.Kaydet("charter", new Kayit
+            {
+                ["tekne_id"] = tekne, ["kiraci_ad"] = "Çakışan Kiracı", ["baslangic"] = G(108),
+                ["bitis"] = G(112), ["doviz"] = "eur", ["durum"] = "kesin",
+            })), "Aynı teknede çakışan charter reddedilmeli.");
+
+            // 112 → 115 = 3 gece: günlük bedel 3 × 1.500 = 4.500.
+            long ikinci = app.Kaydet("charter", new Kayit
+            {
+                ["tekne_id"] = tekne, ["kiraci_ad"] = "Kısa Kiracı", ["baslangic"] = G(112),
+                ["bitis"] = G(115), ["doviz"] = "eur", ["durum"] = "opsiyon",
+            });
+            app.Dogrula(app.Bul("charter", ikinci)!.Ondalik("kiralama_bedeli") == 4500m,
+                "3 gece günlük bedelden (3 × 1.500) hesaplanmalı.");
+
+            // Charterda tekneye günlük sefer açılamaz.
+            long urun = app.Kaydet("urun", new Kayit
+            {
+                ["ad"] = "Test turu charter", ["kategori"] = "gunluk_tur", ["tekne_id"] = tekne,
+                ["kalkis_saati"] = "10:00", ["doviz"] = "eur", ["yetiskin_fiyat"] = 30, ["aktif"] = 1,
+            });
+            // Day 104 lies inside the charter, so no day trip may be opened on that boat.
+            app.Dogrula(Reddedildi(() => app.Kaydet("sefer", new Kayit
+            {
+                ["tarih"] = G(104), ["urun_id"] = urun, ["tekne_id"] = tekne, ["durum"] = "satista",
+            })), "Charterdaki tekneye günlük sefer açılamamalı.");
+
+            // Charter hesabına içecek yazılınca depozitodan kesilir.
+            long icecek = app.Kaydet("urun", new Kayit
+            {
+                ["ad"] = "Test içeceği", ["kategori"] = "icecek", ["doviz"] = "eur",
+                ["yetiskin_fiyat"] = 20, ["aktif"] = 1,
+            });
+            // A bar sale of 2 × 20 = 40 charged to the charter account is deducted from the
+            // deposit: 500 − 50 − 40 = 410.
+            app.Kaydet("ekstra_satis", new Kayit
+            {
+                ["tarih_saat"] = Tr.Simdi(), ["charter_id"] = charter, ["odeme_sekli"] = "charter_hesabina",
+            }, null, new List<Kayit>
+            {
+                new() { ["urun_id"] = icecek, ["adet"] = 2, ["birim_fiyat"] = 20 },
+            });
+            c = app.Bul("charter", charter)!;
+            app.Dogrula(c.Ondalik("bar_hesabi") == 40m && c.Ondalik("depozito_iade") == 410m,
+                "Depozito iadesi 500 − 50 − 40 (bar) = 410 olmalı; bulunan " + c.Metin("depozito_iade"));
+        });
+
+        // ------------------------------------------------------- MRZ ve manifesto
+        d.Test("MRZ ayrıştırma (pasaport TD3, kimlik TD1) ve manifesto", app =>
+        {
+            // ICAO 9303 örnek pasaportu.
+            string mrz = "P<UTOERIKSSON<<ANNA<MARIA".PadRight(44, '<') + "\n" +
+                         "L898902C36UTO7408122F1204159ZE184226B<<<<<10";
+            var sonuc = PV.MrzCoz(mrz);
+            app.Dogrula(sonuc.Gecerli && sonuc.Bicim == "TD3", "ICAO örnek pasaport MRZ doğrulanmalı: " + string.Join(" ", sonuc.Hatalar));
+            app.Dogrula(sonuc.Soyad == "ERIKSSON" && sonuc.Ad == "ANNA MARIA" && sonuc.BelgeNo == "L898902C3" && sonuc.Uyruk == "UTO",
+                "Ad, soyad, belge no ve uyruk doğru okunmalı.");
+            app.Dogrula(sonuc.DogumTarihi == "1974-08-12" && sonuc.Gecerlilik == "2012-04-15" && sonuc.Cinsiyet == "k" && sonuc.BelgeTuru == "pasaport",
+                "Tarihler, cinsiyet ve belge türü doğru okunmalı.");
+
+            // Bozulmuş bir alan kontrol hanesi tutmadığı için reddedilir.
+            var bozuk = PV.MrzCoz(mrz.Replace("7408122F", "7408132F"));
+            app.Dogrula(!bozuk.Gecerli, "Kontrol hanesi tutmayan MRZ reddedilmeli.");
+
+            // ICAO 9303 örnek kimlik kartı (TD1).
+            var kimlik = PV.MrzCoz("I<UTOD231458907<<<<<<<<<<<<<<<\n7408122F1204159UTO<<<<<<<<<<<6\n" + "ERIKSSON<<ANNA<MARIA".PadRight(30, '<'));
+            app.Dogrula(kimlik.Gecerli && kimlik.Bicim == "TD1" && kimlik.BelgeNo == "D23145890",
+                "ICAO örnek kimlik kartı (TD1) doğrulanmalı: " + string.Join(" ", kimlik.Hatalar));
+
+            // Manifesto: iki yolcu check-in yapar, engel üretilmez.
+            var (_, _, sefer) = Hazirla(app, kapasite: 2, gun: 2);
+            long rez = Rez(app, sefer, null, 2);
+            // Both passengers use the same document number; the manifest is expected to allow this
+            // and show no block.
+            foreach (var (ad, soyad) in new[] { ("ANNA", "ERIKSSON"), ("LARS", "ERIKSSON") })
+            {
+                app.Kaydet("yolcu", new Kayit
+                {
+                    ["rezervasyon_id"] = rez, ["ad"] = ad, ["soyad"] = soyad, ["uyruk"] = "SWE",
+                    ["belge_turu"] = "pasaport", ["belge_no"] = "L898902C3", ["dogum_tarihi"] = "1974-08-12",
+                    ["checkin"] = 1,
+                });
+            }
+            app.Dogrula(app.Bul("rezervasyon", rez)!.Metin("durum") == "check_in",
+                "Yolcu check-in yapınca rezervasyon check-in olmalı.");
+
+            var liste = PV.Manifesto(app, app.Bul("sefer", sefer)!);
+            app.Dogrula(liste.Yolcular.Count == 2 && liste.Engel is null, "Manifestoda 2 yolcu olmalı, engel olmamalı.");
+
+            // Check-in yapan yolcu kapasiteyi aşarsa manifesto engellenir.
+            app.Kaydet("yolcu", new Kayit
+            {
+                ["rezervasyon_id"] = rez, ["ad"] = "Fazla", ["soyad"] = "Yolcu", ["uyruk"] = "SWE",
+                ["belge_turu"] = "pasaport", ["belge_no"] = "X1", ["dogum_tarihi"] = "1990-01-01", ["checkin"] = 1,
+            });
+            liste = PV.Manifesto(app, app.Bul("sefer", sefer)!);
+            app.Dogrula(liste.Engel is not null, "Check-in yapan yolcu kapasiteyi aşınca manifesto engellenmeli.");
+        });
+
+        // ------------------------------------------------------- no-show ve yevmiye
+        d.Test("Sefer tamamlanınca no-show, yevmiye ve motor saati", app =>
+        {
+            long kaptan = app.Kaydet("personel", new Kayit
+            {
+                ["ad_soyad"] = "Test Kaptanı", ["gorev"] = "kaptan", ["ucret_tipi"] = "yevmiye",
+                ["yevmiye"] = 3000, ["doviz"] = "try", ["aktif"] = 1,
+            });
+            // The voyage is set for yesterday so it can be completed; the captain is attached
+            // through the extra fields.
+            var (tekne, _, sefer) = Hazirla(app, kapasite: 20, gun: -1,
+                new Kayit { ["kaptan_id"] = kaptan });
+            // This booking is saved already checked in, so completing the voyage must leave it
+            // unchanged.
+            long gelen = Rez(app, sefer, null, 2, durum: "check_in");
+            long gelmeyen = Rez(app, sefer, null, 1);
+
+            // Seferi tamamla: motor saati yazıldı, ücretli rezervasyon no-show olur.
+            app.Kaydet("sefer", new Kayit
+            {
+                ["durum"] = "tamamlandi", ["motor_saati_bas"] = 100, ["motor_saati_bit"] = 106.5m,
+            }, sefer);
+            app.Dogrula(app.Bul("rezervasyon", gelmeyen)!.Metin("durum") == "no_show" &&
+                        app.Bul("rezervasyon", gelen)!.Metin("durum") == "check_in",
+                "Check-in yapmayan kesin rezervasyon no-show olmalı.");
+            app.Dogrula(app.Bul("rezervasyon", gelmeyen)!.Ondalik("brut_tutar") == 30m, "No-show ücretli ayarında brüt tutar korunmalı.");
+
+            // Yevmiye gideri kaptan için bir kez yazılır; yeniden kaydetmek ikinci kez yazmaz.
+            var yevmiye = new Kosul { ["tur"] = "yevmiye", ["personel_id"] = kaptan, ["sefer_id"] = sefer };
+            app.Dogrula(app.Say("gider", yevmiye) == 1 && app.Topla("gider", "tutar", yevmiye) == 3000m,
+                "Kaptan için 3.000 TL yevmiye gideri bir kez yazılmalı.");
+            // Saving the completed voyage again must not add a second wage expense, so the posting
+            // has to happen only once per captain and voyage.
+            app.Kaydet("sefer", new Kayit { ["not"] = "Dönüş notu" }, sefer);
+            app.Dogrula(app.Say("gider", yevmiye) == 1, "Sefer yeniden kaydedilince yevmiye ikinci kez yazılmamalı.");
+
+            // Tekne motor saati sefer dönüş değerinden güncellenir.
+            app.Dogrula(app.Bul("tekne", tekne)!.Ondalik("motor_saati") == 106.5m, "Tekne motor saati sefer dönüş değeriyle güncellenmeli.");
+        });
+
+        // ------------------------------------------------------- opsiyon süresi ve KVKK
+        d.Test("Opsiyon süresi dolunca koltuk serbest kalır ve KVKK anonimleştirme", app =>
+        {
+            var (_, _, sefer) = Hazirla(app, kapasite: 10, gun: 3);
+            // Opsiyon bitişi bir saat önce geçmiş: temizlik koltuğu serbest bırakmalı.
+            long rez = app.Kaydet("rezervasyon", new Kayit
+            {
+                ["sefer_id"] = sefer, ["lider_yolcu"] = "Opsiyon Yolcu", ["yetiskin"] = 4,
+                ["cocuk"] = 0, ["bebek"] = 0, ["durum"] = "opsiyon",
+                ["opsiyon_bitis"] = Saat.Simdi.AddHours(-1).ToString("yyyy-MM-dd HH:mm:00", Inv),
+            }, secenek: KaydetSecenek.SessizSecenek);
+            app.Dogrula(app.Bul("sefer", sefer)!.Tam("satilan_pax") == 4, "Opsiyonlu rezervasyon koltuk tutmalı.");
+
+            int temizlenen = PV.OpsiyonTemizle(app);
+            // The check uses at least one, because other expired options in the same data may be
+            // cleaned up in the same call.
+            app.Dogrula(temizlenen >= 1 && app.Bul("rezervasyon", rez)!.Metin("durum") == "iptal",
+                "Süresi dolan opsiyon iptal edilmeli.");
+            app.Dogrula(app.Bul("sefer", sefer)!.Tam("satilan_pax") == 0, "İptal edilen opsiyonun koltuğu serbest kalmalı.");
+
+            // Saklama süresi geçen kayıtlar anonimleştirilir: kimlik verisi silinir, finans izi kalır.
+            var (_, _, seferEski) = Hazirla(app, kapasite: 10, gun: -400);
+            long rezEski = Rez(app, seferEski, null, 1, durum: "check_in");
+            long yolcu = app.Kaydet("yolcu", new Kayit
+            {
+                ["rezervasyon_id"] = rezEski, ["ad"] = "Eski", ["soyad"] = "Yolcu", ["uyruk"] = "GBR",
+                ["belge_turu"] = "pasaport", ["belge_no"] = "P1234567", ["dogum_tarihi"] = "1980-05-05",
+                ["telefon"] = "05321234567", ["checkin"] = 1,
+            });
+
+            PV.KvkkAnonimlestir(app);
+            var anon = app.Bul("yolcu", yolcu)!;
+            // Identity fields must be emptied while nationality stays for reporting.
+            app.Dogrula(anon.Bool("anonimlestirildi") && Cevir.Bos(anon["belge_no"]) && Cevir.Bos(anon["dogum_tarihi"]) && anon.Metin("uyruk") == "GBR",
+                "Saklama süresi dolan yolcunun kimlik verisi silinmeli, uyruk kalmalı.");
+
+            // Maske: belge numarası baş ve sonu açık, ortası yıldız.
+            app.Dogrula(PV.Maske("U12345678") == "U12****78", "Belge numarası maskelenmeli.");
+        });
+
+        // ------------------------------------------------------- acente portalı
+        d.Test("Acente portalı: kendi kanalı, kendi kayıtları ve iptal saat sınırı", app =>
+        {
+            // The current user is kept so the session can be restored in the finally block even if
+            // a check throws.
+            var onceki = app.Kimlik.Kullanici;
+            long acenteKullanici = app.KullaniciOlustur("Test Acente", "test.acente@demo.local",
+                "Demo1234", "acente");
+            long kanal = app.Kaydet("satis_kanali", new Kayit
+            {
+                ["unvan"] = "Test portal acentesi", ["tur"] = "acente", ["komisyon_tipi"] = "yuzde",
+                ["komisyon_orani"] = 10, ["tahsilat_modeli"] = "kanal_tahsil", ["havuzdan_satabilir"] = 1,
+                ["portal_kullanici"] = acenteKullanici, ["aktif"] = 1,
+            });
+
+            // Departure is set five hours ahead on the same day, which is inside the 24-hour limit
+            // for cancelling from the portal.
+            var (_, _, sefer) = Hazirla(app, kapasite: 20, gun: 0,
+                new Kayit { ["kalkis_saati"] = Saat.Simdi.AddHours(5).ToString("HH:00", Inv) });
+
+            long baska = app.Kaydet("satis_kanali", new Kayit
+            {
+                ["unvan"] = "Başka kanal", ["tur"] = "otel", ["komisyon_tipi"] = "yok",
+                ["tahsilat_modeli"] = "teknede_tahsil", ["aktif"] = 1,
+            });
+            // This booking is made before logging in as the agency, so it belongs to another
+            // channel that the agency must not see or change.
+            long baskaRez = Rez(app, sefer, baska, 1);
+
+            app.Kimlik.OturumAc(acenteKullanici);
+            try
+            {
+                // Acente başka bir kanal seçse de rezervasyon kendi kanalına yazılır.
+                long acenteRez = Rez(app, sefer, baska, 2);
+                app.Dogrula(app.Bul("rezervasyon", acenteRez)!.Tam("satis_kanali_id") == kanal,
+                    "Acentenin rezervasyonu kendi kanalına yazılmalı.");
+                app.Dogrula(app.Motor.ErisimVar("rezervasyon", acenteRez) && !app.Motor.ErisimVar("rezervasyon", baskaRez),
+                    "Acente yalnız kendi kanalının rezervasyonlarını görmeli.");
+
+                // Kalkışa 24 saatten az kala portalda iptal edilemez.
+                app.Dogrula(Reddedildi(() => app.Kaydet("rezervasyon", new Kayit { ["durum"] = "iptal" }, acenteRez)),
+                    "Kalkışa 24 saatten az kala acente portaldan iptal edememeli.");
+                // Başkasının rezervasyonunu değiştiremez.
+                app.Dogrula(Reddedildi(() => app.Kaydet("rezervasyon", new Kayit { ["yetiskin"] = 3 }, baskaRez)),
+                    "Acente başka kanalın rezervasyonunu değiştirememeli.");
+            }
+            finally
+            {
+                app.Kimlik.OturumAc(onceki);
+            }
+        });
+    }
+
+    private static readonly System.Globalization.CultureInfo Inv = System.Globalization.CultureInfo.InvariantCulture;
+}
