@@ -2,6 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using CY.Arayuz;
 using CY.Veri;
+using static GalvaTro.Pt;
 
 namespace GalvaTro;
 

@@ -272,8 +272,8 @@ public static class PtTestler
             // The shown outcome is one booking postponed and one cancelled; the split follows
             // whether a payment was recorded, not the channel.
             var sonuc = PV.HavaIptali(app, iptalEdilecek, hedefSeferId);
-            app.Dogrula(sonuc.Ertelenen == 1 && sonuc.Iptal == 1,
-                $"Bir rezervasyon ertelenmeli, biri iptal edilmeli; bulunan ertelenen {sonuc.Ertelenen}, iptal {sonuc.Iptal}");
+            app.Dogrula(sonuc.Ertelenen == 1 && sonuc.IptalSayi == 1,
+                $"Bir rezervasyon ertelenmeli, biri iptal edilmeli; bulunan ertelenen {sonuc.Ertelenen}, iptal {sonuc.IptalSayi}");
 
             var kesinSonra = app.Bul("rezervasyon", kesinRez)!;
             app.Dogrula(kesinSonra.Tam("sefer_id") == hedefSeferId && kesinSonra.Tam("onceki_sefer_id") == iptalEdilecek &&

@@ -45,11 +45,11 @@ public static class SeferUretSayfasi
 		if (string.CompareOrdinal(bit, bas) < 0) (bas, bit) = (bit, bas);
 
 		var gunler = Pt.Metin(b.Al("gunler")).Split(',', System.StringSplitOptions.RemoveEmptyEntries | System.StringSplitOptions.TrimEntries)
-			.Where(g => Pt.Gunler.Any(x => x.K == g)).Distinct().ToList();
+			.Where(g => Pt.Gunler.Any(x => x.Kod == g)).Distinct().ToList();
 		// Reorders the chosen days into the Pt.Gunler order, so the list and the checkboxes follow
 		// the week order whatever the query string held. Unknown keys and duplicates were already
 		// removed.
-		gunler = Pt.Gunler.Select(x => x.K).Where(gunler.Contains).ToList();
+		gunler = Pt.Gunler.Select(x => x.Kod).Where(gunler.Contains).ToList();
 		var saat = SaatCoz(Pt.Metin(b.Al("saat"))) ?? urun.Metin("kalkis_saati");
 		var donus = SaatCoz(Pt.Metin(b.Al("donus"))) ?? urun.Metin("donus_saati");
 		var kapasite = Math.Max(0, Cevir.SayisalMi(Pt.Metin(b.Al("kapasite"))) ? Cevir.Tam(Pt.Metin(b.Al("kapasite"))) : 0);
