@@ -289,31 +289,31 @@ public sealed class GalvaTroSektoru : ArayuzSektoru
             "satilan_pax DESC", 1).FirstOrDefault();
         if (bugunku != null)
         {
-            yield return new EkranSenaryosu("sayfa-checkin-sefer", "s:checkin", new { sefer_id = bugunku.Id });
-            yield return new EkranSenaryosu("sayfa-hava-iptali-onizleme", "s:hava-iptali", new { sefer_id = bugunku.Id });
+            yield return new EkranSenaryosu("sayfa-checkin-sefer", "s:checkin", new { sefer = bugunku.Id });
+            yield return new EkranSenaryosu("sayfa-hava-iptali-onizleme", "s:hava-iptali", new { sefer = bugunku.Id });
         }
 
         var tamam = app.Listele("sefer", new Kosul { ["durum"] = "tamamlandi" }, "tarih DESC", 1).FirstOrDefault();
         if (tamam != null)
-            yield return new EkranSenaryosu("sayfa-checkin-tamamlanan", "s:checkin", new { sefer_id = tamam.Id });
+            yield return new EkranSenaryosu("sayfa-checkin-tamamlanan", "s:checkin", new { sefer = tamam.Id });
 
         yield return new EkranSenaryosu("sayfa-doluluk-yarin", "s:doluluk",
-            new { gun = Tr.TarihEkle(Tr.Bugun(), 1, "day") });
+            new { tarih = Tr.TarihEkle(Tr.Bugun(), 1, "day") });
         var gbat = app.Listele("urun", new Kosul { ["kategori"] = "gun_batimi" }, "id ASC", 1).FirstOrDefault();
         if (gbat != null)
             yield return new EkranSenaryosu("sayfa-sefer-uret-onizleme", "s:sefer-uret",
-                new { urun_id = gbat.Id, tekne_id = gbat.Tam("tekne_id"),
-                      baslangic = Tr.TarihEkle(Tr.Bugun(), 7, "day"),
-                      bitis = Tr.TarihEkle(Tr.Bugun(), 27, "day"), gunler = "sal,per,cmt" });
+                new { urun = gbat.Id, tekne = gbat.Tam("tekne_id"),
+                      bas = Tr.TarihEkle(Tr.Bugun(), 7, "day"),
+                      bit = Tr.TarihEkle(Tr.Bugun(), 27, "day"), gunler = "sal,per,cmt" });
         yield return new EkranSenaryosu("sayfa-kasa-dun", "s:kasa",
-            new { tarih = Tr.TarihEkle(Tr.Bugun(), -1, "day") });
+            new { gun = Tr.TarihEkle(Tr.Bugun(), -1, "day") });
         var enCalisan = app.Db.DegerTam(
             "SELECT `satis_kanali_id` FROM `rezervasyon` WHERE `satis_kanali_id` IS NOT NULL GROUP BY `satis_kanali_id` ORDER BY COUNT(*) DESC LIMIT 1");
         // Zero means no reservation has a sales channel, so the reconciliation scenario is left
         // out.
         if (enCalisan != 0)
             yield return new EkranSenaryosu("rapor-kanal-mutabakat-kanal", "r:kanal-mutabakat",
-                new { satis_kanali_id = enCalisan, baslangic = Tr.TarihEkle(Tr.Bugun(), -30, "day"),
-                      bitis = Tr.TarihEkle(Tr.Bugun(), 7, "day") });
+                new { kanal = enCalisan, bas = Tr.TarihEkle(Tr.Bugun(), -30, "day"),
+                      bit = Tr.TarihEkle(Tr.Bugun(), 7, "day") });
     }
 }

@@ -154,7 +154,7 @@ public static partial class Pt
             using var http = new HttpClient { Timeout = TimeSpan.FromSeconds(6) };
             http.DefaultRequestHeaders.UserAgent.ParseAdd("GalvaTro");
             // The blocking call with a 6-second timeout keeps the call synchronous.
-            xml = http.GetStringAsync("https://www.tcmb.gov.tr/kurlar/today.xml").GetAwaiter().GetResult();
+            xml = http.GetStringAsync(app.SektorAyarMetin("tcmb_adres", "https://www.tcmb.gov.tr/kurlar/today.xml")).GetAwaiter().GetResult();
         }
         catch (Exception)
         {

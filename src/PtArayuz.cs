@@ -109,7 +109,7 @@ public static class PtArayuz
         if (app.Kimlik.RolIzinli("muhasebe", "acente"))
         {
             long id = k.Id;
-            icerik.Children.Add(Ui.Buton("Mutabakat ekstresi", "ikincil", "belge", () => Gezgin.Rapor("kanal-mutabakat", new { kanal_id = id })));
+            icerik.Children.Add(Ui.Buton("Mutabakat ekstresi", "ikincil", "belge", () => Gezgin.Rapor("kanal-mutabakat", new { kanal = id })));
         }
 
         return Ui.Bolum("Kanal bakiyesi", icerik);
@@ -178,13 +178,13 @@ public static class PtArayuz
         long id = s.Id;
         if (app.Kimlik.RolIzinli("operasyon", "kaptan"))
         {
-            dugmeler.Add(Ui.Buton("Check-in ve manifesto", "ana", "onay", () => Gezgin.Sayfa("checkin", new { sefer_id = id })));
+            dugmeler.Add(Ui.Buton("Check-in ve manifesto", "ana", "onay", () => Gezgin.Sayfa("checkin", new { sefer = id })));
         }
         // Weather cancellation is offered only to operations, and only while the trip status is
         // not in Pt.SeferBitmis.
         if (app.Kimlik.RolIzinli("operasyon") && !Pt.SeferBitmis.Contains(s.Metin("durum")))
         {
-            dugmeler.Add(Ui.Buton("Hava iptali / erteleme", "tehlike", "uyari", () => Gezgin.Sayfa("hava-iptali", new { sefer_id = id })));
+            dugmeler.Add(Ui.Buton("Hava iptali / erteleme", "tehlike", "uyari", () => Gezgin.Sayfa("hava-iptali", new { sefer = id })));
         }
         dugmeler.Add(Ui.Buton("Rezervasyonlar", "ikincil", "liste", () => Gezgin.Liste("rezervasyon", new { sefer_id = id })));
 
@@ -264,7 +264,7 @@ public static class PtArayuz
             {
                 // The booking is announced as changed only when the new cash entry was actually
                 // saved. A cancelled form returns no value and refreshes nothing.
-                if (Gezgin.YeniKayit("kasa_hareket", new { rezervasyon_id = id, islem_turu = "rezervasyon_tahsilat", hesap = "nakit_" + dv, tutar = teknede }).HasValue)
+                if (Gezgin.YeniKayit("kasa_hareket", new { rezervasyon_id = id, tur = "rezervasyon_tahsilat", kasa = "nakit_" + dv, tutar = teknede }).HasValue)
                 {
                     KayitIslemleri.Duyur("rezervasyon", id);
                 }
@@ -273,7 +273,7 @@ public static class PtArayuz
         if (sefer is not null && app.Kimlik.RolIzinli("operasyon", "kaptan"))
         {
             long sid = sefer.Id;
-            dugmeler.Add(Ui.Buton("Check-in ekranı", "ikincil", "onay", () => Gezgin.Sayfa("checkin", new { sefer_id = sid })));
+            dugmeler.Add(Ui.Buton("Check-in ekranı", "ikincil", "onay", () => Gezgin.Sayfa("checkin", new { sefer = sid })));
         }
 
         // The button strip is added only when at least one button passed its permission checks.
@@ -326,7 +326,7 @@ public static class PtArayuz
             {
                 // EUR charters are booked to the EUR bank account. Every other currency goes to
                 // the TRY bank account.
-                if (Gezgin.YeniKayit("kasa_hareket", new { charter_id = id, islem_turu = "charter_tahsilat", hesap = dv == "eur" ? "banka_eur" : "banka_try", tutar = kalan }).HasValue)
+                if (Gezgin.YeniKayit("kasa_hareket", new { charter_id = id, tur = "charter_tahsilat", kasa = dv == "eur" ? "banka_eur" : "banka_try", tutar = kalan }).HasValue)
                 {
                     KayitIslemleri.Duyur("charter", id);
                 }
@@ -336,7 +336,7 @@ public static class PtArayuz
         {
             dugmeler.Add(Ui.Buton("Bar / ekstra fişi", "hayalet", "kahve", () =>
             {
-                if (Gezgin.YeniKayit("ekstra_satis", new { charter_id = id, hedef = "charter_hesabina" }).HasValue)
+                if (Gezgin.YeniKayit("ekstra_satis", new { charter_id = id, odeme_sekli = "charter_hesabina" }).HasValue)
                 {
                     KayitIslemleri.Duyur("charter", id);
                 }
