@@ -1,6 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
 using System.Threading;
+using CY.Arayuz;
 using CY.Veri;
 using PV = GalvaTro.Pt;
 
@@ -568,6 +572,315 @@ public static class PtTestler
             {
                 app.Kimlik.OturumAc(onceki);
             }
+        });
+
+        // ------------------------------------------------------- tekne ve personel belgeleri
+        d.Test("Tekne belgeleri, mavi kart, tekne silme ve personel belgesi uyarısı", app =>
+        {
+            var (tekne, _, sefer) = Hazirla(app, kapasite: 10, gun: 2);
+            app.Kaydet("tekne", new Kayit { ["denize_elverislilik_bitis"] = G(-1), ["mavi_kart_son_bosaltma"] = G(0) }, tekne);
+            var t = app.Bul("tekne", tekne)!;
+            app.Dogrula(t.Metin("belge_durumu") == "1 belge süresi dolmuş" && t.Metin("mavi_kart_sonraki") == G(15),
+                "Belge durumu ve mavi kart sonraki tarihi; bulunan " + t.Metin("belge_durumu") + " / " + t.Metin("mavi_kart_sonraki"));
+            app.Kaydet("tekne", new Kayit { ["denize_elverislilik_bitis"] = G(10), ["mavi_kart_son_bosaltma"] = null }, tekne);
+            t = app.Bul("tekne", tekne)!;
+            app.Dogrula(t.Metin("belge_durumu") == "1 belge yaklaşıyor" && Cevir.Bos(t["mavi_kart_sonraki"]),
+                "30 gün içinde biten belge yaklaşıyor olmalı, boşaltma silinince sonraki tarih de silinmeli.");
+
+            app.Dogrula(Reddedildi(() => app.Sil("tekne", tekne)), "Seferi olan tekne silinememeli.");
+            long bosTekne = app.Kaydet("tekne", new Kayit { ["ad"] = "Seferi olmayan tekne", ["yolcu_kapasitesi"] = 5 });
+            app.Sil("tekne", bosTekne);
+            app.Dogrula(app.Bul("tekne", bosTekne) is null, "Seferi olmayan tekne silinebilmeli.");
+
+            long kaptan = app.Kaydet("personel", new Kayit { ["ad_soyad"] = "Raporu Eski Kaptan", ["gorev"] = "kaptan", ["saglik_raporu_bitis"] = G(-3) });
+            app.Kaydet("sefer", new Kayit { ["kaptan_id"] = kaptan }, sefer);
+            var uyarilar = PV.Manifesto(app, app.Bul("sefer", sefer)!).Uyarilar;
+            app.Dogrula(uyarilar.Exists(u => u.StartsWith("Raporu Eski Kaptan: sağlık raporu süresi dolmuş", StringComparison.Ordinal)),
+                "Süresi dolmuş personel belgesi manifesto uyarısında görünmeli: " + string.Join(" | ", uyarilar));
+        });
+
+        // ------------------------------------------------------- dönem ve kontenjan kuralları
+        d.Test("Fiyat dönemi ve kanal kontenjanı tarih ve hedef kuralları", app =>
+        {
+            var (tekne, urun, _) = Hazirla(app, kapasite: 10, gun: 1);
+            app.Dogrula(Reddedildi(() => app.Kaydet("fiyat_donemi", new Kayit
+            {
+                ["donem_adi"] = "Ters dönem", ["urun_id"] = urun, ["baslangic"] = G(10), ["bitis"] = G(5),
+            })), "Bitişi başlangıçtan önce olan fiyat dönemi reddedilmeli.");
+            app.Dogrula(Reddedildi(() => app.Kaydet("fiyat_donemi", new Kayit
+            {
+                ["donem_adi"] = "Hedefsiz dönem", ["baslangic"] = G(5), ["bitis"] = G(10),
+            })), "Ürüne ya da tekneye bağlanmayan fiyat dönemi reddedilmeli.");
+            app.Kaydet("fiyat_donemi", new Kayit { ["donem_adi"] = "Tekne dönemi", ["tekne_id"] = tekne, ["baslangic"] = G(5), ["bitis"] = G(10) });
+
+            long kanal = app.Kaydet("satis_kanali", new Kayit { ["unvan"] = "Test kontenjan kanalı", ["tur"] = "otel" });
+            app.Dogrula(Reddedildi(() => app.Kaydet("kanal_kontenjan", new Kayit
+            {
+                ["satis_kanali_id"] = kanal, ["baslangic_tarihi"] = G(10), ["bitis_tarihi"] = G(5), ["gunluk_koltuk"] = 4,
+            })), "Bitişi başlangıçtan önce olan kontenjan reddedilmeli.");
+        });
+
+        // ------------------------------------------------------- silme kuralları
+        d.Test("Silme: kanal, sefer, rezervasyon, charter, bar fişi ve bozdurma", app =>
+        {
+            var (tekne, _, sefer) = Hazirla(app, kapasite: 10, gun: 6);
+            long kanal = app.Kaydet("satis_kanali", new Kayit { ["unvan"] = "Test silinecek kanal", ["tur"] = "otel", ["havuzdan_satabilir"] = 1 });
+            long rez = Rez(app, sefer, kanal, 2);
+            app.Dogrula(Reddedildi(() => app.Sil("satis_kanali", kanal)), "Rezervasyonu olan kanal silinememeli.");
+            app.Dogrula(Reddedildi(() => app.Sil("sefer", sefer)), "Rezervasyonu olan sefer silinememeli.");
+
+            long bosKanal = app.Kaydet("satis_kanali", new Kayit { ["unvan"] = "Test boş kanal", ["tur"] = "otel" });
+            app.Kaydet("kanal_kontenjan", new Kayit { ["satis_kanali_id"] = bosKanal, ["gunluk_koltuk"] = 2 });
+            app.Sil("satis_kanali", bosKanal);
+            app.Dogrula(app.Say("kanal_kontenjan", new Kosul { ["satis_kanali_id"] = bosKanal }) == 0, "Silinen kanalın kontenjanları da silinmeli.");
+
+            // Yolculu, ödemesiz rezervasyon silinir; sefer sayıları yeniden hesaplanır.
+            app.Kaydet("yolcu", new Kayit { ["rezervasyon_id"] = rez, ["ad"] = "Silinecek", ["soyad"] = "Yolcu" });
+            app.Sil("rezervasyon", rez);
+            app.Dogrula(app.Say("yolcu", new Kosul { ["rezervasyon_id"] = rez }) == 0 && app.Bul("sefer", sefer)!.Tam("satilan_pax") == 0,
+                "Silinen rezervasyonun yolcuları silinmeli, seferin satılan koltuğu 0 olmalı.");
+            long odenmis = Rez(app, sefer, null, 1);
+            app.Kaydet("kasa_hareket", new Kayit { ["kasa"] = "nakit_eur", ["tur"] = "rezervasyon_tahsilat", ["tutar"] = 30, ["rezervasyon_id"] = odenmis });
+            app.Dogrula(Reddedildi(() => app.Sil("rezervasyon", odenmis)), "Tahsilatı olan rezervasyon silinememeli.");
+
+            long charter = app.Kaydet("charter", new Kayit
+            {
+                ["tekne_id"] = tekne, ["kiraci_ad"] = "Silinemez Kiracı", ["baslangic"] = G(150), ["bitis"] = G(152),
+                ["fiyat_elle"] = 1, ["kiralama_bedeli"] = 1000, ["doviz"] = "eur",
+            });
+            app.Kaydet("kasa_hareket", new Kayit { ["kasa"] = "banka_eur", ["tur"] = "charter_tahsilat", ["tutar"] = 500, ["charter_id"] = charter });
+            app.Dogrula(Reddedildi(() => app.Sil("charter", charter)), "Tahsilatı olan charter silinememeli.");
+
+            long fis = app.Kaydet("ekstra_satis", new Kayit { ["sefer_id"] = sefer, ["odeme_sekli"] = "nakit", ["doviz"] = "try" }, null,
+                new List<Kayit> { new() { ["adet"] = 1, ["birim_fiyat"] = 100 } });
+            app.Dogrula(app.Say("kasa_hareket", new Kosul { ["ekstra_satis_id"] = fis }) == 1, "Nakit fiş kasa hareketi yazmalı.");
+            app.Sil("ekstra_satis", fis);
+            app.Dogrula(app.Say("kasa_hareket", new Kosul { ["ekstra_satis_id"] = fis }) == 0, "Silinen fişin kasa hareketi de silinmeli.");
+
+            var bozdurma = PV.Bozdur(app, "nakit_eur", "nakit_try", 10m, 40m);
+            app.Sil("kasa_hareket", bozdurma.Idler[0]);
+            app.Dogrula(app.Say("kasa_hareket", new Kosul { ["bagli_islem_no"] = bozdurma.No }) == 0, "Bozdurmanın bir bacağı silinince diğeri de silinmeli.");
+        });
+
+        // ------------------------------------------------------- voucher mesajı ve yolcu bilgileri
+        d.Test("Voucher mesajı (TR/EN) ve yolcu bilgisi düzeltme, yolcu tipi", app =>
+        {
+            var (_, urun, sefer) = Hazirla(app, kapasite: 10, gun: 3);
+            app.Kaydet("urun", new Kayit { ["ad_en"] = "Test tour EN", ["cocuk_yas_ust"] = 10, ["bebek_yas_ust"] = 3 }, urun);
+            long rez = Rez(app, sefer, null, 2, 1);
+            var r = app.Bul("rezervasyon", rez)!;
+            var tr = PV.VoucherMesaj(app, r);
+            app.Dogrula(tr.Contains(r.Metin("rez_no") + " numaralı rezervasyonunuz onaylandı", StringComparison.Ordinal) && tr.Contains("Kişi: 3", StringComparison.Ordinal),
+                "Türkçe voucher mesajı: " + tr);
+            app.Kaydet("rezervasyon", new Kayit { ["dil"] = "en" }, rez);
+            var en = PV.VoucherMesaj(app, app.Bul("rezervasyon", rez)!);
+            app.Dogrula(en.Contains("Your booking " + r.Metin("rez_no") + " is confirmed", StringComparison.Ordinal) && en.Contains("Test tour EN", StringComparison.Ordinal),
+                "İngilizce voucher mesajı ürünün İngilizce adıyla yazılmalı: " + en);
+
+            long Yolcu(string ad, string uyruk, int yas) => app.Kaydet("yolcu", new Kayit
+            {
+                ["rezervasyon_id"] = rez, ["ad"] = ad, ["soyad"] = " soyad ", ["uyruk"] = uyruk, ["belge_no"] = "u 123 45",
+                ["dogum_tarihi"] = Tr.TarihEkle(G(3), -yas * 12 - 6, "month"),
+            });
+            var turk = app.Bul("yolcu", Yolcu("şule", "tur", 30))!;
+            var yabanci = app.Bul("yolcu", Yolcu("ismail", "g.b.r.", 5))!;
+            var bebek = app.Bul("yolcu", Yolcu("Ada", "DEU", 1))!;
+            app.Dogrula(turk.Metin("ad") == "ŞULE" && turk.Metin("soyad") == "SOYAD" && turk.Metin("uyruk") == "TUR" && turk.Metin("belge_no") == "U12345",
+                "Türk yolcu adı Türkçe büyük harfe, belge no boşluksuz büyük harfe çevrilmeli: " + turk.Metin("ad") + " " + turk.Metin("belge_no"));
+            app.Dogrula(yabanci.Metin("ad") == "ISMAIL" && yabanci.Metin("uyruk") == "GBR", "Yabancı yolcu adı İngilizce büyük harfe, uyruk üç harfe çevrilmeli.");
+            app.Dogrula(turk.Metin("yolcu_tipi") == "yetiskin" && yabanci.Metin("yolcu_tipi") == "cocuk" && bebek.Metin("yolcu_tipi") == "bebek",
+                "Yolcu tipi ürünün yaş sınırlarından (çocuk < 10, bebek < 3) belirlenmeli.");
+        });
+
+        // ------------------------------------------------------- ekstra satış, gider, kasa hareketi
+        d.Test("Ekstra satış kasası, yakıt gideri ve kasa hareketi yönü", app =>
+        {
+            var (_, _, sefer) = Hazirla(app, kapasite: 10, gun: 0);
+            var kalem = new List<Kayit> { new() { ["adet"] = 2, ["birim_fiyat"] = 20 } };
+            long nakit = app.Kaydet("ekstra_satis", new Kayit { ["sefer_id"] = sefer, ["odeme_sekli"] = "nakit", ["doviz"] = "eur" }, null, kalem);
+            var h = app.Listele("kasa_hareket", new Kosul { ["ekstra_satis_id"] = nakit })[0];
+            app.Dogrula(h.Metin("kasa") == "nakit_eur" && h.Ondalik("tutar") == 40m, "Euro nakit satış Euro kasasına 40 yazmalı.");
+            long kart = app.Kaydet("ekstra_satis", new Kayit { ["sefer_id"] = sefer, ["odeme_sekli"] = "kart", ["doviz"] = "eur" }, null, kalem);
+            h = app.Listele("kasa_hareket", new Kosul { ["ekstra_satis_id"] = kart })[0];
+            app.Dogrula(h.Metin("kasa") == "pos" && h.Ondalik("tutar") == PV.Yuvarla(40m * PV.Kur(app, "eur"), 2),
+                "Euro kart satışı POS (TL) kasasına kurla çevrilip yazılmalı; bulunan " + h.Metin("kasa") + " " + h.Metin("tutar"));
+            long charter = app.Kaydet("charter", new Kayit
+            {
+                ["tekne_id"] = app.Bul("sefer", sefer)!.Tam("tekne_id"), ["kiraci_ad"] = "Hesap Kiracı", ["baslangic"] = G(200), ["bitis"] = G(201),
+                ["fiyat_elle"] = 1, ["kiralama_bedeli"] = 800, ["doviz"] = "eur",
+            });
+            app.Kaydet("ekstra_satis", new Kayit { ["odeme_sekli"] = "charter_hesabina", ["charter_id"] = charter }, kart);
+            app.Dogrula(app.Say("kasa_hareket", new Kosul { ["ekstra_satis_id"] = kart }) == 0, "Charter hesabına çevrilen satışın kasa hareketi silinmeli.");
+
+            long yakit = app.Kaydet("gider", new Kayit { ["tarih"] = G(0), ["tur"] = "yakit", ["sefer_id"] = sefer, ["litre"] = 100, ["birim_fiyat"] = 45.5m });
+            var g = app.Bul("gider", yakit)!;
+            app.Dogrula(g.Ondalik("tutar") == 4550m && g.Tam("tekne_id") == app.Bul("sefer", sefer)!.Tam("tekne_id"),
+                "Yakıt gideri litre × birim fiyattan 4.550 olmalı ve seferin teknesine yazılmalı.");
+            app.Dogrula(Reddedildi(() => app.Kaydet("gider", new Kayit { ["tarih"] = G(0), ["tur"] = "bakim" })), "Tutarı olmayan gider reddedilmeli.");
+
+            long odeme = app.Kaydet("kasa_hareket", new Kayit { ["kasa"] = "nakit_try", ["tur"] = "gider_odeme", ["yon"] = "giris", ["tutar"] = 75, ["kur"] = 30 });
+            var o = app.Bul("kasa_hareket", odeme)!;
+            app.Dogrula(o.Metin("yon") == "cikis" && o.Ondalik("cikis") == 75m && o.Ondalik("giris") == 0m && o.Ondalik("kur") == 1m,
+                "Gider ödemesi çıkış yönünde yazılmalı ve TL kasada kur 1 olmalı.");
+        });
+
+        // ------------------------------------------------------- toplu sefer üretimi
+        d.Test("Sefer planı mevcut ve charter günlerini ayırır, yalnız yeni günleri üretir", app =>
+        {
+            var (tekne, urun, _) = Hazirla(app, kapasite: 10, gun: 31);
+            app.Kaydet("charter", new Kayit
+            {
+                ["tekne_id"] = tekne, ["kiraci_ad"] = "Plan Kiracı", ["baslangic"] = G(33), ["bitis"] = G(34),
+                ["fiyat_elle"] = 1, ["kiralama_bedeli"] = 900, ["doviz"] = "eur",
+            });
+            var plan = PV.SeferPlani(app, urun, tekne, G(30), G(34), Array.Empty<string>(), "");
+            app.Dogrula(string.Join(",", plan.ConvertAll(p => p.Durum)) == "yeni,mevcut,yeni,charter,yeni",
+                "Plan günleri yeni, mevcut, yeni, charter, yeni olmalı; bulunan " + string.Join(",", plan.ConvertAll(p => p.Durum)));
+            int uretilen = PV.SeferUret(app, plan, new Kayit { ["urun_id"] = urun, ["tekne_id"] = tekne, ["durum"] = "satista" });
+            app.Dogrula(uretilen == 3 && app.Say("sefer", new Kosul { ["tekne_id"] = tekne }) == 4,
+                "Yalnız 3 yeni gün için sefer üretilmeli.");
+            var gunluk = PV.SeferPlani(app, urun, tekne, G(30), G(36), new[] { PV.GunKodu(G(35)) }, "");
+            app.Dogrula(gunluk.Count == 1 && gunluk[0].Tarih == G(35), "Gün seçimi yalnız o haftanın gününü planlamalı.");
+        });
+
+        // ------------------------------------------------------- rapor rakamları
+        d.Test("Tekne kârlılığı ve dönemlik kanal özeti", app =>
+        {
+            var (tekne, _, sefer) = Hazirla(app, kapasite: 10, gun: -2);
+            long kanal = app.Kaydet("satis_kanali", new Kayit
+            {
+                ["unvan"] = "Test rapor kanalı", ["tur"] = "otel", ["komisyon_tipi"] = "yuzde", ["komisyon_orani"] = 10,
+                ["tahsilat_modeli"] = "teknede_tahsil", ["havuzdan_satabilir"] = 1,
+            });
+            Rez(app, sefer, kanal, 2);
+            app.Kaydet("gider", new Kayit { ["tarih"] = G(-2), ["tur"] = "bakim", ["tekne_id"] = tekne, ["tutar"] = 100, ["doviz"] = "try" });
+            decimal kur = PV.Kur(app, "eur");
+            var k = PV.TekneKarlilik(app, G(-3), G(-1)).Find(x => x.Ad == app.GorunumAdi("tekne", tekne))!;
+            app.Dogrula(k.Pax == 2 && k.Bilet == PV.Yuvarla(60m * kur, 2) && k.Komisyon == PV.Yuvarla(6m * kur, 2) && k.GiderTuru("bakim") == 100m
+                        && k.Net == k.Bilet - k.Komisyon - 100m,
+                "Kârlılık: 2 kişi, bilet 60 €, komisyon 6 €, bakım 100 TL; bulunan net " + k.Net.ToString(Inv));
+            var donem = PV.KanalOzet(app, kanal, G(-3), G(-1));
+            var disari = PV.KanalOzet(app, kanal, G(0), G(5));
+            app.Dogrula(donem.TeknedeKomisyon == PV.Yuvarla(6m * kur, 2) && donem.Bakiye == -donem.TeknedeKomisyon && disari.TeknedeKomisyon == 0m,
+                "Dönem özeti yalnız dönemdeki teknede tahsilli komisyonu (işletmenin borcu) göstermeli.");
+        });
+
+        // ------------------------------------------------------- transfer listesi ve charter yevmiyesi
+        d.Test("Transfer listesi gruplar ve charter bitince yevmiye bir kez yazılır", app =>
+        {
+            var (tekne, _, sefer) = Hazirla(app, kapasite: 20, gun: 2);
+            long Transfer(string lider, string? nokta, string? saat, string? otel) => app.Kaydet("rezervasyon", new Kayit
+            {
+                ["sefer_id"] = sefer, ["lider_yolcu"] = lider, ["yetiskin"] = 2, ["pickup_noktasi"] = nokta, ["pickup_saati"] = saat, ["otel"] = otel,
+            });
+            Transfer("Birinci", "Otel A", "08:30", null);
+            Transfer("İkinci", null, "08:10", "Otel B");
+            Transfer("Üçüncü", "Otel A", "08:20", null);
+            Transfer("Dördüncü", null, null, null);
+            var gruplar = PV.PickupListesi(app, app.Bul("sefer", sefer)!);
+            app.Dogrula(string.Join(",", gruplar.ConvertAll(g => g.Nokta + " " + g.Saat + " " + g.Pax)) == "Otel B 08:10 2,Otel A 08:20 4,İskelede buluşma 99:99 2",
+                "Gruplar saat sırasıyla ve en erken saatle olmalı; bulunan " + string.Join(",", gruplar.ConvertAll(g => g.Nokta + " " + g.Saat + " " + g.Pax)));
+            var metin = PV.PickupMetin(app, app.Bul("sefer", sefer)!);
+            app.Dogrula(metin.Contains("\n08:20 Otel A (4 kişi)\n - Üçüncü 2 kişi\n - Birinci 2 kişi", StringComparison.Ordinal) && metin.Contains("\nİskelede buluşma (2 kişi)", StringComparison.Ordinal),
+                "Transfer metni noktaları ve rezervasyonları yazmalı: " + metin);
+
+            long kaptan = app.Kaydet("personel", new Kayit { ["ad_soyad"] = "Charter Kaptanı", ["gorev"] = "kaptan", ["ucret_tipi"] = "yevmiye", ["yevmiye"] = 2000 });
+            long charter = app.Kaydet("charter", new Kayit
+            {
+                ["tekne_id"] = tekne, ["kiraci_ad"] = "Yevmiye Kiracı", ["baslangic"] = G(60), ["bitis"] = G(63), ["kaptan_id"] = kaptan,
+                ["fiyat_elle"] = 1, ["kiralama_bedeli"] = 3000, ["doviz"] = "eur", ["durum"] = "kesin",
+            });
+            app.Kaydet("charter", new Kayit { ["durum"] = "tamamlandi" }, charter);
+            app.Kaydet("charter", new Kayit { ["not"] = "Kapanış" }, charter);
+            var kosul = new Kosul { ["tur"] = "yevmiye", ["personel_id"] = kaptan, ["charter_id"] = charter };
+            app.Dogrula(app.Say("gider", kosul) == 1 && app.Topla("gider", "tutar", kosul) == 6000m,
+                "Charter bitince kaptana 3 gün × 2.000 = 6.000 yevmiye bir kez yazılmalı.");
+        });
+
+        // ------------------------------------------------------- TCMB kuru
+        d.Test("TCMB kuru ayardaki adresten çekilir ve ayarlara yazılır", app =>
+        {
+            using var sunucu = new HttpListener();
+            int port = 0;
+            for (var deneme = 0; deneme < 20 && !sunucu.IsListening; deneme++)
+            {
+                port = Random.Shared.Next(20000, 60000);
+                sunucu.Prefixes.Clear();
+                sunucu.Prefixes.Add($"http://127.0.0.1:{port}/");
+                try { sunucu.Start(); } catch (HttpListenerException) { }
+            }
+            var yanit = System.Threading.Tasks.Task.Run(() =>
+            {
+                var istek = sunucu.GetContext();
+                var xml = "<Tarih_Date><Currency CurrencyCode=\"USD\"><ForexBuying>41.2345</ForexBuying></Currency>"
+                          + "<Currency CurrencyCode=\"EUR\"><ForexBuying>48.1000</ForexBuying></Currency>"
+                          + "<Currency CurrencyCode=\"GBP\"><ForexBuying>55.5</ForexBuying></Currency>"
+                          + "<Currency CurrencyCode=\"JPY\"><ForexBuying>0.28</ForexBuying></Currency></Tarih_Date>";
+                var govde = System.Text.Encoding.UTF8.GetBytes(xml);
+                istek.Response.OutputStream.Write(govde);
+                istek.Response.Close();
+            });
+            var onceki = new[] { "eur", "usd", "gbp" }.ToDictionary(k => k, k => app.Ayar("sektor_kur_" + k));
+            app.AyarYaz("sektor_tcmb_adres", $"http://127.0.0.1:{port}/kurlar/today.xml");
+            try
+            {
+                var kurlar = PV.TcmbCek(app);
+                yanit.Wait(TimeSpan.FromSeconds(5));
+                app.Dogrula(kurlar.Count == 3 && PV.Kur(app, "eur") == 48.1m && PV.Kur(app, "usd") == 41.2345m && PV.Kur(app, "gbp") == 55.5m
+                            && app.Ayar("sektor_kur_tarihi") == Tr.Bugun(), "EUR/USD/GBP kurları ve kur tarihi ayarlara yazılmalı.");
+            }
+            finally
+            {
+                foreach (var (k, v) in onceki) if (v is not null) app.AyarYaz("sektor_kur_" + k, v);
+            }
+        });
+
+        // ------------------------------------------------------- belgeler
+        d.Test("Belgeler: voucher, manifesto, transfer listesi, charter sözleşmesi, gün sonu ve Excel", app =>
+        {
+            var (tekne, _, sefer) = Hazirla(app, kapasite: 10, gun: 1);
+            long rez = app.Kaydet("rezervasyon", new Kayit
+            {
+                ["sefer_id"] = sefer, ["lider_yolcu"] = "Belge <Yolcu>", ["yetiskin"] = 2, ["pickup_noktasi"] = "Lobi", ["pickup_saati"] = "08:45", ["dil"] = "en",
+            });
+            app.Kaydet("yolcu", new Kayit
+            {
+                ["rezervasyon_id"] = rez, ["ad"] = "Anna", ["soyad"] = "Eriksson", ["uyruk"] = "SWE", ["belge_turu"] = "pasaport",
+                ["belge_no"] = "L898902C3", ["dogum_tarihi"] = "1974-08-12", ["checkin"] = 1,
+            });
+            var r = app.Bul("rezervasyon", rez)!;
+            var s = app.Bul("sefer", sefer)!;
+            string Oku(string tablo, long id, string belge) => File.ReadAllText(Gezgin.Yazdir(tablo, id, belge));
+
+            var voucher = Oku("rezervasyon", rez, "voucher");
+            app.Dogrula(voucher.Contains(r.Metin("rez_no")) && voucher.Contains("Lead guest") && voucher.Contains("Belge &lt;Yolcu&gt;")
+                        && voucher.Contains(app.GorunumAdi("tekne", tekne)) && voucher.Contains("08:45") && voucher.Contains(PV.Para(60, "eur")),
+                "Voucher rezervasyonun bilgilerini İngilizce göstermeli.");
+            var manifesto = Oku("sefer", sefer, "manifesto");
+            app.Dogrula(manifesto.Contains("ERIKSSON") && manifesto.Contains("L898902C3") && manifesto.Contains(s.Metin("sefer_no"))
+                        && manifesto.Contains("Sefere kaptan atanmamış"), "Manifesto yolcuları, seferi ve uyarıları göstermeli.");
+            var pickup = Oku("sefer", sefer, "pickup");
+            app.Dogrula(pickup.Contains("Lobi") && pickup.Contains(r.Metin("rez_no")) && pickup.Contains("1 nokta · 2 kişi"), "Transfer listesi noktayı ve rezervasyonu göstermeli.");
+
+            long charter = app.Kaydet("charter", new Kayit
+            {
+                ["tekne_id"] = tekne, ["kiraci_ad"] = "Sözleşme Kiracısı", ["baslangic"] = G(90), ["bitis"] = G(97), ["dil"] = "tr",
+                ["fiyat_elle"] = 1, ["kiralama_bedeli"] = 7000, ["ek_hizmetler"] = 500, ["doviz"] = "eur", ["durum"] = "kesin",
+            });
+            var c = app.Bul("charter", charter)!;
+            var sozlesme = Oku("charter", charter, "charter-sozlesme");
+            app.Dogrula(sozlesme.Contains(c.Metin("sozlesme_no")) && sozlesme.Contains("Sözleşme Kiracısı") && sozlesme.Contains(PV.Para(7500, "eur"))
+                        && sozlesme.Contains(Tr.TarihBicim(G(90))) && sozlesme.Contains("Kiraya veren"), "Charter sözleşmesi tarafları, süreyi, toplamı ve imzaları göstermeli.");
+
+            var gunSonu = File.ReadAllText(DisaAktar.Pdf(app, KasaSayfasi.Rapor(app, Tr.Bugun()), "Test gün sonu"));
+            app.Dogrula(gunSonu.Contains("Gün sonu kasa raporu") && gunSonu.Contains("Nakit Euro") && gunSonu.Contains("class=\"sayi\""),
+                "Gün sonu raporu kasaları sayı sütunlarıyla göstermeli.");
+
+            var xlsx = DisaAktar.Tablo(app, "test-tablo", "Test", new[] { "Ad", "Tutar" }, new List<IReadOnlyList<object?>> { new object?[] { "Bir", 12.5m } });
+            using var kitap = new ClosedXML.Excel.XLWorkbook(xlsx);
+            var sayfa = kitap.Worksheet(1);
+            app.Dogrula(sayfa.Cell(1, 1).GetString() == "Ad" && sayfa.Cell(2, 1).GetString() == "Bir" && sayfa.Cell(2, 2).GetValue<decimal>() == 12.5m,
+                "Excel dosyası başlıkları ve satırları içermeli.");
         });
     }
 

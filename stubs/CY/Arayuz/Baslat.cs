@@ -90,6 +90,8 @@ public static class Baslat
     {
         var testBaglanti = new MySqlConnectionStringBuilder(baglanti.ConnectionString) { Database = baglanti.Database + "_test" };
         var app = Kur(d, testBaglanti);
+        if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("CY_CIKTI")))
+            Environment.SetEnvironmentVariable("CY_CIKTI", Path.Combine(Path.GetTempPath(), testBaglanti.Database));
         DemoYukle(app);
         int gecen = 0, kalan = 0;
         foreach (var (ad, calistir) in d.Testler)

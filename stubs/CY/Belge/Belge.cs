@@ -1,5 +1,4 @@
 // Stand-in for the missing CY framework: the printed documents of CY.Belge, written as printable HTML.
-using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using CY.Veri;
@@ -15,7 +14,11 @@ public record Imza(string Rol, string? Ad = null, string? Not = null);
 public static class BelgeBicim
 {
     /// <summary>Escapes user text so it shows as written (no tags, no bold).</summary>
-    public static string Kacis(string metin) => WebUtility.HtmlEncode(metin ?? string.Empty).Replace("*", "&#42;");
+    public static string Kacis(string metin) => Metin(metin).Replace("*", "&#42;");
+
+    /// <summary>Plain text as HTML text: only the characters HTML reserves are replaced.</summary>
+    public static string Metin(string? metin) =>
+        (metin ?? string.Empty).Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").Replace("\"", "&quot;");
 
     public static string Html(string? markup) =>
         Regex.Replace(markup ?? string.Empty, @"\*\*(.+?)\*\*", "<b>$1</b>", RegexOptions.Singleline).Replace("\n", "<br>");
@@ -108,15 +111,15 @@ public class BelgeYazici(string firma, string baslik, string? altBaslik, string?
 
     /// <summary>The printable HTML page.</summary>
     public string Html() => new StringBuilder()
-        .Append("<!DOCTYPE html>\n<html lang=\"tr\"><head><meta charset=\"utf-8\"><title>").Append(WebUtility.HtmlEncode(baslik)).Append("</title><style>")
+        .Append("<!DOCTYPE html>\n<html lang=\"tr\"><head><meta charset=\"utf-8\"><title>").Append(BelgeBicim.Metin(baslik)).Append("</title><style>")
         .Append("@page{size:A4 ").Append(yatay ? "landscape" : "portrait").Append(";margin:15mm}")
         .Append("body{font-family:sans-serif;font-size:10pt}h1{font-size:15pt;margin:0}h2{font-size:12pt;border-bottom:1px solid #999}")
         .Append("table{border-collapse:collapse;width:100%;margin:6px 0}.liste th,.liste td{border:1px solid #bbb;padding:3px}.sayi{text-align:right}")
         .Append(".tanim th{text-align:left;color:#555;font-weight:normal;width:20%}.iki td{vertical-align:top;width:50%}.kutu{border:1px solid #999;padding:6px;margin:8px 0}")
         .Append(".kutu-baslik{font-weight:bold}.not{color:#444;margin:6px 0}.toplam{width:45%;margin-left:auto}.imza td{padding-top:40px;text-align:center}.cizgi{border-top:1px solid #000;margin-top:30px}")
-        .Append("</style></head><body>\n<div class=\"ust\"><div>").Append(WebUtility.HtmlEncode(firma)).Append("</div><h1>").Append(WebUtility.HtmlEncode(baslik)).Append("</h1>")
-        .Append(altBaslik is null ? string.Empty : "<div>" + WebUtility.HtmlEncode(altBaslik) + "</div>")
-        .Append(belgeNo is null ? string.Empty : "<div>No: " + WebUtility.HtmlEncode(belgeNo) + "</div>")
+        .Append("</style></head><body>\n<div class=\"ust\"><div>").Append(BelgeBicim.Metin(firma)).Append("</div><h1>").Append(BelgeBicim.Metin(baslik)).Append("</h1>")
+        .Append(altBaslik is null ? string.Empty : "<div>" + BelgeBicim.Metin(altBaslik) + "</div>")
+        .Append(belgeNo is null ? string.Empty : "<div>No: " + BelgeBicim.Metin(belgeNo) + "</div>")
         .Append("<div>").Append((tarih ?? Saat.Simdi).ToString("dd.MM.yyyy", System.Globalization.CultureInfo.InvariantCulture)).Append("</div></div>\n")
         .Append(Icerik).Append("</body></html>\n").ToString();
 }
