@@ -1,6 +1,7 @@
--- GalvaTro schema (MariaDB 10.11). Table COMMENT: title|name column|read roles|write roles|documents
--- (roles comma-separated, * = everyone; the administrator may do everything). Column COMMENT:
--- label, or label|code=label;code=label for option columns. Record numbers are virtual columns
+-- GalvaTro schema (MariaDB 10.11). Table COMMENT: title|name column|read roles|write roles|documents|record
+-- actions (comma-separated; roles * = everyone, the administrator may do everything; an action is
+-- a page opened on the record, numbered from 0). Column COMMENT: label|code=label;code=label|referenced
+-- table (the parts after the label only where they apply). Record numbers are virtual columns
 -- built from the id; computed amounts are generated columns.
 
 CREATE TABLE `tekne` (
@@ -44,7 +45,7 @@ CREATE TABLE `personel` (
   `doviz` VARCHAR(3) NULL DEFAULT 'try' COMMENT 'Döviz|eur=EUR;usd=USD;gbp=GBP;try=TL',
   `ise_baslama` DATE NULL COMMENT 'İşe başlama',
   `aktif` TINYINT(1) NOT NULL DEFAULT 1 COMMENT 'Aktif',
-  `kullanici_id` BIGINT NULL COMMENT 'Kullanıcı',
+  `kullanici_id` BIGINT NULL COMMENT 'Kullanıcı||kullanici',
   `gemiadami_cuzdan_no` VARCHAR(40) NULL COMMENT 'Gemiadamı cüzdan no',
   `gemiadami_cuzdan_bitis` DATE NULL COMMENT 'Gemiadamı cüzdanı bitişi',
   `yeterlik_bitis` DATE NULL COMMENT 'Yeterlik belgesi bitişi',
@@ -57,7 +58,7 @@ CREATE TABLE `urun` (
   `ad` VARCHAR(120) NOT NULL COMMENT 'Ürün / tur adı',
   `ad_en` VARCHAR(120) NULL COMMENT 'İngilizce adı',
   `kategori` VARCHAR(20) NULL COMMENT 'Kategori|gunluk_tur=Günlük tur;gun_batimi=Gün batımı;ozel_tur=Özel tur;icecek=İçecek;yemek=Yemek;fotograf=Fotoğraf;aktivite=Aktivite;transfer=Transfer',
-  `tekne_id` BIGINT NULL COMMENT 'Varsayılan tekne',
+  `tekne_id` BIGINT NULL COMMENT 'Varsayılan tekne||tekne',
   `kalkis_saati` CHAR(5) NULL COMMENT 'Kalkış saati',
   `donus_saati` CHAR(5) NULL COMMENT 'Dönüş saati',
   `iskele` VARCHAR(80) NULL COMMENT 'İskele',
@@ -75,8 +76,8 @@ CREATE TABLE `urun` (
 CREATE TABLE `fiyat_donemi` (
   `id` BIGINT AUTO_INCREMENT PRIMARY KEY,
   `donem_adi` VARCHAR(120) NOT NULL COMMENT 'Dönem adı',
-  `urun_id` BIGINT NULL COMMENT 'Ürün',
-  `tekne_id` BIGINT NULL COMMENT 'Tekne',
+  `urun_id` BIGINT NULL COMMENT 'Ürün||urun',
+  `tekne_id` BIGINT NULL COMMENT 'Tekne||tekne',
   `baslangic` DATE NOT NULL COMMENT 'Başlangıç',
   `bitis` DATE NOT NULL COMMENT 'Bitiş',
   `doviz` VARCHAR(3) NULL COMMENT 'Döviz|eur=EUR;usd=USD;gbp=GBP;try=TL',
@@ -105,15 +106,15 @@ CREATE TABLE `satis_kanali` (
   `tahsilat_modeli` VARCHAR(15) NULL COMMENT 'Tahsilat modeli|teknede_tahsil=Teknede tahsil;kanal_tahsil=Kanal tahsil eder',
   `havuzdan_satabilir` TINYINT(1) NOT NULL DEFAULT 0 COMMENT 'Genel havuzdan satabilir',
   `mutabakat_periyodu` VARCHAR(15) NULL COMMENT 'Mutabakat periyodu|haftalik=Haftalık;iki_haftalik=İki haftalık;aylik=Aylık;sezon_sonu=Sezon sonu',
-  `portal_kullanici` BIGINT NULL COMMENT 'Portal kullanıcısı',
+  `portal_kullanici` BIGINT NULL COMMENT 'Portal kullanıcısı||kullanici',
   `aktif` TINYINT(1) NOT NULL DEFAULT 1 COMMENT 'Aktif'
 ) COMMENT 'Satış kanalları|unvan|operasyon,satis,muhasebe,acente|operasyon,muhasebe|';
 
 CREATE TABLE `kanal_kontenjan` (
   `id` BIGINT AUTO_INCREMENT PRIMARY KEY,
-  `satis_kanali_id` BIGINT NOT NULL COMMENT 'Satış kanalı',
-  `urun_id` BIGINT NULL COMMENT 'Ürün',
-  `tekne_id` BIGINT NULL COMMENT 'Tekne',
+  `satis_kanali_id` BIGINT NOT NULL COMMENT 'Satış kanalı||satis_kanali',
+  `urun_id` BIGINT NULL COMMENT 'Ürün||urun',
+  `tekne_id` BIGINT NULL COMMENT 'Tekne||tekne',
   `baslangic_tarihi` DATE NULL COMMENT 'Başlangıç',
   `bitis_tarihi` DATE NULL COMMENT 'Bitiş',
   `gunler` VARCHAR(40) NULL COMMENT 'Günler',
@@ -127,8 +128,8 @@ CREATE TABLE `sefer` (
   `id` BIGINT AUTO_INCREMENT PRIMARY KEY,
   `sefer_no` VARCHAR(12) AS (CONCAT('S', LPAD(`id`, 6, '0'))) VIRTUAL COMMENT 'Sefer no',
   `tarih` DATE NOT NULL COMMENT 'Tarih',
-  `urun_id` BIGINT NULL COMMENT 'Tur',
-  `tekne_id` BIGINT NOT NULL COMMENT 'Tekne',
+  `urun_id` BIGINT NULL COMMENT 'Tur||urun',
+  `tekne_id` BIGINT NOT NULL COMMENT 'Tekne||tekne',
   `kalkis_saati` CHAR(5) NULL COMMENT 'Kalkış',
   `donus_saati` CHAR(5) NULL COMMENT 'Dönüş',
   `iskele` VARCHAR(80) NULL COMMENT 'İskele',
@@ -138,10 +139,10 @@ CREATE TABLE `sefer` (
   `bebek_fiyat` DECIMAL(12,2) NULL COMMENT 'Bebek fiyatı',
   `doviz` VARCHAR(3) NULL COMMENT 'Döviz|eur=EUR;usd=USD;gbp=GBP;try=TL',
   `durum` VARCHAR(15) NOT NULL DEFAULT 'satista' COMMENT 'Durum|planli=Planlı;satista=Satışta;satisa_kapali=Satışa kapalı;yolda=Yolda;tamamlandi=Tamamlandı;iptal_hava=İptal (hava);iptal_diger=İptal (diğer)',
-  `kaptan_id` BIGINT NULL COMMENT 'Kaptan',
-  `tayfa1_id` BIGINT NULL COMMENT 'Tayfa 1',
-  `tayfa2_id` BIGINT NULL COMMENT 'Tayfa 2',
-  `tayfa3_id` BIGINT NULL COMMENT 'Tayfa 3',
+  `kaptan_id` BIGINT NULL COMMENT 'Kaptan||personel',
+  `tayfa1_id` BIGINT NULL COMMENT 'Tayfa 1||personel',
+  `tayfa2_id` BIGINT NULL COMMENT 'Tayfa 2||personel',
+  `tayfa3_id` BIGINT NULL COMMENT 'Tayfa 3||personel',
   `satilan_pax` INT NOT NULL DEFAULT 0 COMMENT 'Satılan',
   `checkin_pax` INT NOT NULL DEFAULT 0 COMMENT 'Check-in',
   `motor_saati_bas` DECIMAL(10,1) NULL COMMENT 'Motor saati (çıkış)',
@@ -149,15 +150,15 @@ CREATE TABLE `sefer` (
   `liman_bildirimi` TINYINT(1) NOT NULL DEFAULT 0 COMMENT 'Liman bildirimi yapıldı',
   `liman_bildirim_zamani` DATETIME NULL COMMENT 'Liman bildirim zamanı',
   `not` TEXT NULL COMMENT 'Not'
-) COMMENT 'Seferler|sefer_no|*|operasyon,kaptan|manifesto,pickup';
+) COMMENT 'Seferler|sefer_no|*|operasyon,kaptan|manifesto,pickup|checkin,hava-iptali';
 
 CREATE TABLE `rezervasyon` (
   `id` BIGINT AUTO_INCREMENT PRIMARY KEY,
   `rez_no` VARCHAR(12) AS (CONCAT('R', LPAD(`id`, 6, '0'))) VIRTUAL COMMENT 'Rezervasyon no',
-  `sefer_id` BIGINT NOT NULL COMMENT 'Sefer',
+  `sefer_id` BIGINT NOT NULL COMMENT 'Sefer||sefer',
   `tarih` DATE NULL COMMENT 'Sefer tarihi',
-  `satis_kanali_id` BIGINT NULL COMMENT 'Satış kanalı',
-  `satici_id` BIGINT NULL COMMENT 'Satıcı',
+  `satis_kanali_id` BIGINT NULL COMMENT 'Satış kanalı||satis_kanali',
+  `satici_id` BIGINT NULL COMMENT 'Satıcı||personel',
   `lider_yolcu` VARCHAR(120) NULL COMMENT 'Lider yolcu',
   `telefon` VARCHAR(30) NULL COMMENT 'Telefon',
   `dil` VARCHAR(2) NULL COMMENT 'Dil|tr=Türkçe;en=English',
@@ -186,15 +187,15 @@ CREATE TABLE `rezervasyon` (
   `kanal_voucher_no` VARCHAR(40) NULL COMMENT 'Kanal voucher no',
   `iade_tutari` DECIMAL(14,2) NULL COMMENT 'İade tutarı',
   `iptal_nedeni` VARCHAR(255) NULL COMMENT 'İptal nedeni',
-  `onceki_sefer_id` BIGINT NULL COMMENT 'Önceki sefer',
+  `onceki_sefer_id` BIGINT NULL COMMENT 'Önceki sefer||sefer',
   `not` TEXT NULL COMMENT 'Not'
 ) COMMENT 'Rezervasyonlar|rez_no|*|operasyon,satis,acente,kaptan|voucher';
 
 CREATE TABLE `yolcu` (
   `id` BIGINT AUTO_INCREMENT PRIMARY KEY,
-  `rezervasyon_id` BIGINT NULL COMMENT 'Rezervasyon',
-  `charter_id` BIGINT NULL COMMENT 'Charter',
-  `sefer_id` BIGINT NULL COMMENT 'Sefer',
+  `rezervasyon_id` BIGINT NULL COMMENT 'Rezervasyon||rezervasyon',
+  `charter_id` BIGINT NULL COMMENT 'Charter||charter',
+  `sefer_id` BIGINT NULL COMMENT 'Sefer||sefer',
   `ad` VARCHAR(80) NULL COMMENT 'Ad',
   `soyad` VARCHAR(80) NULL COMMENT 'Soyad',
   `cinsiyet` CHAR(1) NULL COMMENT 'Cinsiyet|e=Erkek;k=Kadın',
@@ -217,9 +218,9 @@ CREATE TABLE `yolcu` (
 CREATE TABLE `charter` (
   `id` BIGINT AUTO_INCREMENT PRIMARY KEY,
   `sozlesme_no` VARCHAR(12) AS (CONCAT('CH', LPAD(`id`, 5, '0'))) VIRTUAL COMMENT 'Sözleşme no',
-  `tekne_id` BIGINT NOT NULL COMMENT 'Tekne',
+  `tekne_id` BIGINT NOT NULL COMMENT 'Tekne||tekne',
   `tur` VARCHAR(15) NULL COMMENT 'Tür|murettebatli=Mürettebatlı;kabin=Kabin charter;bareboat=Bareboat;gunluk_ozel=Günlük özel',
-  `satis_kanali_id` BIGINT NULL COMMENT 'Satış kanalı / broker',
+  `satis_kanali_id` BIGINT NULL COMMENT 'Satış kanalı / broker||satis_kanali',
   `kiraci_ad` VARCHAR(150) NULL COMMENT 'Kiracı',
   `kiraci_uyruk` VARCHAR(3) NULL COMMENT 'Kiracı uyruğu',
   `kiraci_belge_no` VARCHAR(30) NULL COMMENT 'Kiracı belge no',
@@ -234,9 +235,9 @@ CREATE TABLE `charter` (
   `rota` TEXT NULL COMMENT 'Rota',
   `pansiyon` VARCHAR(10) NULL COMMENT 'Pansiyon|tam=Tam pansiyon;yarim=Yarım pansiyon;kahvalti=Kahvaltı;yemeksiz=Yemeksiz;apa=APA',
   `dil` VARCHAR(2) NULL COMMENT 'Sözleşme dili|tr=Türkçe;en=English',
-  `kaptan_id` BIGINT NULL COMMENT 'Kaptan',
-  `tayfa1_id` BIGINT NULL COMMENT 'Tayfa 1',
-  `tayfa2_id` BIGINT NULL COMMENT 'Tayfa 2',
+  `kaptan_id` BIGINT NULL COMMENT 'Kaptan||personel',
+  `tayfa1_id` BIGINT NULL COMMENT 'Tayfa 1||personel',
+  `tayfa2_id` BIGINT NULL COMMENT 'Tayfa 2||personel',
   `doviz` VARCHAR(3) NULL COMMENT 'Döviz|eur=EUR;usd=USD;gbp=GBP;try=TL',
   `kur` DECIMAL(12,4) NULL COMMENT 'Kur',
   `fiyat_elle` TINYINT(1) NOT NULL DEFAULT 0 COMMENT 'Bedeli elle gir',
@@ -264,9 +265,9 @@ CREATE TABLE `ekstra_satis` (
   `id` BIGINT AUTO_INCREMENT PRIMARY KEY,
   `fis_no` VARCHAR(12) AS (CONCAT('F', LPAD(`id`, 6, '0'))) VIRTUAL COMMENT 'Fiş no',
   `tarih_saat` DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP COMMENT 'Tarih / saat',
-  `sefer_id` BIGINT NULL COMMENT 'Sefer',
-  `charter_id` BIGINT NULL COMMENT 'Charter',
-  `satan_id` BIGINT NULL COMMENT 'Satan',
+  `sefer_id` BIGINT NULL COMMENT 'Sefer||sefer',
+  `charter_id` BIGINT NULL COMMENT 'Charter||charter',
+  `satan_id` BIGINT NULL COMMENT 'Satan||personel',
   `odeme_sekli` VARCHAR(20) NULL COMMENT 'Ödeme şekli|nakit=Nakit;kart=Kart;charter_hesabina=Charter hesabına',
   `doviz` VARCHAR(3) NULL COMMENT 'Döviz|eur=EUR;usd=USD;gbp=GBP;try=TL',
   `kur` DECIMAL(12,4) NULL COMMENT 'Kur',
@@ -276,8 +277,8 @@ CREATE TABLE `ekstra_satis` (
 
 CREATE TABLE `ekstra_satis_kalem` (
   `id` BIGINT AUTO_INCREMENT PRIMARY KEY,
-  `ekstra_satis_id` BIGINT NOT NULL COMMENT 'Fiş',
-  `urun_id` BIGINT NULL COMMENT 'Ürün',
+  `ekstra_satis_id` BIGINT NOT NULL COMMENT 'Fiş||ekstra_satis',
+  `urun_id` BIGINT NULL COMMENT 'Ürün||urun',
   `adet` DECIMAL(10,2) NOT NULL DEFAULT 1 COMMENT 'Adet',
   `birim_fiyat` DECIMAL(12,2) NOT NULL DEFAULT 0 COMMENT 'Birim fiyat',
   `tutar` DECIMAL(14,2) AS (ROUND(`adet` * `birim_fiyat`, 2)) VIRTUAL COMMENT 'Tutar',
@@ -297,12 +298,12 @@ CREATE TABLE `kasa_hareket` (
   `giris` DECIMAL(14,2) NOT NULL DEFAULT 0 COMMENT 'Giriş',
   `cikis` DECIMAL(14,2) NOT NULL DEFAULT 0 COMMENT 'Çıkış',
   `tl_karsiligi` DECIMAL(14,2) AS (ROUND(`tutar` * COALESCE(NULLIF(`kur`, 0), 1), 2)) VIRTUAL COMMENT 'TL karşılığı',
-  `rezervasyon_id` BIGINT NULL COMMENT 'Rezervasyon',
-  `charter_id` BIGINT NULL COMMENT 'Charter',
-  `satis_kanali_id` BIGINT NULL COMMENT 'Satış kanalı',
-  `personel_id` BIGINT NULL COMMENT 'Personel',
-  `ekstra_satis_id` BIGINT NULL COMMENT 'Ekstra satış',
-  `sefer_id` BIGINT NULL COMMENT 'Sefer',
+  `rezervasyon_id` BIGINT NULL COMMENT 'Rezervasyon||rezervasyon',
+  `charter_id` BIGINT NULL COMMENT 'Charter||charter',
+  `satis_kanali_id` BIGINT NULL COMMENT 'Satış kanalı||satis_kanali',
+  `personel_id` BIGINT NULL COMMENT 'Personel||personel',
+  `ekstra_satis_id` BIGINT NULL COMMENT 'Ekstra satış||ekstra_satis',
+  `sefer_id` BIGINT NULL COMMENT 'Sefer||sefer',
   `bagli_islem_no` VARCHAR(40) NULL COMMENT 'Bağlı işlem no',
   `aciklama` VARCHAR(255) NULL COMMENT 'Açıklama'
 ) COMMENT 'Kasa hareketleri|islem_no|operasyon,muhasebe|operasyon,muhasebe|';
@@ -311,10 +312,10 @@ CREATE TABLE `gider` (
   `id` BIGINT AUTO_INCREMENT PRIMARY KEY,
   `tarih` DATE NOT NULL COMMENT 'Tarih',
   `tur` VARCHAR(15) NULL COMMENT 'Tür|yakit=Yakıt;bakim=Bakım;sigorta=Sigorta;yemek=Yemek;icecek=İçecek;liman_marina=Liman / marina;belge_harc=Belge / harç;temizlik=Temizlik;reklam=Reklam;yevmiye=Yevmiye;prim=Prim',
-  `tekne_id` BIGINT NULL COMMENT 'Tekne',
-  `sefer_id` BIGINT NULL COMMENT 'Sefer',
-  `charter_id` BIGINT NULL COMMENT 'Charter',
-  `personel_id` BIGINT NULL COMMENT 'Personel',
+  `tekne_id` BIGINT NULL COMMENT 'Tekne||tekne',
+  `sefer_id` BIGINT NULL COMMENT 'Sefer||sefer',
+  `charter_id` BIGINT NULL COMMENT 'Charter||charter',
+  `personel_id` BIGINT NULL COMMENT 'Personel||personel',
   `litre` DECIMAL(10,2) NULL COMMENT 'Litre',
   `birim_fiyat` DECIMAL(12,2) NULL COMMENT 'Birim fiyat',
   `tutar` DECIMAL(14,2) NULL COMMENT 'Tutar',

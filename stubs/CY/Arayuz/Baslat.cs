@@ -27,7 +27,7 @@ public static class Baslat
                 "test" => Test(sektor, d, baglanti),
                 "demo" => Demo(sektor, d, baglanti),
                 "ekran" => Pencere.Ekran(sektor, Ac(d, baglanti), args.ElementAtOrDefault(1) ?? "ekran"),
-                _ => Pencere.Ac(sektor, Ac(d, baglanti)),
+                _ => Pencere.Ac(sektor, Ac(d, baglanti), baglanti),
             };
         }
         catch (Exception e) when (e is MySqlException or Hata)

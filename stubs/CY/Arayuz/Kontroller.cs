@@ -68,8 +68,19 @@ public class SayiAlani : Alan
     }
 
     public event EventHandler? Degisti;
-    /// <summary>Shows every decimal place, not only the ones used.</summary>
-    public bool SabitBasamak { get; set; }
+    private bool _sabit = true;
+
+    /// <summary>Shows every decimal place (the default), or only the ones used.</summary>
+    public bool SabitBasamak
+    {
+        get => _sabit;
+        set
+        {
+            var d = Deger;
+            _sabit = value;
+            Deger = d;
+        }
+    }
 
     public decimal? Deger
     {

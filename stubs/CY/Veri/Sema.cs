@@ -1,9 +1,10 @@
 // Stand-in for the missing CY framework: what CY.Veri reads of the schema (columns, labels, roles).
 namespace CY.Veri;
 
-/// <summary>A column as information_schema gives it; its COMMENT is "Label" or "Label|code=Label;code=Label".</summary>
-public sealed record Kolon(string Ad, string Tip, bool NullOlur, bool VarsayilanVar, bool Uretilmis, bool OtoArtan, string Yorum)
+/// <summary>A column as information_schema gives it; its COMMENT is "Label|code=Label;code=Label|referenced table".</summary>
+public sealed record Kolon(string Ad, string Tip, bool NullOlur, string? Varsayilan, bool Uretilmis, bool OtoArtan, int Basamak, string Yorum)
 {
+    public bool VarsayilanVar => Varsayilan is not null;
     public string Etiket => Yorum.Split('|')[0] is { Length: > 0 } e ? e : Ad;
     public bool Yazilir => !Uretilmis && !OtoArtan;
     public bool Zorunlu => !NullOlur && !VarsayilanVar && Yazilir;
@@ -14,9 +15,15 @@ public sealed record Kolon(string Ad, string Tip, bool NullOlur, bool Varsayilan
         Yorum.Split('|') is { Length: > 1 } p
             ? p[1].Split(';', StringSplitOptions.RemoveEmptyEntries).Select(x => x.Split('=', 2)).Select(x => (x[0], x.Length > 1 ? x[1] : x[0])).ToList()
             : [];
+
+    /// <summary>The table a reference column points at, else empty.</summary>
+    public string Referans => Yorum.Split('|') is { Length: > 2 } p ? p[2].Trim() : string.Empty;
 }
 
-/// <summary>A table; its COMMENT is "Title|name column|read roles|write roles|documents" (roles and documents comma-separated, * = everyone).</summary>
+/// <summary>
+/// A table; its COMMENT is "Title|name column|read roles|write roles|documents|record actions"
+/// (comma-separated; * = every role; an action is a page opened on the record, numbered from 0).
+/// </summary>
 public sealed record TabloBilgisi(string Ad, string Yorum, IReadOnlyList<Kolon> Kolonlar)
 {
     private string Parca(int i) => Yorum.Split('|') is var p && p.Length > i ? p[i].Trim() : string.Empty;
@@ -25,6 +32,7 @@ public sealed record TabloBilgisi(string Ad, string Yorum, IReadOnlyList<Kolon> 
     public IReadOnlyList<string> OkuRolleri => Parca(2).Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
     public IReadOnlyList<string> YazRolleri => Parca(3).Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
     public IReadOnlyList<string> Belgeler => Parca(4).Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+    public IReadOnlyList<string> Islemler => Parca(5).Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
     public Kolon? Kolon(string ad) => Kolonlar.FirstOrDefault(k => k.Ad == ad);
 }
 
@@ -40,13 +48,13 @@ public class Sema(Veritabani db)
     private Dictionary<string, TabloBilgisi> Oku()
     {
         var kolonlar = db.Satirlar(
-            "SELECT `TABLE_NAME` AS t, `COLUMN_NAME` AS c, `DATA_TYPE` AS tip, `IS_NULLABLE` AS n, `COLUMN_DEFAULT` AS d, `EXTRA` AS e, `COLUMN_COMMENT` AS y " +
+            "SELECT `TABLE_NAME` AS t, `COLUMN_NAME` AS c, `DATA_TYPE` AS tip, `IS_NULLABLE` AS n, `COLUMN_DEFAULT` AS d, `EXTRA` AS e, `NUMERIC_SCALE` AS b, `COLUMN_COMMENT` AS y " +
             "FROM information_schema.`COLUMNS` WHERE `TABLE_SCHEMA` = DATABASE() ORDER BY `TABLE_NAME`, `ORDINAL_POSITION`");
         var tablolar = db.Satirlar("SELECT `TABLE_NAME` AS t, `TABLE_COMMENT` AS y FROM information_schema.`TABLES` WHERE `TABLE_SCHEMA` = DATABASE() ORDER BY `CREATE_TIME`, `TABLE_NAME`");
         return tablolar.ToDictionary(t => t.Metin("t"), t => new TabloBilgisi(t.Metin("t"), t.Metin("y"),
             kolonlar.Where(k => k.Metin("t") == t.Metin("t")).Select(k => new Kolon(
                 k.Metin("c"), k.Metin("tip").ToLowerInvariant(), k.Metin("n") == "YES",
-                k["d"] is not null && k.Metin("d") != "NULL", k.Metin("e").Contains("GENERATED", StringComparison.OrdinalIgnoreCase),
-                k.Metin("e").Contains("auto_increment", StringComparison.OrdinalIgnoreCase), k.Metin("y"))).ToList()));
+                k["d"] is not null && k.Metin("d") != "NULL" ? k.Metin("d") : null, k.Metin("e").Contains("GENERATED", StringComparison.OrdinalIgnoreCase),
+                k.Metin("e").Contains("auto_increment", StringComparison.OrdinalIgnoreCase), (int)k.Tam("b"), k.Metin("y"))).ToList()));
     }
 }
