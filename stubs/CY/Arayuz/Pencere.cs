@@ -33,14 +33,15 @@ public class Pencere
         KayitIslemleri.Duyuruldu += (tablo, _) => { if (tablo == _tablo) _yenile?.Invoke(); };
     }
 
-    public static int Ac(ArayuzSektoru sektor, Uygulama app, MySqlConnectionStringBuilder baglanti)
+    public static int Ac(ArayuzSektoru sektor, Uygulama app, MySqlConnectionStringBuilder baglanti) =>
+        Windowsta("Pencere yalnız Windows'ta açılır; bu makinede komutlar: test, demo.", () => Calistir(sektor, app, baglanti));
+
+    /// <summary>WPF runs only on Windows; elsewhere the message and exit code 2.</summary>
+    private static int Windowsta(string mesaj, Func<int> calistir)
     {
-        if (!OperatingSystem.IsWindows())
-        {
-            Console.Error.WriteLine("Pencere yalnız Windows'ta açılır; bu makinede komutlar: test, demo.");
-            return 2;
-        }
-        return Calistir(sektor, app, baglanti);
+        if (OperatingSystem.IsWindows()) return calistir();
+        Console.Error.WriteLine(mesaj);
+        return 2;
     }
 
     private static int Calistir(ArayuzSektoru sektor, Uygulama app, MySqlConnectionStringBuilder baglanti)
@@ -435,15 +436,8 @@ public class Pencere
     // ---------- Screen scenarios ----------
 
     /// <summary>Renders each screen scenario (s: page, r: report) with its parameters to a PNG in the folder.</summary>
-    public static int Ekran(ArayuzSektoru sektor, Uygulama app, string klasor)
-    {
-        if (!OperatingSystem.IsWindows())
-        {
-            Console.Error.WriteLine("Ekran görüntüleri yalnız Windows'ta alınır.");
-            return 2;
-        }
-        return EkranCiz(sektor, app, klasor);
-    }
+    public static int Ekran(ArayuzSektoru sektor, Uygulama app, string klasor) =>
+        Windowsta("Ekran görüntüleri yalnız Windows'ta alınır.", () => EkranCiz(sektor, app, klasor));
 
     private static int EkranCiz(ArayuzSektoru sektor, Uygulama app, string klasor)
     {
