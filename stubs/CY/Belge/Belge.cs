@@ -116,7 +116,7 @@ public class BelgeYazici(string firma, string baslik, string? altBaslik, string?
         .Append("body{font-family:sans-serif;font-size:10pt}h1{font-size:15pt;margin:0}h2{font-size:12pt;border-bottom:1px solid #999}")
         .Append("table{border-collapse:collapse;width:100%;margin:6px 0}.liste th,.liste td{border:1px solid #bbb;padding:3px}.sayi{text-align:right}")
         .Append(".tanim th{text-align:left;color:#555;font-weight:normal;width:20%}.iki td{vertical-align:top;width:50%}.kutu{border:1px solid #999;padding:6px;margin:8px 0}")
-        .Append(".kutu-baslik{font-weight:bold}.not{color:#444;margin:6px 0}.toplam{width:45%;margin-left:auto}.imza td{padding-top:40px;text-align:center}.cizgi{border-top:1px solid #000;margin-top:30px}")
+        .Append(".kutu-baslik{font-weight:bold}.not{color:#444;margin:6px 0}.toplam{width:45%;margin-left:auto}.imza{table-layout:fixed}.imza td{padding-top:40px;text-align:center}.cizgi{border-top:1px solid #000;margin-top:30px}")
         .Append("</style></head><body>\n<div class=\"ust\"><div>").Append(BelgeBicim.Metin(firma)).Append("</div><h1>").Append(BelgeBicim.Metin(baslik)).Append("</h1>")
         .Append(altBaslik is null ? string.Empty : "<div>" + BelgeBicim.Metin(altBaslik) + "</div>")
         .Append(belgeNo is null ? string.Empty : "<div>No: " + BelgeBicim.Metin(belgeNo) + "</div>")
