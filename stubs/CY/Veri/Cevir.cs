@@ -8,8 +8,7 @@ namespace CY.Veri;
 public static class Cevir
 {
     private static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
-    private static readonly string[] TarihBicimleri =
-        ["yyyy-MM-dd HH:mm:ss", "yyyy-MM-dd HH:mm", "yyyy-MM-dd", "yyyy-MM-ddTHH:mm:ss", "yyyy-MM-ddTHH:mm", "dd.MM.yyyy HH:mm", "dd.MM.yyyy"];
+    private static readonly string[] TarihBicimleri = ["yyyy-MM-dd HH:mm:ss", "yyyy-MM-dd HH:mm", "yyyy-MM-dd"];
 
     public static string Metin(object? x) => x switch
     {

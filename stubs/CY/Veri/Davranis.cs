@@ -52,15 +52,12 @@ public class SayfaBaglami
     /// <summary>Set by the host: redraws the page with the current parameters.</summary>
     public Action? Yenileyici { get; set; }
 
-    /// <summary>A context from an anonymous object's properties (or a dictionary).</summary>
+    /// <summary>A context from an anonymous object's properties.</summary>
     public static SayfaBaglami Olustur(object? parametreler)
     {
         var b = new SayfaBaglami();
-        if (parametreler is IEnumerable<KeyValuePair<string, object?>> cift)
-            foreach (var (k, v) in cift) b.Parametreler[k] = v is null ? null : Cevir.Metin(v);
-        else if (parametreler is not null)
-            foreach (var p in parametreler.GetType().GetProperties())
-                b.Parametreler[p.Name] = p.GetValue(parametreler) is { } v ? Cevir.Metin(v) : null;
+        foreach (var p in parametreler?.GetType().GetProperties() ?? [])
+            b.Parametreler[p.Name] = p.GetValue(parametreler) is { } v ? Cevir.Metin(v) : null;
         return b;
     }
 

@@ -65,7 +65,7 @@ public class Uygulama
             if (t == tablo) k[alan] = hesap(k, this);
     }
 
-    private static readonly string[] Islecler = ["=", "!=", "<>", "<", "<=", ">", ">=", "like", "in", "not in"];
+    private static readonly string[] Islecler = ["=", "!=", "<", "<=", ">", ">=", "not in"];
 
     /// <summary>WHERE from a condition: a list means IN / NOT IN (empty: nothing / everything), null means IS NULL.</summary>
     public static (string Sql, object?[] P) Where(Kosul? kosul)
@@ -78,7 +78,7 @@ public class Uygulama
             var alan = Veritabani.Ad(bol[0]);
             var op = bol.Length > 1 ? bol[1].Trim().ToLowerInvariant() : "=";
             if (!Islecler.Contains(op)) throw new Hata("Geçersiz koşul: " + anahtar);
-            var degil = op is "not in" or "!=" or "<>";
+            var degil = op is "not in" or "!=";
             if (deger is IEnumerable e and not string)
             {
                 var liste = e.Cast<object?>().ToList();
@@ -89,7 +89,7 @@ public class Uygulama
             else if (deger is null) parcalar.Add(alan + (degil ? " IS NOT NULL" : " IS NULL"));
             else
             {
-                parcalar.Add(alan + " " + (op switch { "in" => "=", "not in" => "<>", _ => op }) + " ?");
+                parcalar.Add(alan + " " + (op == "not in" ? "<>" : op) + " ?");
                 p.Add(deger);
             }
         }

@@ -1,5 +1,4 @@
 // Stand-in for the missing CY framework: the database access of CY.Veri (app.Db), on MariaDB.
-using System.Collections;
 using System.Globalization;
 using MySqlConnector;
 
@@ -25,19 +24,9 @@ public class Veritabani(string baglanti) : IDisposable
     private MySqlCommand Komut(string sql, object?[] p)
     {
         var k = new MySqlCommand(sql, Baglanti(), _islem);
-        foreach (var d in p) k.Parameters.Add(new MySqlParameter { Value = Parametre(d) });
+        foreach (var d in p) k.Parameters.Add(new MySqlParameter { Value = d ?? DBNull.Value });
         return k;
     }
-
-    /// <summary>A value as the database takes it: lists comma-joined, bools 1/0, null as NULL.</summary>
-    public static object Parametre(object? d) => d switch
-    {
-        null => DBNull.Value,
-        bool b => b ? 1 : 0,
-        string or byte[] or DateTime => d,
-        IEnumerable e => string.Join(",", e.Cast<object?>().Select(Cevir.Metin)),
-        _ => d,
-    };
 
     /// <summary>DATE → yyyy-MM-dd, DATETIME → yyyy-MM-dd HH:mm:ss, integers → long, reals → decimal.</summary>
     private static object? Oku(MySqlDataReader r, int i)
