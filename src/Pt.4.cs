@@ -166,7 +166,7 @@ public static partial class Pt
         var idler = app.Db.KolonTam(
             "SELECT y.`id` FROM `yolcu` y LEFT JOIN `sefer` s ON s.`id` = y.`sefer_id` LEFT JOIN `charter` c ON c.`id` = y.`charter_id` " +
             "WHERE y.`anonimlestirildi` = 0 AND ((s.`tarih` IS NOT NULL AND s.`tarih` < ?) OR (s.`tarih` IS NULL AND c.`bitis` IS NOT NULL AND c.`bitis` < ?))",
-            sinir, sinir + " 23:59:59");
+            sinir, sinir);
         foreach (var id in idler)
             app.Db.Guncelle("yolcu", new Kayit { ["belge_no"] = null, ["tckn"] = null, ["dogum_tarihi"] = null, ["belge_gecerlilik"] = null, ["telefon"] = null, ["anonimlestirildi"] = 1 }, id);
         return idler.Count;

@@ -21,7 +21,7 @@ public static partial class Pt
             e["doviz"] = c["doviz"];
         }
         if (e["doviz"].Bos()) e["doviz"] = "try";
-        if (eski is null || e["kur"].Bos() || eski.Metin("doviz") != e.Metin("doviz")) e["kur"] = Kur(app, e.Metin("doviz"));
+        if (e["kur"].Bos() || (eski is not null && eski.Metin("doviz") != e.Metin("doviz"))) e["kur"] = Kur(app, e.Metin("doviz"));
         return e;
     }
 

@@ -292,9 +292,8 @@ public static class PtRaporlar
             expToplam += yakit; expTop += emekC; expTop2 += digerC;
             // Cost per pax is shown only when pax is positive, which avoids dividing by zero.
             var pb = k.Pax > 0 ? Tr.ParaBicim(k.Gider / k.Pax, "₺") : "—";
-            // Profit per job divides by trips plus charters; the guard is on trips only, so a boat
-            // with charters but no trips shows a dash.
-            var ij = k.Sefer > 0 ? Tr.ParaBicim(k.Net / Math.Max(1, k.Sefer + k.Charter), "₺") : "—";
+            // Profit per job divides by trips plus charters; a boat with neither shows a dash.
+            var ij = k.Sefer + k.Charter > 0 ? Tr.ParaBicim(k.Net / Math.Max(1, k.Sefer + k.Charter), "₺") : "—";
             satirlar.Add(new object[]
             {
                 k.Ad, $"{k.Sefer} / {k.Charter}", k.Pax, Tr.ParaBicim(k.Bilet, "₺"), Tr.ParaBicim(k.Komisyon, "₺"),

@@ -537,10 +537,11 @@ public static class PtTestler
                 ["portal_kullanici"] = acenteKullanici, ["aktif"] = 1,
             });
 
-            // Departure is set five hours ahead on the same day, which is inside the 24-hour limit
-            // for cancelling from the portal.
+            // Departure is set five hours ahead (on the next day when that passes midnight), which is
+            // inside the 24-hour limit for cancelling from the portal.
+            var kalkis = Saat.Simdi.AddHours(5);
             var (_, _, sefer) = Hazirla(app, kapasite: 20, gun: 0,
-                new Kayit { ["kalkis_saati"] = Saat.Simdi.AddHours(5).ToString("HH:00", Inv) });
+                new Kayit { ["tarih"] = kalkis.ToString("yyyy-MM-dd", Inv), ["kalkis_saati"] = kalkis.ToString("HH:00", Inv) });
 
             long baska = app.Kaydet("satis_kanali", new Kayit
             {
@@ -704,6 +705,9 @@ public static class PtTestler
             h = app.Listele("kasa_hareket", new Kosul { ["ekstra_satis_id"] = kart })[0];
             app.Dogrula(h.Metin("kasa") == "pos" && h.Ondalik("tutar") == PV.Yuvarla(40m * PV.Kur(app, "eur"), 2),
                 "Euro kart satışı POS (TL) kasasına kurla çevrilip yazılmalı; bulunan " + h.Metin("kasa") + " " + h.Metin("tutar"));
+            long elle = app.Kaydet("ekstra_satis", new Kayit { ["sefer_id"] = sefer, ["odeme_sekli"] = "kart", ["doviz"] = "eur", ["kur"] = 41.25m }, null, kalem);
+            app.Dogrula(app.Listele("kasa_hareket", new Kosul { ["ekstra_satis_id"] = elle })[0].Ondalik("tutar") == 1650m,
+                "Elle girilen kur kasaya çevrimde kullanılmalı.");
             long charter = app.Kaydet("charter", new Kayit
             {
                 ["tekne_id"] = app.Bul("sefer", sefer)!.Tam("tekne_id"), ["kiraci_ad"] = "Hesap Kiracı", ["baslangic"] = G(200), ["bitis"] = G(201),
