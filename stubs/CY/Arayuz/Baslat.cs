@@ -24,8 +24,8 @@ public static class Baslat
         {
             return args.FirstOrDefault() switch
             {
-                "test" => Test(sektor, d, baglanti),
-                "demo" => Demo(sektor, d, baglanti),
+                "test" => Test(d, baglanti),
+                "demo" => Demo(d, baglanti),
                 "ekran" => Pencere.Ekran(sektor, Ac(d, baglanti), args.ElementAtOrDefault(1) ?? "ekran"),
                 _ => Pencere.Ac(sektor, Ac(d, baglanti), baglanti),
             };
@@ -78,7 +78,7 @@ public static class Baslat
         foreach (var yukle in app.Davranis.DemoYukleyiciler) yukle(app);
     }
 
-    private static int Demo(ArayuzSektoru sektor, Davranis d, MySqlConnectionStringBuilder baglanti)
+    private static int Demo(Davranis d, MySqlConnectionStringBuilder baglanti)
     {
         DemoYukle(Kur(d, baglanti));
         Console.WriteLine("Demo verisi yüklendi: " + baglanti.Database);
@@ -86,7 +86,7 @@ public static class Baslat
     }
 
     /// <summary>A test database with the demo data, then every registered test as the system user.</summary>
-    private static int Test(ArayuzSektoru sektor, Davranis d, MySqlConnectionStringBuilder baglanti)
+    private static int Test(Davranis d, MySqlConnectionStringBuilder baglanti)
     {
         var testBaglanti = new MySqlConnectionStringBuilder(baglanti.ConnectionString) { Database = baglanti.Database + "_test" };
         var app = Kur(d, testBaglanti);

@@ -24,10 +24,11 @@ public static class Gezgin
         var app = Baslat.Uygulama ?? throw new Hata("Uygulama başlatılmadı.");
         var yaz = app.Davranis.Belgeler.FirstOrDefault(b => b.Ad == belge).Yaz ?? throw new Hata("Belge bulunamadı: " + belge);
         var kayit = app.Bul(tablo, id) ?? throw new Hata("Kayıt bulunamadı.");
-        var baslik = char.ToUpper(belge[0], Bicim.Kultur) + belge[1..].Replace('-', ' ');
-        var yazici = BelgeServisi.Yazici(app, baslik, app.GorunumAdi(tablo, id));
+        var baslik = Pencere.Baslikla(belge);
+        var ad = app.GorunumAdi(tablo, id);
+        var yazici = BelgeServisi.Yazici(app, baslik, ad);
         yaz(yazici, kayit, app);
-        return DisaAktar.Pdf(app, yazici, baslik + " - " + app.GorunumAdi(tablo, id));
+        return DisaAktar.Pdf(app, yazici, baslik + " - " + ad);
     }
 }
 

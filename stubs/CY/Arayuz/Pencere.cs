@@ -130,7 +130,7 @@ public class Pencere
 
     // ---------- The shell ----------
 
-    private static string Baslikla(string ad) => char.ToUpper(ad[0], Bicim.Kultur) + ad[1..].Replace('-', ' ');
+    internal static string Baslikla(string ad) => char.ToUpper(ad[0], Bicim.Kultur) + ad[1..].Replace('-', ' ');
 
     /// <summary>Navigation on the left (dashboard, tables, pages, reports), the view and the notices.</summary>
     private void Kabuk()
@@ -233,10 +233,7 @@ public class Pencere
         var t = _app.Sema.Tablo(tablo);
         Goster(tablo, () =>
         {
-            var kosul = new Kosul();
-            foreach (var (tt, liste) in _app.Davranis.ListeKosullari)
-                if (tt == tablo && liste(_app) is { } ek)
-                    foreach (var (a, v) in ek) kosul[a] = v;
+            var kosul = _app.Motor.Kisitla(tablo, new Kosul());
             foreach (var (a, v) in SayfaBaglami.Olustur(parametreler).Parametreler)
                 if (t.Kolon(a) is not null) kosul[a + " ="] = v;
             var satirlar = _app.Listele(tablo, kosul, "`id` DESC", 500);
@@ -400,13 +397,13 @@ public class Pencere
 
     // ---------- Pages and reports ----------
 
-    private Func<Uygulama, SayfaBaglami, object>? Cizici(string ad, bool rapor) =>
-        (rapor ? _app.Davranis.Raporlar : _app.Davranis.Sayfalar).FirstOrDefault(x => x.Ad == ad).Ciz;
+    private static Func<Uygulama, SayfaBaglami, object>? Cizici(Uygulama app, string ad, bool rapor) =>
+        (rapor ? app.Davranis.Raporlar : app.Davranis.Sayfalar).FirstOrDefault(x => x.Ad == ad).Ciz;
 
     /// <summary>Shows a page or report; SayfaBaglami.Yenile draws it again with the current parameters.</summary>
     public void SayfaAc(string ad, bool rapor, SayfaBaglami b)
     {
-        var ciz = Cizici(ad, rapor);
+        var ciz = Cizici(_app, ad, rapor);
         if (ciz is null) { Bildir("hata", "Ekran bulunamadı: " + ad); return; }
         Goster(b.Varlik, () =>
         {
@@ -446,7 +443,7 @@ public class Pencere
         foreach (var s in sektor.EkranSenaryolari(app).ToList())
         {
             var ad = s.Hedef[2..];
-            var ciz = (s.Hedef.StartsWith("r:", StringComparison.Ordinal) ? app.Davranis.Raporlar : app.Davranis.Sayfalar).FirstOrDefault(x => x.Ad == ad).Ciz;
+            var ciz = Cizici(app, ad, s.Hedef.StartsWith("r:", StringComparison.Ordinal));
             if (ciz is null) { Console.WriteLine("yok   " + s.Ad); hatali++; continue; }
             try
             {

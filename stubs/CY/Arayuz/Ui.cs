@@ -96,7 +96,7 @@ public static class Ui
         return y;
     }
 
-    public static UIElement Izgara(params UIElement[] ogeler) => Izgara(ogeler, Math.Min(Math.Max(1, ogeler.Length), 4));
+    public static UIElement Izgara(params UIElement[] ogeler) => DengeliIzgara(ogeler);
 
     public static UIElement Izgara(IEnumerable<UIElement> ogeler, int bolme = 2, double aralik = 12, double enAz = 0)
     {

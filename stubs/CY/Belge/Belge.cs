@@ -120,7 +120,7 @@ public class BelgeYazici(string firma, string baslik, string? altBaslik, string?
         .Append("</style></head><body>\n<div class=\"ust\"><div>").Append(BelgeBicim.Metin(firma)).Append("</div><h1>").Append(BelgeBicim.Metin(baslik)).Append("</h1>")
         .Append(altBaslik is null ? string.Empty : "<div>" + BelgeBicim.Metin(altBaslik) + "</div>")
         .Append(belgeNo is null ? string.Empty : "<div>No: " + BelgeBicim.Metin(belgeNo) + "</div>")
-        .Append("<div>").Append((tarih ?? Saat.Simdi).ToString("dd.MM.yyyy", System.Globalization.CultureInfo.InvariantCulture)).Append("</div></div>\n")
+        .Append("<div>").Append(Tr.TarihBicim(tarih ?? Saat.Simdi)).Append("</div></div>\n")
         .Append(Icerik).Append("</body></html>\n").ToString();
 }
 

@@ -29,10 +29,11 @@ public sealed record TabloBilgisi(string Ad, string Yorum, IReadOnlyList<Kolon> 
     private string Parca(int i) => Yorum.Split('|') is var p && p.Length > i ? p[i].Trim() : string.Empty;
     public string Baslik => Parca(0) is { Length: > 0 } b ? b : Ad;
     public string AdAlani => Parca(1);
-    public IReadOnlyList<string> OkuRolleri => Parca(2).Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
-    public IReadOnlyList<string> YazRolleri => Parca(3).Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
-    public IReadOnlyList<string> Belgeler => Parca(4).Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
-    public IReadOnlyList<string> Islemler => Parca(5).Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+    private string[] Liste(int i) => Parca(i).Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+    public IReadOnlyList<string> OkuRolleri => Liste(2);
+    public IReadOnlyList<string> YazRolleri => Liste(3);
+    public IReadOnlyList<string> Belgeler => Liste(4);
+    public IReadOnlyList<string> Islemler => Liste(5);
     public Kolon? Kolon(string ad) => Kolonlar.FirstOrDefault(k => k.Ad == ad);
 }
 

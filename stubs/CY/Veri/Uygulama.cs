@@ -281,13 +281,15 @@ public class Kimlik(Uygulama app)
 /// <summary>Record access: the table's read permission and its registered list conditions.</summary>
 public class Motor(Uygulama app)
 {
-    public bool ErisimVar(string tablo, long id)
+    public bool ErisimVar(string tablo, long id) =>
+        app.Kimlik.Izin(tablo, "oku") && app.Say(tablo, Kisitla(tablo, new Kosul { ["id ="] = id })) > 0;
+
+    /// <summary>Adds the table's registered list conditions (what the user may see) to the condition.</summary>
+    internal Kosul Kisitla(string tablo, Kosul kosul)
     {
-        if (!app.Kimlik.Izin(tablo, "oku")) return false;
-        var kosul = new Kosul { ["id ="] = id };
         foreach (var (t, liste) in app.Davranis.ListeKosullari)
             if (t == tablo && liste(app) is { } ek)
                 foreach (var (a, v) in ek) kosul[a] = v;
-        return app.Say(tablo, kosul) > 0;
+        return kosul;
     }
 }
