@@ -3,8 +3,6 @@ using System.Linq;
 using System.Windows;
 using CY.Arayuz;
 using CY.Veri;
-using Yt = CY.Veri.Tr;
-using Cv = CY.Veri.Cevir;
 
 namespace GalvaTro;
 
@@ -23,7 +21,7 @@ public static class HavaIptaliSayfasi
     public static object Ciz(Uygulama app, SayfaBaglami b)
     {
         var secim = Pt.Metin(b.Al("sefer", null));
-        var seferId = Cv.SayisalMi(secim) ? Cv.Tam(secim) : 0L;
+        var seferId = Cevir.SayisalMi(secim) ? Cevir.Tam(secim) : 0L;
         // When the page was opened from a trip record, its id stands in for the "sefer" parameter.
         // A missing or non-numeric parameter becomes 0, which means no trip.
         if (seferId == 0 && b.Varlik == "sefer") seferId = b.Id ?? 0;
@@ -57,7 +55,7 @@ public static class HavaIptaliSayfasi
         // trips are listed first.
         foreach (var h2 in app.Listele("sefer", new Kosul
         {
-            ["tarih >="] = Yt.Bugun(), ["id !="] = sefer.Id, ["durum not in"] = Pt.SeferKapali
+            ["tarih >="] = Tr.Bugun(), ["id !="] = sefer.Id, ["durum not in"] = Pt.SeferKapali
         }, orderBy: "tarih ASC, kalkis_saati ASC", limit: 60))
         {
             // The pool figure beside each candidate is only a hint. The real capacity and channel
@@ -89,7 +87,7 @@ public static class HavaIptaliSayfasi
                     Pt.Para(r["brut_tutar"], r.Metin("doviz")), Pt.Para(r["tahsil_edilen"], r.Metin("doviz")),
                     Pt.Para(r["komisyon_tutari"], r.Metin("doviz"))
                 }).ToList(),
-                onAction: i => Gezgin.Ac("rezervasyon", rezler[i].Id)),
+                siraSec: i => Gezgin.Ac("rezervasyon", rezler[i].Id)),
             "Etkilenecek rezervasyonlar"));
 
         // Yalnız sefer yazma izni olan operasyon rolü uygular
@@ -121,7 +119,7 @@ public static class HavaIptaliSayfasi
 
                     // The empty option converts to 0, which is passed as null and means cancel
                     // every booking with no postponement.
-                    var hedefId = Cv.Tam(hedef.SeciliDeger);
+                    var hedefId = Cevir.Tam(hedef.SeciliDeger);
                     var (ertelenen, iptal) = Pt.HavaIptali(app, sid, hedefId == 0 ? (long?)null : hedefId);
                     app.Bildir("basari", $"Sefer hava muhalefeti nedeniyle iptal edildi: "
                         + $"{ertelenen} rezervasyon ertelendi, {iptal} rezervasyon iptal edildi. "
@@ -151,12 +149,12 @@ public static class HavaIptaliSayfasi
 
     private static UIElement SeferSecimi(Uygulama app, SayfaBaglami b)
     {
-        var bugun = Yt.Bugun();
+        var bugun = Tr.Bugun();
         // Only trips in the next 7 days that are not finished can be picked. The picker's "Seç"
         // button sets the parameter and redraws into Ciz.
         var yaklasan = app.Listele("sefer", new Kosul
         {
-            ["tarih >="] = bugun, ["tarih <="] = Yt.TarihEkle(bugun, 7),
+            ["tarih >="] = bugun, ["tarih <="] = Tr.TarihEkle(bugun, 7),
             ["durum not in"] = Pt.SeferBitmis
         }, orderBy: "tarih ASC, kalkis_saati ASC");
 
@@ -173,7 +171,7 @@ public static class HavaIptaliSayfasi
                     var sid = s.Id;
                     return new object[]
                     {
-                        Yt.TarihBicim(s["tarih"]) + " " + s.Metin("kalkis_saati"),
+                        Tr.TarihBicim(s["tarih"]) + " " + s.Metin("kalkis_saati"),
                         app.GorunumAdi("urun", s.Tam("urun_id")), app.GorunumAdi("tekne", s.Tam("tekne_id")),
                         s.Tam("satilan_pax"), Ui.SecimRozeti(app, "sefer", "durum", s["durum"]),
                         Ui.Buton("Seç", "tehlike", "uyari", () => b.Parametre("sefer", sid).Yenile())
@@ -186,7 +184,7 @@ public static class HavaIptaliSayfasi
         var sonIptal = app.Listele("sefer", new Kosul
         {
             ["durum"] = "iptal_hava",
-            ["tarih >="] = Yt.TarihEkle(bugun, -14)
+            ["tarih >="] = Tr.TarihEkle(bugun, -14)
         }, orderBy: "tarih DESC", limit: 10);
         if (sonIptal.Count > 0)
             icerik.Children.Add(Ui.Kart(Ui.Tablo(new[]
@@ -199,7 +197,7 @@ public static class HavaIptaliSayfasi
                     var sid = s.Id;
                     return new object[]
                     {
-                        Yt.TarihBicim(s["tarih"]) + " " + s.Metin("kalkis_saati"),
+                        Tr.TarihBicim(s["tarih"]) + " " + s.Metin("kalkis_saati"),
                         app.GorunumAdi("urun", s.Tam("urun_id")), app.GorunumAdi("tekne", s.Tam("tekne_id")),
                         Ui.Buton("Mesajlar ve iadeler", "ikincil", "mesaj", () => b.Parametre("sefer", sid).Yenile())
                     };
@@ -270,7 +268,7 @@ public static class HavaIptaliSayfasi
                 new TabloSutunu("Pax", true), new TabloSutunu("Kanal", false, "1.2*"),
                 new TabloSutunu("Sonuç", false, "2*"), new TabloSutunu("İade", true),
                 new TabloSutunu("Yolcuya mesaj")
-            }, tablo, onAction: i => Gezgin.Ac("rezervasyon", etkilenen[i].Id)), "Yolcular"));
+            }, tablo, siraSec: i => Gezgin.Ac("rezervasyon", etkilenen[i].Id)), "Yolcular"));
 
         var kanalTablo = new List<object[]>();
         foreach (var (kid, kicinde) in kanalGruplari)

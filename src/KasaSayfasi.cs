@@ -84,7 +84,7 @@ public static class KasaSayfasi
         {
             new("Kasa", false, "1.6*", 150), new("Açılış", true), new("Giriş", true), new("Çıkış", true),
             new("Sistem bakiyesi", true), new("Sayılan", true), new("Fark", true),
-        }, sayimSatirlari, bosMesaj: "Kayıt bulunamadı.");
+        }, sayimSatirlari, bosYazi: "Kayıt bulunamadı.");
         var aciklama = Ui.Metin("Fark açıklaması (fark varsa zorunlu)");
 
         var sayimIcerik = Ui.Dikey(12);
@@ -162,7 +162,7 @@ public static class KasaSayfasi
             var kasaSecenekleri = Pt.KasaListesi.Select(k => new SecimOgesi(k.Kod, k.Ad)).ToList();
             var kaynak = Ui.Secim("Bozdurulan kasa", kasaSecenekleri, "nakit_eur");
             var hedef = Ui.Secim("Giren kasa", kasaSecenekleri, "nakit_try");
-            var tutar = Ui.Sayi("Tutar (kaynak dövizinde)", null, decimalDigit: 2, enMin: 0m);
+            var tutar = Ui.Sayi("Tutar (kaynak dövizinde)", null, decimalDigit: 2, min: 0m);
             // The default rate is the stored EUR rate, matching the default source till nakit_eur.
             // Changing the source till does not update it.
             var uygulanan = Ui.Sayi("Uygulanan kur (1 kaynak = ? hedef)", Pt.Kur(app, "eur"), decimalDigit: 4);
@@ -200,7 +200,7 @@ public static class KasaSayfasi
                 x.Ondalik("giris") != 0 ? Pt.Para(x["giris"], x.Metin("doviz")) : "",
                 x.Ondalik("cikis") != 0 ? Pt.Para(x["cikis"], x.Metin("doviz")) : "",
                 Tr.ParaBicim(x["tl_karsiligi"], "₺"),
-            }).ToList(), onSatirTiklama: i => Gezgin.Ac("kasa_hareket", hareketler[i].Id))
+            }).ToList(), siraSec: i => Gezgin.Ac("kasa_hareket", hareketler[i].Id))
             : Ui.Bos("Bu gün kasa hareketi yok.", "cuzdan");
         icerik.Children.Add(Ui.Kart(hareketTablosu, "Günün hareketleri", yaz ? Ui.Buton("Tahsilat / ödeme", "ikincil", "ekle", delegate { if (Gezgin.YeniKayit("kasa_hareket") is not null) b.Yenile(); }) : null));
 

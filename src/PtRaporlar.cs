@@ -150,7 +150,7 @@ public static class PtRaporlar
             new TabloSutunu("Sefer tarihi"), new TabloSutunu("Rezervasyon"), new TabloSutunu("Kanal voucher"),
             new TabloSutunu("Lider yolcu", false, "2*"), new TabloSutunu("Pax", true), new TabloSutunu("Durum"),
             new TabloSutunu("Brüt", true), new TabloSutunu("Komisyon", true), new TabloSutunu("Tahsilat"),
-        }, satirlarR, onTikla: i => Gezgin.Ac("rezervasyon", v.Rezler[i].Id), bosYazi: "Bu dönemde kanalın rezervasyonu yok.");
+        }, satirlarR, siraSec: i => Gezgin.Ac("rezervasyon", v.Rezler[i].Id), bosYazi: "Bu dönemde kanalın rezervasyonu yok.");
         icerik.Children.Add(Ui.Kart(tablo, "Dönem rezervasyonları"));
         icerik.Children.Add(Ui.Ipucu("Net bakiye = (kanal tahsilli brüt − komisyon) − teknede tahsilli komisyon − dönemde kanalın ödediği + işletmenin ödediği komisyon."));
 

@@ -6,7 +6,6 @@ using System.Net;
 using System.Threading;
 using CY.Arayuz;
 using CY.Veri;
-using PV = GalvaTro.Pt;
 
 namespace GalvaTro;
 
@@ -142,7 +141,7 @@ public static class PtTestler
             Rez(app, sefer, kanal, 5);
             app.Dogrula(Reddedildi(() => Rez(app, sefer, null, 1)),
                 "Kanalın kullanılmayan 3 koltuğu release öncesi bloke kalmalı.");
-            var ozet = PV.SeferDurum(app, app.Bul("sefer", sefer)!, null);
+            var ozet = Pt.SeferDurum(app, app.Bul("sefer", sefer)!, null);
             app.Dogrula(ozet.Bloke == 3 && ozet.Havuz == 0,
                 $"Bloke 3, havuz 0 olmalı; bulunan bloke {ozet.Bloke}, havuz {ozet.Havuz}.");
 
@@ -165,11 +164,11 @@ public static class PtTestler
         d.Test("Komisyon modelleri, kanal bakiyesi ve döviz kasası", app =>
         {
             // Üç komisyon modeli de belgeli kayıttan hesaplanır.
-            app.Dogrula(PV.Komisyon(new Kayit { ["komisyon_tipi"] = "yuzde", ["komisyon_orani"] = 15 }, 2, 1, 200m) == 30m,
+            app.Dogrula(Pt.Komisyon(new Kayit { ["komisyon_tipi"] = "yuzde", ["komisyon_orani"] = 15 }, 2, 1, 200m) == 30m,
                 "Yüzde komisyon 200 × %15 = 30 olmalı.");
-            app.Dogrula(PV.Komisyon(new Kayit { ["komisyon_tipi"] = "kisi_basi", ["kisi_basi_komisyon"] = 5 }, 2, 1, 75m) == 15m,
+            app.Dogrula(Pt.Komisyon(new Kayit { ["komisyon_tipi"] = "kisi_basi", ["kisi_basi_komisyon"] = 5 }, 2, 1, 75m) == 15m,
                 "Kişi başı komisyon (2 yetişkin + 1 çocuk) × 5 = 15 olmalı.");
-            app.Dogrula(PV.Komisyon(new Kayit { ["komisyon_tipi"] = "net_fiyat", ["net_yetiskin_fiyat"] = 24, ["net_cocuk_fiyat"] = 12 }, 2, 1, 75m) == 15m,
+            app.Dogrula(Pt.Komisyon(new Kayit { ["komisyon_tipi"] = "net_fiyat", ["net_yetiskin_fiyat"] = 24, ["net_cocuk_fiyat"] = 12 }, 2, 1, 75m) == 15m,
                 "Net fiyat komisyonu 75 − (2×24 + 12) = 15 olmalı.");
 
             // Kanal tahsilli rezervasyon: kanal işletmeye borçlanır, teknede para alınmaz.
@@ -191,8 +190,8 @@ public static class PtTestler
 
             // The channel balance is kept in lira, so the expected debt is 60 euros times the
             // current euro rate, compared within 0.05 to allow for rounding.
-            decimal eurKuru = PV.Kur(app, "eur");
-            var ozet = PV.KanalOzet(app, kanal)!;
+            decimal eurKuru = Pt.Kur(app, "eur");
+            var ozet = Pt.KanalOzet(app, kanal)!;
             app.Dogrula(Math.Abs(ozet.Bakiye - 60m * eurKuru) < 0.05m,
                 "Kanal işletmeye 60 € (TL karşılığı) borçlu olmalı; bulunan " + ozet.Bakiye.ToString(Inv));
 
@@ -202,43 +201,43 @@ public static class PtTestler
                 ["kasa"] = "banka_eur", ["tur"] = "kanal_tahsilat", ["tutar"] = 60,
                 ["satis_kanali_id"] = kanal, ["aciklama"] = "Test kanal ödemesi",
             });
-            app.Dogrula(Math.Abs(PV.KanalOzet(app, kanal)!.Bakiye) < 0.05m,
+            app.Dogrula(Math.Abs(Pt.KanalOzet(app, kanal)!.Bakiye) < 0.05m,
                 "Kanal ödemesinden sonra bakiye kapanmalı.");
 
             // Till balances are read before and after the exchange so the check depends only on
             // the difference, not on movements made earlier in the same run.
-            var kasalarOnce = PV.KasaOzet(app, Tr.Bugun());
+            var kasalarOnce = Pt.KasaOzet(app, Tr.Bugun());
 
             // 100 € bozduruldu, kur 48,50: nakit TL +4.850, nakit € −100.
-            var sonuc = PV.Bozdur(app, "nakit_eur", "nakit_try", 100m, 48.5m);
-            var kasalarSonra = PV.KasaOzet(app, Tr.Bugun());
+            var sonuc = Pt.Bozdur(app, "nakit_eur", "nakit_try", 100m, 48.5m);
+            var kasalarSonra = Pt.KasaOzet(app, Tr.Bugun());
 
             // Both legs of the exchange share one linked transaction number, so exactly two
             // movements must carry it.
             long hareket = app.Say("kasa_hareket", new Kosul { ["bagli_islem_no"] = sonuc.No });
             app.Dogrula(hareket == 2, "Bozdurma aynı bağlı işlem numaralı iki hareket oluşturmalı.");
             app.Dogrula(
-                Math.Abs(PV.KasaOzetBul(kasalarSonra, "nakit_try")!.Bakiye - PV.KasaOzetBul(kasalarOnce, "nakit_try")!.Bakiye - 4850m) < 0.01m &&
-                Math.Abs(PV.KasaOzetBul(kasalarOnce, "nakit_eur")!.Bakiye - PV.KasaOzetBul(kasalarSonra, "nakit_eur")!.Bakiye - 100m) < 0.01m,
+                Math.Abs(Pt.KasaOzetBul(kasalarSonra, "nakit_try")!.Bakiye - Pt.KasaOzetBul(kasalarOnce, "nakit_try")!.Bakiye - 4850m) < 0.01m &&
+                Math.Abs(Pt.KasaOzetBul(kasalarOnce, "nakit_eur")!.Bakiye - Pt.KasaOzetBul(kasalarSonra, "nakit_eur")!.Bakiye - 100m) < 0.01m,
                 "TL kasası 4.850 artmalı, EUR kasası 100 azalmalı.");
 
             // Gün sonu sayımı: açıklama olmadan fark işlenmez, açıklamayla işlenir.
-            decimal olmasiGereken = PV.KasaOzetBul(kasalarSonra, "nakit_try")!.Bakiye;
+            decimal olmasiGereken = Pt.KasaOzetBul(kasalarSonra, "nakit_try")!.Bakiye;
             // The counted amount is 10 above the system balance; with an empty explanation the
             // difference must be rejected rather than posted.
-            app.Dogrula(Reddedildi(() => PV.GunSonu(app, Tr.Bugun(), new Dictionary<string, object>
+            app.Dogrula(Reddedildi(() => Pt.GunSonu(app, Tr.Bugun(), new Dictionary<string, object>
             {
                 ["nakit_try"] = olmasiGereken + 10m,
             }, "")), "Sayım farkı açıklamasız kaydedilmemeli.");
 
-            var farklar = PV.GunSonu(app, Tr.Bugun(), new Dictionary<string, object>
+            var farklar = Pt.GunSonu(app, Tr.Bugun(), new Dictionary<string, object>
             {
                 ["nakit_try"] = olmasiGereken + 10m,
             }, "Test sayımı");
             app.Dogrula(Math.Abs(farklar["nakit_try"] - 10m) < 0.01m, "Sayım farkı +10 olmalı.");
 
             // Fark işlenince sistem bakiyesi fiziksel sayıma eşit olur.
-            decimal nakitTry = PV.KasaOzetBul(PV.KasaOzet(app, Tr.Bugun()), "nakit_try")!.Bakiye;
+            decimal nakitTry = Pt.KasaOzetBul(Pt.KasaOzet(app, Tr.Bugun()), "nakit_try")!.Bakiye;
             app.Dogrula(Math.Abs(nakitTry - (olmasiGereken + 10m)) < 0.01m,
                 "Sayım farkı işlendikten sonra sistem bakiyesi sayılan tutara eşit olmalı.");
         });
@@ -275,7 +274,7 @@ public static class PtTestler
 
             // The shown outcome is one booking postponed and one cancelled; the split follows
             // whether a payment was recorded, not the channel.
-            var sonuc = PV.HavaIptali(app, iptalEdilecek, hedefSeferId);
+            var sonuc = Pt.HavaIptali(app, iptalEdilecek, hedefSeferId);
             app.Dogrula(sonuc.Ertelenen == 1 && sonuc.IptalSayi == 1,
                 $"Bir rezervasyon ertelenmeli, biri iptal edilmeli; bulunan ertelenen {sonuc.Ertelenen}, iptal {sonuc.IptalSayi}");
 
@@ -298,7 +297,7 @@ public static class PtTestler
                 "İptal edilen seferde satılan koltuk 0 olmalı.");
             app.Dogrula(app.Bul("sefer", hedefSeferId)!.Tam("satilan_pax") == 8, "Hedef seferde satılan 8 olmalı.");
 
-            var mesaj = PV.IptalMesaji(app, pesinSonra, iptalSefer);
+            var mesaj = Pt.IptalMesaji(app, pesinSonra, iptalSefer);
             app.Dogrula(mesaj.Contains("iptal", StringComparison.Ordinal), "İptal mesajı üretilmeli.");
         });
 
@@ -396,7 +395,7 @@ public static class PtTestler
             // ICAO 9303 örnek pasaportu.
             string mrz = "P<UTOERIKSSON<<ANNA<MARIA".PadRight(44, '<') + "\n" +
                          "L898902C36UTO7408122F1204159ZE184226B<<<<<10";
-            var sonuc = PV.MrzCoz(mrz);
+            var sonuc = Pt.MrzCoz(mrz);
             app.Dogrula(sonuc.Gecerli && sonuc.Bicim == "TD3", "ICAO örnek pasaport MRZ doğrulanmalı: " + string.Join(" ", sonuc.Hatalar));
             app.Dogrula(sonuc.Soyad == "ERIKSSON" && sonuc.Ad == "ANNA MARIA" && sonuc.BelgeNo == "L898902C3" && sonuc.Uyruk == "UTO",
                 "Ad, soyad, belge no ve uyruk doğru okunmalı.");
@@ -404,11 +403,11 @@ public static class PtTestler
                 "Tarihler, cinsiyet ve belge türü doğru okunmalı.");
 
             // Bozulmuş bir alan kontrol hanesi tutmadığı için reddedilir.
-            var bozuk = PV.MrzCoz(mrz.Replace("7408122F", "7408132F"));
+            var bozuk = Pt.MrzCoz(mrz.Replace("7408122F", "7408132F"));
             app.Dogrula(!bozuk.Gecerli, "Kontrol hanesi tutmayan MRZ reddedilmeli.");
 
             // ICAO 9303 örnek kimlik kartı (TD1).
-            var kimlik = PV.MrzCoz("I<UTOD231458907<<<<<<<<<<<<<<<\n7408122F1204159UTO<<<<<<<<<<<6\n" + "ERIKSSON<<ANNA<MARIA".PadRight(30, '<'));
+            var kimlik = Pt.MrzCoz("I<UTOD231458907<<<<<<<<<<<<<<<\n7408122F1204159UTO<<<<<<<<<<<6\n" + "ERIKSSON<<ANNA<MARIA".PadRight(30, '<'));
             app.Dogrula(kimlik.Gecerli && kimlik.Bicim == "TD1" && kimlik.BelgeNo == "D23145890",
                 "ICAO örnek kimlik kartı (TD1) doğrulanmalı: " + string.Join(" ", kimlik.Hatalar));
 
@@ -429,7 +428,7 @@ public static class PtTestler
             app.Dogrula(app.Bul("rezervasyon", rez)!.Metin("durum") == "check_in",
                 "Yolcu check-in yapınca rezervasyon check-in olmalı.");
 
-            var liste = PV.Manifesto(app, app.Bul("sefer", sefer)!);
+            var liste = Pt.Manifesto(app, app.Bul("sefer", sefer)!);
             app.Dogrula(liste.Yolcular.Count == 2 && liste.Engel is null, "Manifestoda 2 yolcu olmalı, engel olmamalı.");
 
             // Check-in yapan yolcu kapasiteyi aşarsa manifesto engellenir.
@@ -438,7 +437,7 @@ public static class PtTestler
                 ["rezervasyon_id"] = rez, ["ad"] = "Fazla", ["soyad"] = "Yolcu", ["uyruk"] = "SWE",
                 ["belge_turu"] = "pasaport", ["belge_no"] = "X1", ["dogum_tarihi"] = "1990-01-01", ["checkin"] = 1,
             });
-            liste = PV.Manifesto(app, app.Bul("sefer", sefer)!);
+            liste = Pt.Manifesto(app, app.Bul("sefer", sefer)!);
             app.Dogrula(liste.Engel is not null, "Check-in yapan yolcu kapasiteyi aşınca manifesto engellenmeli.");
         });
 
@@ -495,7 +494,7 @@ public static class PtTestler
             }, secenek: KaydetSecenek.SessizSecenek);
             app.Dogrula(app.Bul("sefer", sefer)!.Tam("satilan_pax") == 4, "Opsiyonlu rezervasyon koltuk tutmalı.");
 
-            int temizlenen = PV.OpsiyonTemizle(app);
+            int temizlenen = Pt.OpsiyonTemizle(app);
             // The check uses at least one, because other expired options in the same data may be
             // cleaned up in the same call.
             app.Dogrula(temizlenen >= 1 && app.Bul("rezervasyon", rez)!.Metin("durum") == "iptal",
@@ -512,14 +511,14 @@ public static class PtTestler
                 ["telefon"] = "05321234567", ["checkin"] = 1,
             });
 
-            PV.KvkkAnonimlestir(app);
+            Pt.KvkkAnonimlestir(app);
             var anon = app.Bul("yolcu", yolcu)!;
             // Identity fields must be emptied while nationality stays for reporting.
             app.Dogrula(anon.Bool("anonimlestirildi") && Cevir.Bos(anon["belge_no"]) && Cevir.Bos(anon["dogum_tarihi"]) && anon.Metin("uyruk") == "GBR",
                 "Saklama süresi dolan yolcunun kimlik verisi silinmeli, uyruk kalmalı.");
 
             // Maske: belge numarası baş ve sonu açık, ortası yıldız.
-            app.Dogrula(PV.Maske("U12345678") == "U12****78", "Belge numarası maskelenmeli.");
+            app.Dogrula(Pt.Maske("U12345678") == "U12****78", "Belge numarası maskelenmeli.");
         });
 
         // ------------------------------------------------------- acente portalı
@@ -595,7 +594,7 @@ public static class PtTestler
 
             long kaptan = app.Kaydet("personel", new Kayit { ["ad_soyad"] = "Raporu Eski Kaptan", ["gorev"] = "kaptan", ["saglik_raporu_bitis"] = G(-3) });
             app.Kaydet("sefer", new Kayit { ["kaptan_id"] = kaptan }, sefer);
-            var uyarilar = PV.Manifesto(app, app.Bul("sefer", sefer)!).Uyarilar;
+            var uyarilar = Pt.Manifesto(app, app.Bul("sefer", sefer)!).Uyarilar;
             app.Dogrula(uyarilar.Exists(u => u.StartsWith("Raporu Eski Kaptan: sağlık raporu süresi dolmuş", StringComparison.Ordinal)),
                 "Süresi dolmuş personel belgesi manifesto uyarısında görünmeli: " + string.Join(" | ", uyarilar));
         });
@@ -658,7 +657,7 @@ public static class PtTestler
             app.Sil("ekstra_satis", fis);
             app.Dogrula(app.Say("kasa_hareket", new Kosul { ["ekstra_satis_id"] = fis }) == 0, "Silinen fişin kasa hareketi de silinmeli.");
 
-            var bozdurma = PV.Bozdur(app, "nakit_eur", "nakit_try", 10m, 40m);
+            var bozdurma = Pt.Bozdur(app, "nakit_eur", "nakit_try", 10m, 40m);
             app.Sil("kasa_hareket", bozdurma.Idler[0]);
             app.Dogrula(app.Say("kasa_hareket", new Kosul { ["bagli_islem_no"] = bozdurma.No }) == 0, "Bozdurmanın bir bacağı silinince diğeri de silinmeli.");
         });
@@ -670,11 +669,11 @@ public static class PtTestler
             app.Kaydet("urun", new Kayit { ["ad_en"] = "Test tour EN", ["cocuk_yas_ust"] = 10, ["bebek_yas_ust"] = 3 }, urun);
             long rez = Rez(app, sefer, null, 2, 1);
             var r = app.Bul("rezervasyon", rez)!;
-            var tr = PV.VoucherMesaj(app, r);
+            var tr = Pt.VoucherMesaj(app, r);
             app.Dogrula(tr.Contains(r.Metin("rez_no") + " numaralı rezervasyonunuz onaylandı", StringComparison.Ordinal) && tr.Contains("Kişi: 3", StringComparison.Ordinal),
                 "Türkçe voucher mesajı: " + tr);
             app.Kaydet("rezervasyon", new Kayit { ["dil"] = "en" }, rez);
-            var en = PV.VoucherMesaj(app, app.Bul("rezervasyon", rez)!);
+            var en = Pt.VoucherMesaj(app, app.Bul("rezervasyon", rez)!);
             app.Dogrula(en.Contains("Your booking " + r.Metin("rez_no") + " is confirmed", StringComparison.Ordinal) && en.Contains("Test tour EN", StringComparison.Ordinal),
                 "İngilizce voucher mesajı ürünün İngilizce adıyla yazılmalı: " + en);
 
@@ -703,7 +702,7 @@ public static class PtTestler
             app.Dogrula(h.Metin("kasa") == "nakit_eur" && h.Ondalik("tutar") == 40m, "Euro nakit satış Euro kasasına 40 yazmalı.");
             long kart = app.Kaydet("ekstra_satis", new Kayit { ["sefer_id"] = sefer, ["odeme_sekli"] = "kart", ["doviz"] = "eur" }, null, kalem);
             h = app.Listele("kasa_hareket", new Kosul { ["ekstra_satis_id"] = kart })[0];
-            app.Dogrula(h.Metin("kasa") == "pos" && h.Ondalik("tutar") == PV.Yuvarla(40m * PV.Kur(app, "eur"), 2),
+            app.Dogrula(h.Metin("kasa") == "pos" && h.Ondalik("tutar") == Pt.Yuvarla(40m * Pt.Kur(app, "eur"), 2),
                 "Euro kart satışı POS (TL) kasasına kurla çevrilip yazılmalı; bulunan " + h.Metin("kasa") + " " + h.Metin("tutar"));
             long elle = app.Kaydet("ekstra_satis", new Kayit { ["sefer_id"] = sefer, ["odeme_sekli"] = "kart", ["doviz"] = "eur", ["kur"] = 41.25m }, null, kalem);
             app.Dogrula(app.Listele("kasa_hareket", new Kosul { ["ekstra_satis_id"] = elle })[0].Ondalik("tutar") == 1650m,
@@ -737,13 +736,13 @@ public static class PtTestler
                 ["tekne_id"] = tekne, ["kiraci_ad"] = "Plan Kiracı", ["baslangic"] = G(33), ["bitis"] = G(34),
                 ["fiyat_elle"] = 1, ["kiralama_bedeli"] = 900, ["doviz"] = "eur",
             });
-            var plan = PV.SeferPlani(app, urun, tekne, G(30), G(34), Array.Empty<string>(), "");
+            var plan = Pt.SeferPlani(app, urun, tekne, G(30), G(34), Array.Empty<string>(), "");
             app.Dogrula(string.Join(",", plan.ConvertAll(p => p.Durum)) == "yeni,mevcut,yeni,charter,yeni",
                 "Plan günleri yeni, mevcut, yeni, charter, yeni olmalı; bulunan " + string.Join(",", plan.ConvertAll(p => p.Durum)));
-            int uretilen = PV.SeferUret(app, plan, new Kayit { ["urun_id"] = urun, ["tekne_id"] = tekne, ["durum"] = "satista" });
+            int uretilen = Pt.SeferUret(app, plan, new Kayit { ["urun_id"] = urun, ["tekne_id"] = tekne, ["durum"] = "satista" });
             app.Dogrula(uretilen == 3 && app.Say("sefer", new Kosul { ["tekne_id"] = tekne }) == 4,
                 "Yalnız 3 yeni gün için sefer üretilmeli.");
-            var gunluk = PV.SeferPlani(app, urun, tekne, G(30), G(36), new[] { PV.GunKodu(G(35)) }, "");
+            var gunluk = Pt.SeferPlani(app, urun, tekne, G(30), G(36), new[] { Pt.GunKodu(G(35)) }, "");
             app.Dogrula(gunluk.Count == 1 && gunluk[0].Tarih == G(35), "Gün seçimi yalnız o haftanın gününü planlamalı.");
         });
 
@@ -758,14 +757,14 @@ public static class PtTestler
             });
             Rez(app, sefer, kanal, 2);
             app.Kaydet("gider", new Kayit { ["tarih"] = G(-2), ["tur"] = "bakim", ["tekne_id"] = tekne, ["tutar"] = 100, ["doviz"] = "try" });
-            decimal kur = PV.Kur(app, "eur");
-            var k = PV.TekneKarlilik(app, G(-3), G(-1)).Find(x => x.Ad == app.GorunumAdi("tekne", tekne))!;
-            app.Dogrula(k.Pax == 2 && k.Bilet == PV.Yuvarla(60m * kur, 2) && k.Komisyon == PV.Yuvarla(6m * kur, 2) && k.GiderTuru("bakim") == 100m
+            decimal kur = Pt.Kur(app, "eur");
+            var k = Pt.TekneKarlilik(app, G(-3), G(-1)).Find(x => x.Ad == app.GorunumAdi("tekne", tekne))!;
+            app.Dogrula(k.Pax == 2 && k.Bilet == Pt.Yuvarla(60m * kur, 2) && k.Komisyon == Pt.Yuvarla(6m * kur, 2) && k.GiderTuru("bakim") == 100m
                         && k.Net == k.Bilet - k.Komisyon - 100m,
                 "Kârlılık: 2 kişi, bilet 60 €, komisyon 6 €, bakım 100 TL; bulunan net " + k.Net.ToString(Inv));
-            var donem = PV.KanalOzet(app, kanal, G(-3), G(-1));
-            var disari = PV.KanalOzet(app, kanal, G(0), G(5));
-            app.Dogrula(donem.TeknedeKomisyon == PV.Yuvarla(6m * kur, 2) && donem.Bakiye == -donem.TeknedeKomisyon && disari.TeknedeKomisyon == 0m,
+            var donem = Pt.KanalOzet(app, kanal, G(-3), G(-1));
+            var disari = Pt.KanalOzet(app, kanal, G(0), G(5));
+            app.Dogrula(donem.TeknedeKomisyon == Pt.Yuvarla(6m * kur, 2) && donem.Bakiye == -donem.TeknedeKomisyon && disari.TeknedeKomisyon == 0m,
                 "Dönem özeti yalnız dönemdeki teknede tahsilli komisyonu (işletmenin borcu) göstermeli.");
         });
 
@@ -781,10 +780,10 @@ public static class PtTestler
             Transfer("İkinci", null, "08:10", "Otel B");
             Transfer("Üçüncü", "Otel A", "08:20", null);
             Transfer("Dördüncü", null, null, null);
-            var gruplar = PV.PickupListesi(app, app.Bul("sefer", sefer)!);
+            var gruplar = Pt.PickupListesi(app, app.Bul("sefer", sefer)!);
             app.Dogrula(string.Join(",", gruplar.ConvertAll(g => g.Nokta + " " + g.Saat + " " + g.Pax)) == "Otel B 08:10 2,Otel A 08:20 4,İskelede buluşma 99:99 2",
                 "Gruplar saat sırasıyla ve en erken saatle olmalı; bulunan " + string.Join(",", gruplar.ConvertAll(g => g.Nokta + " " + g.Saat + " " + g.Pax)));
-            var metin = PV.PickupMetin(app, app.Bul("sefer", sefer)!);
+            var metin = Pt.PickupMetin(app, app.Bul("sefer", sefer)!);
             app.Dogrula(metin.Contains("\n08:20 Otel A (4 kişi)\n - Üçüncü 2 kişi\n - Birinci 2 kişi", StringComparison.Ordinal) && metin.Contains("\nİskelede buluşma (2 kişi)", StringComparison.Ordinal),
                 "Transfer metni noktaları ve rezervasyonları yazmalı: " + metin);
 
@@ -828,9 +827,9 @@ public static class PtTestler
             app.AyarYaz("sektor_tcmb_adres", $"http://127.0.0.1:{port}/kurlar/today.xml");
             try
             {
-                var kurlar = PV.TcmbCek(app);
+                var kurlar = Pt.TcmbCek(app);
                 yanit.Wait(TimeSpan.FromSeconds(5));
-                app.Dogrula(kurlar.Count == 3 && PV.Kur(app, "eur") == 48.1m && PV.Kur(app, "usd") == 41.2345m && PV.Kur(app, "gbp") == 55.5m
+                app.Dogrula(kurlar.Count == 3 && Pt.Kur(app, "eur") == 48.1m && Pt.Kur(app, "usd") == 41.2345m && Pt.Kur(app, "gbp") == 55.5m
                             && app.Ayar("sektor_kur_tarihi") == Tr.Bugun(), "EUR/USD/GBP kurları ve kur tarihi ayarlara yazılmalı.");
             }
             finally
@@ -858,7 +857,7 @@ public static class PtTestler
 
             var voucher = Oku("rezervasyon", rez, "voucher");
             app.Dogrula(voucher.Contains(r.Metin("rez_no")) && voucher.Contains("Lead guest") && voucher.Contains("Belge &lt;Yolcu&gt;")
-                        && voucher.Contains(app.GorunumAdi("tekne", tekne)) && voucher.Contains("08:45") && voucher.Contains(PV.Para(60, "eur")),
+                        && voucher.Contains(app.GorunumAdi("tekne", tekne)) && voucher.Contains("08:45") && voucher.Contains(Pt.Para(60, "eur")),
                 "Voucher rezervasyonun bilgilerini İngilizce göstermeli.");
             var manifesto = Oku("sefer", sefer, "manifesto");
             app.Dogrula(manifesto.Contains("ERIKSSON") && manifesto.Contains("L898902C3") && manifesto.Contains(s.Metin("sefer_no"))
@@ -873,7 +872,7 @@ public static class PtTestler
             });
             var c = app.Bul("charter", charter)!;
             var sozlesme = Oku("charter", charter, "charter-sozlesme");
-            app.Dogrula(sozlesme.Contains(c.Metin("sozlesme_no")) && sozlesme.Contains("Sözleşme Kiracısı") && sozlesme.Contains(PV.Para(7500, "eur"))
+            app.Dogrula(sozlesme.Contains(c.Metin("sozlesme_no")) && sozlesme.Contains("Sözleşme Kiracısı") && sozlesme.Contains(Pt.Para(7500, "eur"))
                         && sozlesme.Contains(Tr.TarihBicim(G(90))) && sozlesme.Contains("Kiraya veren"), "Charter sözleşmesi tarafları, süreyi, toplamı ve imzaları göstermeli.");
 
             var gunSonu = File.ReadAllText(DisaAktar.Pdf(app, KasaSayfasi.Rapor(app, Tr.Bugun()), "Test gün sonu"));

@@ -195,19 +195,17 @@ public static class Ui
 
     /// <summary>
     /// A table of text or element cells; numbers right-aligned where the column says so, an optional
-    /// totals row, the empty text, and the row-click callback (the callers name it four ways).
+    /// totals row, the empty text, and the row-click callback.
     /// </summary>
     public static TabloGorunumu Tablo(IEnumerable<TabloSutunu> sutunlar, IEnumerable<IEnumerable<object?>> satirlar,
-        IEnumerable<object?>? toplamSatiri = null, bool yigin = false, Action<int>? siraSec = null, string? bosYazi = null,
-        Action<int>? onTikla = null, Action<int>? onAction = null, Action<int>? onSatirTiklama = null, string? bosMesaj = null)
+        IEnumerable<object?>? toplamSatiri = null, bool yigin = false, Action<int>? siraSec = null, string? bosYazi = null)
     {
-        var tikla = siraSec ?? onTikla ?? onAction ?? onSatirTiklama;
         var sut = sutunlar.ToList();
         var liste = satirlar.Select(s => s.ToList()).ToList();
         var g = new TabloGorunumu();
         if (liste.Count == 0)
         {
-            g.Children.Add(Yazi(bosYazi ?? bosMesaj ?? "Kayıt yok.", true));
+            g.Children.Add(Yazi(bosYazi ?? "Kayıt yok.", true));
             return g;
         }
         if (yigin)
@@ -218,7 +216,7 @@ public static class Ui
                 var kart = new Border { BorderBrush = Brushes.LightGray, BorderThickness = new Thickness(0, 0, 0, 1), Padding = new Thickness(0, 4, 0, 4),
                     Child = TanimListesi(sut.Select((s, j) => (s.Baslik, (object)Oge(j < liste[i].Count ? liste[i][j] : null))).ToArray()) };
                 var sira = i;
-                if (tikla is not null) Tiklama.Bagla(kart, () => tikla(sira));
+                if (siraSec is not null) Tiklama.Bagla(kart, () => siraSec(sira));
                 dikey.Children.Add(kart);
             }
             g.Children.Add(dikey);
@@ -234,7 +232,7 @@ public static class Ui
                 BorderBrush = Brushes.LightGray, BorderThickness = new Thickness(0, 0, 0, 1) };
             Grid.SetColumnSpan(zemin, Math.Max(1, sut.Count));
             Hucre(g, zemin, r, 0);
-            if (!baslik && tikla is not null) Tiklama.Bagla(zemin, () => tikla(sira));
+            if (!baslik && siraSec is not null) Tiklama.Bagla(zemin, () => siraSec(sira));
             for (var j = 0; j < sut.Count && j < hucreler.Count; j++)
             {
                 var e = Oge(hucreler[j]);
@@ -287,10 +285,10 @@ public static class Ui
 
     public static MetinAlani UzunMetin(string etiket, string? deger = null, string? yer = null) => new(etiket, deger, yer, false, true, 0);
 
-    /// <summary>A number field; the minimum is named min or enMin by the callers.</summary>
+    /// <summary>A number field with its decimal digits and an optional minimum and maximum.</summary>
     public static SayiAlani Sayi(string? etiket, decimal? deger = null, int decimalDigit = 0, string? yer = null, bool zorunlu = false,
-        string? onEk = null, string? sonEk = null, decimal? min = null, decimal? maks = null, decimal? enMin = null) =>
-        new(etiket, deger, decimalDigit, yer, zorunlu, min ?? enMin, maks);
+        string? onEk = null, string? sonEk = null, decimal? min = null, decimal? maks = null) =>
+        new(etiket, deger, decimalDigit, yer, zorunlu, min, maks);
 
     public static TarihAlani Tarih(string? etiket, DateTime? deger = null, bool zorunlu = false) => new(etiket, deger, zorunlu);
 
