@@ -368,8 +368,8 @@ public static class CheckinSayfasi
         var mrz = Ui.UzunMetin("MRZ (okuyucu bu alana yazar)", null, "P<TUR…");
         // Okuyucu satırları "P<TURABC…" biçiminde, < karakteriyle yazar; sabit genişlikli
         // font, operatör ilk okumada kaçırdı mı diye satır satır sayısını gözle doğrulamasını kolaylaştırır.
-        ((Control)mrz.Kutu).FontFamily = new FontFamily("Consolas");
-        ((FrameworkElement)mrz.Kutu).MinHeight = 74;
+        mrz.Kutu.FontFamily = new FontFamily("Consolas");
+        mrz.Kutu.MinHeight = 74;
         // The reader may send lower case; upper-casing keeps the field consistent with the MRZ
         // alphabet check below.
         mrz.Kutu.CharacterCasing = CharacterCasing.Upper;
@@ -430,7 +430,7 @@ public static class CheckinSayfasi
             }
         };
         // Açılışta MRZ alanına odaklanılır; okuyucunun ilk karakteri doğru alana düşsün.
-        ((FrameworkElement)mrz).Loaded += (_, _) => mrz.Kutu.Focus();
+        mrz.Loaded += (_, _) => mrz.Kutu.Focus();
         return Ui.Dikey(12, Ui.Form(
                 (rez, AlanGenisligi.Geniş), (mrz, AlanGenisligi.Geniş)),
             Ui.Dikey(6, checkin, kvkk, hatali),
@@ -492,7 +492,7 @@ public static class CheckinSayfasi
             new object[] { "YOLCU VE MÜRETTEBAT LİSTESİ" },
             new object[] { "Tekne", tekne?.Metin("ad"), "Bayrak", tekne?.Metin("bayrak"), "Bağlama kütüğü", tekne?.Metin("ruhsat_no") },
             new object[] { "Sefer", sefer.Metin("sefer_no"), "Tarih", Tr.TarihBicim(sefer["tarih"]), "Kalkış", sefer.Metin("kalkis_saati"), "İskele", sefer.Metin("iskele") },
-            System.Array.Empty<object>(),
+            Array.Empty<object>(),
             new object[] { "YOLCULAR" },
             new object[] { "Sıra", "Soyad", "Ad", "Cinsiyet", "Doğum tarihi", "Uyruk", "Belge türü", "Belge no / TCKN" },
         };
@@ -507,7 +507,7 @@ public static class CheckinSayfasi
                 // TC kimlik belgesinde TCKN, yoksa belge no yazılır.
                 y.Metin("belge_turu") == "tc_kimlik" ? y.MetinVeyaNull("tckn") ?? y.Metin("belge_no") : y.Metin("belge_no"),
             });
-        satirlar.Add(System.Array.Empty<object>());
+        satirlar.Add(Array.Empty<object>());
         satirlar.Add(new object[] { "MÜRETTEBAT" });
         satirlar.Add(new object[] { "Sıra", "Görev", "Ad soyad", "TCKN", "Gemiadamı cüzdan no", "Yeterlik" });
         s = 0;
@@ -516,7 +516,7 @@ public static class CheckinSayfasi
         // Her satır sekiz sütuna tamamlanır.
         DisaAktar.Tablo(app, "manifesto-" + sefer.Metin("sefer_no"),
             "Manifesto", new[] { "Liman Başkanlığı", "", "", "", "", "", "", "" },
-            satirlar.Select(x => (IReadOnlyList<object>)Enumerable.Range(0, 8)
+            satirlar.Select(x => Enumerable.Range(0, 8)
                 .Select(k => k < x.Count ? x[k] : null).ToArray()));
     }
 

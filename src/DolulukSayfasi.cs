@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using GalvaTro;
 using CY.Arayuz;
 using CY.Veri;
 using static CY.Arayuz.Ui;
@@ -65,8 +64,8 @@ public static class DolulukSayfasi
             long sid = s.Id;
             var gorunum = new DockPanel { LastChildFill = true };
             var durumRozetBagi = SecimRozeti(app, "sefer", "durum", s["durum"]);
-            if (durumRozetBagi is FrameworkElement rozet) { rozet.VerticalAlignment = System.Windows.VerticalAlignment.Top; rozet.Margin = new(8, 0, 0, 0); }
-            DockPanel.SetDock(durumRozetBagi, System.Windows.Controls.Dock.Right);
+            if (durumRozetBagi is FrameworkElement rozet) { rozet.VerticalAlignment = VerticalAlignment.Top; rozet.Margin = new(8, 0, 0, 0); }
+            DockPanel.SetDock(durumRozetBagi, Dock.Right);
             gorunum.Children.Add(durumRozetBagi);
             gorunum.Children.Add(IkiSatir(s.Metin("kalkis_saati") + "  " + app.GorunumAdi("urun", s.Tam("urun_id")),
                 app.GorunumAdi("tekne", s.Tam("tekne_id")) + " · " + s.Metin("iskele")));
@@ -94,7 +93,7 @@ public static class DolulukSayfasi
                 var satir = new WrapPanel();
                 var etiket = Yazi(app.GorunumAdi("satis_kanali", k.KanalId) + ": " + k.Satilan + "/" + k.Gunluk, false, 12.5, false, false);
                 etiket.Margin = new(0, 0, 8, 2);
-                etiket.VerticalAlignment = System.Windows.VerticalAlignment.Center;
+                etiket.VerticalAlignment = VerticalAlignment.Center;
                 satir.Children.Add(etiket);
                 satir.Children.Add(k.Serbest ? Rozet("havuza döndü", "gri", true) : Rozet("bloke · release " + zaman, "mavi", true));
                 ic.Children.Add(satir);
@@ -178,7 +177,7 @@ public static class DolulukSayfasi
         // till are forced to empty at lines 198–199, whatever the hidden controls hold.
         bool odemeVar = app.Kimlik.RolIzinli(new[] { "operasyon", "satis" });
         var odeme = Sayi("Alınan ödeme", null, 2, null, false, null, null, 0, null);
-        var kasa = Secim("Ödeme kasası", new[] { new SecimOgesi(string.Empty, "Ödeme alınmadı") }.Concat(Pt.KasaListesi.Select(k => new SecimOgesi(k.Item1, k.Item2))), string.Empty);
+        var kasa = Secim("Ödeme kasası", new[] { new SecimOgesi(string.Empty, "Ödeme alınmadı") }.Concat(Pt.KasaListesi.Select(k => new SecimOgesi(k.Kod, k.Ad))), string.Empty);
         var alanlar = new List<(UIElement Eleman, AlanGenisligi Genislik)>
         {
             (sefer, AlanGenisligi.Tam),

@@ -120,7 +120,7 @@ public static class HavaIptaliSayfasi
                     // The empty option converts to 0, which is passed as null and means cancel
                     // every booking with no postponement.
                     var hedefId = Cevir.Tam(hedef.SeciliDeger);
-                    var (ertelenen, iptal) = Pt.HavaIptali(app, sid, hedefId == 0 ? (long?)null : hedefId);
+                    var (ertelenen, iptal) = Pt.HavaIptali(app, sid, hedefId == 0 ? null : hedefId);
                     app.Bildir("basari", $"Sefer hava muhalefeti nedeniyle iptal edildi: "
                         + $"{ertelenen} rezervasyon ertelendi, {iptal} rezervasyon iptal edildi. "
                         + "Aşağıdan yolculara ve kanallara mesaj gönderin.");

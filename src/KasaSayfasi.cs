@@ -60,7 +60,7 @@ public static class KasaSayfasi
             var girdi = Ui.Sayi(null, null, decimalDigit: 2);
             girdi.Width = 130;
             var fark = Ui.Yazi("—", muted: true, boyut: 13);
-            fark.HorizontalAlignment = System.Windows.HorizontalAlignment.Right;
+            fark.HorizontalAlignment = HorizontalAlignment.Right;
             // The balance is copied into a local so that each row's handler compares against its
             // own till. The handler only redraws the difference label and writes nothing.
             var bakiye = o.Bakiye;
@@ -78,7 +78,7 @@ public static class KasaSayfasi
             sayilan[o.Kasa] = girdi;
             // Users without write permission get the same row with null cells, so the Sayılan and
             // Fark columns stay in place but are empty.
-            sayimSatirlari.Add(new object[] { o.Ad, Pt.Para(o.Acilis, o.Doviz), Pt.Para(o.Giris, o.Doviz), Pt.Para(o.Cikis, o.Doviz), Ui.Kalin(Pt.Para(o.Bakiye, o.Doviz)), (object?)(yaz ? girdi : null), (object?)(yaz ? fark : null) });
+            sayimSatirlari.Add(new object[] { o.Ad, Pt.Para(o.Acilis, o.Doviz), Pt.Para(o.Giris, o.Doviz), Pt.Para(o.Cikis, o.Doviz), Ui.Kalin(Pt.Para(o.Bakiye, o.Doviz)), yaz ? girdi : null, yaz ? fark : null });
         }
         var sayimTablosu = Ui.Tablo(new List<TabloSutunu>
         {
@@ -253,7 +253,7 @@ public static class KasaSayfasi
         // Column indexes 1 to 4 are the amount columns. The closing balance is wrapped in ** for
         // bold in the document markup.
         y.Tablo(new[] { "Kasa", "Açılış", "Giriş", "Çıkış", "Kapanış" },
-            ozet.Select(o => (IReadOnlyList<string>)new[] { o.Ad, Pt.Para(o.Acilis, o.Doviz), Pt.Para(o.Giris, o.Doviz), Pt.Para(o.Cikis, o.Doviz), "**" + Pt.Para(o.Bakiye, o.Doviz) + "**" }).ToList(),
+            ozet.Select(o => new[] { o.Ad, Pt.Para(o.Acilis, o.Doviz), Pt.Para(o.Giris, o.Doviz), Pt.Para(o.Cikis, o.Doviz), "**" + Pt.Para(o.Bakiye, o.Doviz) + "**" }).ToList(),
             new[] { 1, 2, 3, 4 });
 
         y.Bolum("Hareketler");
@@ -264,7 +264,7 @@ public static class KasaSayfasi
         else
         {
             y.Tablo(new[] { "Saat", "No", "Kasa", "Tür", "Açıklama", "Giriş", "Çıkış" },
-                hareketler.Select(x => (IReadOnlyList<string>)new[]
+                hareketler.Select(x => new[]
                 {
                     Tr.AltMetin(x.Metin("tarih_saat"), 11, 5), x.Metin("islem_no"),
                     Pt.Kasalar.TryGetValue(x.Metin("kasa"), out var k) ? k : x.Metin("kasa"),

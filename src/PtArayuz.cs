@@ -86,7 +86,7 @@ public static class PtArayuz
                 new TabloSutunu("Kalan", Genislik: "Auto", Saga: true),
                 new TabloSutunu("Durum", Genislik: "Auto"),
             ],
-            belgeler.Select(b => (IEnumerable<object?>)new object?[] { b.Ad, Tr.TarihBicim(b.Tarih), b.Kalan + " gün", Ui.Rozet(Pt.BelgeDurumlari[b.Durum].Item1, Pt.BelgeDurumlari[b.Durum].Item2) }).ToList());
+            belgeler.Select(b => new object?[] { b.Ad, Tr.TarihBicim(b.Tarih), b.Kalan + " gün", Ui.Rozet(Pt.BelgeDurumlari[b.Durum].Ad, Pt.BelgeDurumlari[b.Durum].Sinif) }).ToList());
 
         return Ui.Bolum("Belge durumu", tablo);
     }
@@ -142,7 +142,7 @@ public static class PtArayuz
                     new TabloSutunu("Release", Genislik: "Auto"),
                     new TabloSutunu("Durum", Genislik: "Auto"),
                 ],
-                durum.Kontenjan.Select(k => (IEnumerable<object?>)new object?[]
+                durum.Kontenjan.Select(k => new object?[]
                 {
                     app.GorunumAdi("satis_kanali", k.KanalId),
                     k.Gunluk,
@@ -380,7 +380,7 @@ public static class PtArayuz
                 // sold of 50 gives 74. Zero capacity shows 0 so the division never runs on zero.
                 long doluluk = kapasite > 0 ? (long)Pt.Yuvarla(s.Tam("satilan_pax") / (decimal)kapasite * 100, 0) : 0;
                 long id = s.Id;
-                return (IEnumerable<object?>)new object?[]
+                return new object?[]
                 {
                     s.Metin("kalkis_saati"),
                     Ui.Baglanti(app.GorunumAdi("urun", s.Tam("urun_id")), () => Gezgin.Ac("sefer", id)),
@@ -391,7 +391,7 @@ public static class PtArayuz
                 };
             }).ToList(),
             yigin: true,
-            siraSec: (int i) => Gezgin.Ac("sefer", seferler[i].Id));
+            siraSec: i => Gezgin.Ac("sefer", seferler[i].Id));
     }
 
     /// <summary>Panel: bugün hareketli ya da bakiyeli kasaların tablosu.</summary>

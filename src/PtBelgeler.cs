@@ -175,7 +175,7 @@ namespace GalvaTro
                 int i = 0;
                 b.Tablo(new List<string>() {
                     "#", "Soyad", "Ad", "Cins.", "Doğum tarihi", "Uyruk", "Belge türü", "Belge no / TCKN"
-                }, Enumerable.ToList(Enumerable.Select<Kayit, IReadOnlyList<string>>(m.Yolcular, (Kayit y) => {
+                }, m.Yolcular.Select(y => {
                     // For Turkish ID cards the TCKN field wins and belge_no is the fallback; other
                     // document types always use belge_no.
                     var kimlik = y.Metin("belge_turu") == "tc_kimlik" ? (y.MetinVeyaNull("tckn") ?? y.Metin("belge_no")) : y.Metin("belge_no");
@@ -189,7 +189,7 @@ namespace GalvaTro
                         app.Goster("yolcu", "belge_turu", y["belge_turu"]),
                         y.Bool("anonimlestirildi") ? "anonim" : K(kimlik)
                     };
-                })), new List<int>() {
+                }).ToList(), new List<int>() {
                     0
                 });
             }
@@ -203,7 +203,7 @@ namespace GalvaTro
                 int j = 0;
                 b.Tablo(new List<string>() {
                     "#", "Görev", "Ad soyad", "TCKN", "Gemiadamı cüzdan no", "Yeterlik"
-                }, Enumerable.ToList(Enumerable.Select<Kayit, IReadOnlyList<string>>(m.Ekip, (Kayit p) => {
+                }, m.Ekip.Select(p => {
                     return new string[] {
                         (++j).ToString(Inv),
                         app.Goster("personel", "gorev", p["gorev"]),
@@ -212,15 +212,13 @@ namespace GalvaTro
                         K(p.Metin("gemiadami_cuzdan_no")),
                         K(p.Metin("yeterlik_derecesi"))
                     };
-                })), new List<int>() {
+                }).ToList(), new List<int>() {
                     0
                 });
             }
             if (m.Uyarilar.Count > 0)
             {
-                b.Not(string.Join("\n", Enumerable.Select(m.Uyarilar, (string x) => {
-                    return K(x);
-                })));
+                b.Not(string.Join("\n", m.Uyarilar.Select(x => K(x))));
             }
             // The data-protection note is printed on every list that gets this far.
             b.Not("Kişisel veriler 6698 sayılı KVKK kapsamında yalnızca yolcu listesi bildirimi amacıyla işlenmiştir.");
@@ -240,9 +238,7 @@ namespace GalvaTro
                 k.TanimTablosu(new List<(string, string)>() {
                     ("Sefer", "**" + K(Pt.SeferAdi(app, s)) + "**"),
                     ("İskele", K(s.Metin("iskele"))),
-                    ("Toplam", gruplar.Count + " nokta · " + Enumerable.Sum(gruplar, (Pt.PickupGrubu g) => {
-                        return g.Pax;
-                    }) + " kişi")
+                    ("Toplam", gruplar.Count + " nokta · " + gruplar.Sum(g => g.Pax) + " kişi")
                 }, 1);
             });
             // The header box is written before this check, so a trip with no active bookings still
@@ -443,9 +439,7 @@ namespace GalvaTro
             b.Kutu(hj("Koşullar", "Terms"), delegate (BelgeIcerigi k) {
                 // The terms are numbered from 1 using the index overload of Select, and joined
                 // with newlines into one paragraph.
-                k.Paragraf(string.Join("\n", Enumerable.Select(kosullar, (string x, int i) => {
-                    return (i + 1).ToString(Inv) + ". " + x;
-                })), Hiza.Iki, false);
+                k.Paragraf(string.Join("\n", kosullar.Select((x, i) => (i + 1).ToString(Inv) + ". " + x)), Hiza.Iki, false);
                 // The free-text note follows the terms, left-aligned, only when it is present.
                 if (!Cevir.Bos(c["not"]))
                 {

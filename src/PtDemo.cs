@@ -30,7 +30,7 @@ public static class PtDemo
         // Merges two records where the first one wins. A key already in agu is kept, and only the
         // keys it lacks are copied from agw. A trip's own fields therefore can never be
         // overwritten by the crew template. agu is changed in place and returned.
-        CY.Veri.Kayit Birlestir(CY.Veri.Kayit agu, CY.Veri.Kayit agw)
+        Kayit Birlestir(Kayit agu, Kayit agw)
         {
             foreach (var ahb in agw) { if (!agu.ContainsKey(ahb.Key)) agu[ahb.Key] = ahb.Value; }
             return agu;
@@ -429,7 +429,7 @@ public static class PtDemo
                     : k == 1 && Demo.Olasilik(50)
                     ? "opsiyon" : "kesin";
                 // A live option expires 20 hours from now. Only options get this extra field.
-                CY.Veri.Kayit? ek = durum == "opsiyon"
+                Kayit? ek = durum == "opsiyon"
                     ? new Kayit
                     {
                         ["opsiyon_bitis"] = Saat.Simdi.AddHours(20).ToString(
@@ -442,7 +442,7 @@ public static class PtDemo
                 var r = app.Bul("rezervasyon", id);
                 if (!rezUcret.TryGetValue(s.Id, out var l))
                 {
-                    rezUcret[s.Id] = l = new List<CY.Veri.Kayit>();
+                    rezUcret[s.Id] = l = new List<Kayit>();
                 }
                 l.Add(r);
                 // Teknede tahsil edilenlere kasa hareketi
@@ -607,7 +607,7 @@ public static class PtDemo
                 // The water-and-beer list is always built, so its two Demo.Sayi calls always run.
                 // For the card sale it is then replaced by photos and cocktails. Removing this
                 // apparently wasted list would shift the seeded values that follow.
-                var dl = new List<CY.Veri.Kayit>
+                var dl = new List<Kayit>
                 {
                     new()
                     {
@@ -620,7 +620,7 @@ public static class PtDemo
                     }
                 }; if (md == 1)
                 {
-                    dl = new List<CY.Veri.Kayit>
+                    dl = new List<Kayit>
                     {
                         new()
                         {
@@ -864,7 +864,7 @@ public static class PtDemo
 
         // Every save goes through the silent option. Rows for a document's line items can be
         // passed as kalem.
-        long Ekle(string tablo, CY.Veri.Kayit veri, IEnumerable<CY.Veri.Kayit>? kalem = null)
+        long Ekle(string tablo, Kayit veri, IEnumerable<Kayit>? kalem = null)
         {
             return app.Kaydet(
                 tablo, veri, null, kalem,
@@ -872,14 +872,14 @@ public static class PtDemo
         }
 
         // Updates only the given fields on an existing row, using the same silent option.
-        void Guncelle(string tablo, CY.Veri.Kayit veri, long kayitId)
+        void Guncelle(string tablo, Kayit veri, long kayitId)
         {
             app.Kaydet(
                 tablo, veri, kayitId, null,
                 KaydetSecenek.SessizSecenek);
         }
 
-        long Personel(string adSoyad, string gorev, CY.Veri.Kayit? ekAlanlar = null)
+        long Personel(string adSoyad, string gorev, Kayit? ekAlanlar = null)
         {
             // For the listed crew roles, crew book, competency and health report dates are
             // generated. Other roles get none of these.
@@ -945,7 +945,7 @@ public static class PtDemo
         // Creates one booking with a random lead passenger and pickup point, then adjusts it for
         // the channel. The passenger's nationality is stored in uyruklar against the new booking's
         // Id so that Yolcular can use it later.
-        long Rezervasyon(long seferId, string durum, long? kanal, CY.Veri.Kayit? ekAlanlar = null)
+        long Rezervasyon(long seferId, string durum, long? kanal, Kayit? ekAlanlar = null)
         {
             var (ad, ufj) = Demo.Sec(isimler);
             var (otelekn, pickup, pickupSaat) = Demo.Sec(noktalar);
@@ -1003,7 +1003,7 @@ public static class PtDemo
 
         // Records a cash collection for a booking. With no amount given, the booking's full gross
         // amount is used. A zero or negative amount records nothing.
-        void TeknedeTahsilat(CY.Veri.Kayit rez, string zaman, decimal? brzit = null)
+        void TeknedeTahsilat(Kayit rez, string zaman, decimal? brzit = null)
         {
             decimal tutar = brzit != null
             ? brzit.Value
@@ -1030,7 +1030,7 @@ public static class PtDemo
 
         // Creates one passenger per adult, child and infant counted on the booking, in that order,
         // so the first passenger is always an adult when there is at least one adult.
-        void Yolcular(CY.Veri.Kayit rez, bool checkin)
+        void Yolcular(Kayit rez, bool checkin)
         {
             // Bookings made outside Rezervasyon have no stored nationality and are treated as
             // Turkish.
@@ -1081,7 +1081,7 @@ public static class PtDemo
 
         // Writes one cash movement. Extra fields are applied last, so they can override the date,
         // till, type or amount.
-        void Kasa(string zaman, string kasa, string tur, decimal tutar, CY.Veri.Kayit? ekAlanlar = null)
+        void Kasa(string zaman, string kasa, string tur, decimal tutar, Kayit? ekAlanlar = null)
         {
             var hareket = new Kayit
             {

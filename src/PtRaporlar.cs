@@ -17,7 +17,7 @@ public static class PtRaporlar
     /// <summary>Dönem seçim çubuğu: iki tarih alanı + düğme. Gönderilen
     /// fonksiyon ek parametreleri (seçim vb.) doldurur, ardından sayfa yeniden yüklenir.</summary>
     private static UIElement DonemCubugu(SayfaBaglami b, string bas, string bit, string dugme,
-        string simge, Action<System.Collections.Generic.Dictionary<string, string>>? ekParametre = null, params UIElement[] ekler)
+        string simge, Action<Dictionary<string, string>>? ekParametre = null, params UIElement[] ekler)
     {
         var iki = Ui.Tarih("Dönem başı", Tr.TarihCoz(bas));
         var iki2 = Ui.Tarih("Dönem sonu", Tr.TarihCoz(bit));
@@ -377,7 +377,7 @@ public static class PtRaporlar
             new TabloSutunu("Hak edilen prim", true), new TabloSutunu("Ödenen", true), new TabloSutunu("Kalan", true),
         }, satirlar, bosYazi: "Primli satış personeli yok.");
         var icerik = Ui.Dikey(16, cubuk,
-            Ui.Kart(satirlar.Count > 0 ? (UIElement)tablo : Ui.Bos("Primli satış personeli yok.", "kullanici"), "Satıcı (PR) primleri"),
+            Ui.Kart(satirlar.Count > 0 ? tablo : Ui.Bos("Primli satış personeli yok.", "kullanici"), "Satıcı (PR) primleri"),
             Ui.Ipucu("Prim = kesin ve check-in rezervasyonların brüt TL karşılığı × prim oranı; no-show ve iptaller dahil edilmez. Ödemeler kasa hareketlerinde \"Personel ödemesi\" türüyle izlenir."));
 
         var sayfa = new SayfaIcerigi(icerik) { AltBaslik = $"{Tr.TarihBicim(bas)} – {Tr.TarihBicim(bit)}" };

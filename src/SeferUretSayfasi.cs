@@ -16,7 +16,7 @@ public static class SeferUretSayfasi
 	private static readonly System.Globalization.CultureInfo Inv
 		= System.Globalization.CultureInfo.InvariantCulture;
 
-	public static object Ciz(CY.Veri.Uygulama app, SayfaBaglami b)
+	public static object Ciz(Uygulama app, SayfaBaglami b)
 	{
 		var kapasiteTaban = 1;
 
@@ -24,7 +24,7 @@ public static class SeferUretSayfasi
 		var tekneler = app.Listele("tekne", new Kosul { ["aktif"] = 1 }, "ad ASC");
 		var kaptanlar = app.Listele("personel", new Kosul { ["aktif"] = 1, ["gorev"] = new[] { "kaptan", "ikinci_kaptan" } }, "ad_soyad ASC");
 		if (urunler.Count == 0 || tekneler.Count == 0)
-			return Ui.Kart((UIElement)Ui.Bos("Önce en az bir tekne ve günlük tur ürünü tanımlayın.", "gemi", Ui.Yatay(8,
+			return Ui.Kart(Ui.Bos("Önce en az bir tekne ve günlük tur ürünü tanımlayın.", "gemi", Ui.Yatay(8,
 					Ui.Buton("Tekneler", "ikincil", "gemi", () => Gezgin.Liste("tekne")),
 					Ui.Buton("Turlar", "ikincil", "liste", () => Gezgin.Liste("urun")))));
 
@@ -44,7 +44,7 @@ public static class SeferUretSayfasi
 		// reversed range is swapped instead of being rejected.
 		if (string.CompareOrdinal(bit, bas) < 0) (bas, bit) = (bit, bas);
 
-		var gunler = Pt.Metin(b.Al("gunler")).Split(',', System.StringSplitOptions.RemoveEmptyEntries | System.StringSplitOptions.TrimEntries)
+		var gunler = Pt.Metin(b.Al("gunler")).Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)
 			.Where(g => Pt.Gunler.Any(x => x.Kod == g)).Distinct().ToList();
 		// Reorders the chosen days into the Pt.Gunler order, so the list and the checkboxes follow
 		// the week order whatever the query string held. Unknown keys and duplicates were already
@@ -108,7 +108,7 @@ public static class SeferUretSayfasi
 			b.Parametreler["kaptan"] = kaptanSec.SeciliDeger; b.Parametreler["durum"] = durumSec.SeciliDeger;
 			b.Yenile(); });
 
-		var icerik = Ui.Dikey(16, Ui.Kart((UIElement)Ui.Dikey(12, form, Ui.Yatay(8, onizle)), "Sefer planı"));
+		var icerik = Ui.Dikey(16, Ui.Kart(Ui.Dikey(12, form, Ui.Yatay(8, onizle)), "Sefer planı"));
 		// Warns for critical documents whose date falls on or before the last day of the range.
 		// Ordinal comparison works because both values use the ISO date form.
 		foreach (var no in Pt.TekneBelgeListesi(tekne, bas).Where(x => Pt.KritikBelgeler.Contains(x.Alan) && string.CompareOrdinal(x.Tarih, bit) <= 0))
@@ -116,7 +116,7 @@ public static class SeferUretSayfasi
 
 		if (plan.Count == 0)
 		{
-			icerik.Children.Add(Ui.Kart((UIElement)Ui.Bos("Seçilen aralıkta sefer günü yok.", "takvim")));
+			icerik.Children.Add(Ui.Kart(Ui.Bos("Seçilen aralıkta sefer günü yok.", "takvim")));
 			return new SayfaIcerigi(icerik) { AltBaslik = Tr.TarihBicim(bas) + " – " + Tr.TarihBicim(bit) };
 		}
 
@@ -132,7 +132,7 @@ public static class SeferUretSayfasi
 
 		var durumAd = new Dictionary<string, (string Ad, string Renk)> { ["yeni"] = ("Oluşturulacak", "yesil"), ["mevcut"] = ("Zaten var", "gri"), ["charter"] = ("Charter çakışması", "kirmizi") };
 		var tablo = Ui.Tablo([new("Tarih"), new("Gün"), new("Kalkış"), new("Durum"), new("Not", false, "3*")],
-			plan.Select(p => new object?[] { Tr.TarihBicim(p.Tarih), Tr.GunAdi(Tr.IsoGun(Tr.TarihCoz(p.Tarih) ?? CY.Veri.Saat.Bugun)),
+			plan.Select(p => new object?[] { Tr.TarihBicim(p.Tarih), Tr.GunAdi(Tr.IsoGun(Tr.TarihCoz(p.Tarih) ?? Saat.Bugun)),
 				saat.Length > 0 ? saat : "—", Ui.Rozet(durumAd[p.Durum].Ad, durumAd[p.Durum].Renk), p.Not }).ToList());
 		UIElement? kaydet = null;
 		if (yeni > 0 && app.Kimlik.Izin("sefer", "yaz"))
@@ -158,7 +158,7 @@ public static class SeferUretSayfasi
 					app.Bildir("basari", $"{olusan} sefer oluşturuldu" + (hesap.Count - olusan is > 0 and var atlanan ? $", {atlanan} gün atlandı (mevcut / charter)" : "") + ".");
 				})) return;
 				KayitIslemleri.Duyur("sefer", 0); Gezgin.Liste("sefer", new { urun_id = urunId }); });
-		icerik.Children.Add(Ui.Kart((UIElement)tablo, "Önizleme · " + urun.Metin("ad") + " · " + tekne.Metin("ad"), kaydet));
+		icerik.Children.Add(Ui.Kart(tablo, "Önizleme · " + urun.Metin("ad") + " · " + tekne.Metin("ad"), kaydet));
 		icerik.Children.Add(PtArayuz.Not("Fiyat her seferin tarihini kapsayan fiyat döneminden (yoksa üründen) alınır. Aynı tur, tekne, gün ve saatte sefer varsa atlanır; tekne o gün charter sözleşmesindeyse sefer açılmaz. En fazla 6 aylık aralık üretilir."));
 		return new SayfaIcerigi(icerik) { AltBaslik = Tr.TarihBicim(bas) + " – " + Tr.TarihBicim(bit) };
 	}
