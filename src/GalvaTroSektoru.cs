@@ -299,10 +299,10 @@ public sealed class GalvaTroSektoru : ArayuzSektoru
 
         yield return new EkranSenaryosu("sayfa-doluluk-yarin", "s:doluluk",
             new { tarih = Tr.TarihEkle(Tr.Bugun(), 1, "day") });
-        var gbat = app.Listele("urun", new Kosul { ["kategori"] = "gun_batimi" }, "id ASC", 1).FirstOrDefault();
-        if (gbat != null)
+        var gunBatimi = app.Listele("urun", new Kosul { ["kategori"] = "gun_batimi" }, "id ASC", 1).FirstOrDefault();
+        if (gunBatimi != null)
             yield return new EkranSenaryosu("sayfa-sefer-uret-onizleme", "s:sefer-uret",
-                new { urun = gbat.Id, tekne = gbat.Tam("tekne_id"),
+                new { urun = gunBatimi.Id, tekne = gunBatimi.Tam("tekne_id"),
                       bas = Tr.TarihEkle(Tr.Bugun(), 7, "day"),
                       bit = Tr.TarihEkle(Tr.Bugun(), 27, "day"), gunler = "sal,per,cmt" });
         yield return new EkranSenaryosu("sayfa-kasa-dun", "s:kasa",

@@ -85,8 +85,8 @@ public static partial class Pt
         var doviz = urun?.MetinVeyaNull("doviz") ?? "eur";
         if (donem is not null)
         {
-            var dd = donem.Metin("doviz");
-            return new Fiyat(donem.Ondalik("yetiskin_fiyat"), donem.Ondalik("cocuk_fiyat"), donem.Ondalik("bebek_fiyat"), dd.Length > 0 ? dd : doviz, donem.Metin("donem_adi"));
+            var donemDoviz = donem.Metin("doviz");
+            return new Fiyat(donem.Ondalik("yetiskin_fiyat"), donem.Ondalik("cocuk_fiyat"), donem.Ondalik("bebek_fiyat"), donemDoviz.Length > 0 ? donemDoviz : doviz, donem.Metin("donem_adi"));
         }
         return new Fiyat(urun?.Ondalik("yetiskin_fiyat") ?? 0, urun?.Ondalik("cocuk_fiyat") ?? 0, urun?.Ondalik("bebek_fiyat") ?? 0, doviz, "Ürün fiyatı");
     }

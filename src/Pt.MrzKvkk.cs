@@ -83,8 +83,8 @@ public static partial class Pt
         }
         var sonuc = new MrzSonuc();
         string docRaw, dobRaw, expRaw, personal;
-        char sexCheck;
-        List<(string Alan, string Ham, char Kon)> ktl;
+        char sexChar;
+        List<(string Alan, string Ham, char Kon)> kontroller;
 
         if (satirlar.Count == 2 && satirlar[0].Length == 44 && satirlar[1].Length == 44)
         {
@@ -96,10 +96,10 @@ public static partial class Pt
             docRaw = l2[..9];
             sonuc.Uyruk = l2.Substring(10, 3).TrimEnd('<');
             dobRaw = l2.Substring(13, 6);
-            sexCheck = l2[20];
+            sexChar = l2[20];
             expRaw = l2.Substring(21, 6);
             personal = l2.Substring(28, 14);
-            ktl = [("Belge no", docRaw, l2[9]), ("Doğum tarihi", dobRaw, l2[19]), ("Geçerlilik tarihi", expRaw, l2[27]),
+            kontroller = [("Belge no", docRaw, l2[9]), ("Doğum tarihi", dobRaw, l2[19]), ("Geçerlilik tarihi", expRaw, l2[27]),
                    ("Kişisel no", personal, l2[42]), ("Genel kontrol", l2[..10] + l2.Substring(13, 7) + l2.Substring(21, 22), l2[43])];
             // A personal-number field that starts with 11 digits is taken as a TCKN candidate.
             var tck = Regex.Match(personal.TrimStart('<'), @"^\d{11}");
@@ -114,17 +114,17 @@ public static partial class Pt
             docRaw = l1.Substring(5, 9);
             var optData = l1.Substring(15, 15);
             dobRaw = l2[..6];
-            sexCheck = l2[7];
+            sexChar = l2[7];
             expRaw = l2.Substring(8, 6);
             sonuc.Uyruk = l2.Substring(15, 3).TrimEnd('<');
             (sonuc.Soyad, sonuc.Ad) = MrzIsim(l3);
-            ktl = [("Belge no", docRaw, l1[14]), ("Doğum tarihi", dobRaw, l2[6]), ("Geçerlilik tarihi", expRaw, l2[14]),
+            kontroller = [("Belge no", docRaw, l1[14]), ("Doğum tarihi", dobRaw, l2[6]), ("Geçerlilik tarihi", expRaw, l2[14]),
                    ("Genel kontrol", l1.Substring(5, 25) + l2[..7] + l2.Substring(8, 7) + l2.Substring(18, 11), l2[29])];
-            var urun = l1.Substring(2, 3);
+            var ulke = l1.Substring(2, 3);
             var tck = Regex.Match(optData, @"\d{11}");
             // An 11-digit TCKN is taken only from Turkish cards.
-            if (urun == "TUR" && tck.Success) sonuc.Tckn = tck.Value;
-            sonuc.BelgeTuru = urun == "TUR" && l1[0] == 'I' ? "tc_kimlik" : "diger";
+            if (ulke == "TUR" && tck.Success) sonuc.Tckn = tck.Value;
+            sonuc.BelgeTuru = ulke == "TUR" && l1[0] == 'I' ? "tc_kimlik" : "diger";
         }
         else
         {
@@ -135,9 +135,9 @@ public static partial class Pt
         sonuc.BelgeNo = docRaw.TrimEnd('<');
         sonuc.DogumTarihi = MrzTarih(dobRaw, true);
         sonuc.Gecerlilik = MrzTarih(expRaw, false);
-        sonuc.Cinsiyet = sexCheck == 'M' ? "e" : sexCheck == 'F' ? "k" : null;
+        sonuc.Cinsiyet = sexChar == 'M' ? "e" : sexChar == 'F' ? "k" : null;
 
-        foreach (var (alan, alanHam, kon) in ktl)
+        foreach (var (alan, alanHam, kon) in kontroller)
         {
             // A filler check digit '<' counts as 0. Any other non-digit never matches.
             var beklenen = kon == '<' ? 0 : (kon >= '0' && kon <= '9') ? kon - '0' : -1;

@@ -87,10 +87,10 @@ public static partial class Pt
         {
             var tarih = Tr.TarihEkle(bas, i)!;
             if (gunler.Count > 0 && !gunler.Contains(GunKodu(tarih))) continue;
-            var kosul = "SELECT `sefer_no` FROM `sefer` WHERE `urun_id` = ? AND `tekne_id` = ? AND `tarih` = ? AND `durum` NOT IN (?, ?)";
+            var sql = "SELECT `sefer_no` FROM `sefer` WHERE `urun_id` = ? AND `tekne_id` = ? AND `tarih` = ? AND `durum` NOT IN (?, ?)";
             var b = new List<object?> { urunId, tekneId, tarih, "iptal_hava", "iptal_diger" };
-            if (saat.Length > 0) { kosul += " AND `kalkis_saati` = ?"; b.Add(saat); }
-            var varMi = app.Db.DegerMetin(kosul + " LIMIT 1", b.ToArray());
+            if (saat.Length > 0) { sql += " AND `kalkis_saati` = ?"; b.Add(saat); }
+            var varMi = app.Db.DegerMetin(sql + " LIMIT 1", b.ToArray());
             // A charter is checked only when no trip already exists that day.
             var cakisma = varMi is null ? CharterCakisma(app, tekneId, tarih, Tr.TarihEkle(tarih, 1)!, null) : null;
             plan.Add(new PlanGunu(tarih, varMi is not null ? "mevcut" : cakisma is not null ? "charter" : "yeni", varMi is not null ? "Zaten var: " + varMi : cakisma is not null ? "Charter: " + cakisma : string.Empty));

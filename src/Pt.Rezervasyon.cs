@@ -17,11 +17,6 @@ public static partial class Pt
         var sefer = r["sefer_id"].Bos() ? null : app.Bul("sefer", r.Tam("sefer_id"));
         if (sefer is null) throw new Hata("Sefer seçin.");
         var rol = Rol(app);
-        long yetiskin, cocuk, bebek, pax;
-        string durum;
-        Kayit? kanal;
-        decimal brut;
-        bool noShowUcretsiz;
 
         if (rol == "acente")
         {
@@ -62,12 +57,12 @@ public static partial class Pt
         if (r["doviz"].Bos()) r["doviz"] = sefer.MetinVeyaNull("doviz") ?? "eur";
         // Negative counts are clamped to 0 before pax is computed.
         foreach (var a in new[] { "yetiskin", "cocuk", "bebek" }) r[a] = Math.Max(0, r.Tam(a));
-        yetiskin = r.Tam("yetiskin");
-        cocuk = r.Tam("cocuk");
-        bebek = r.Tam("bebek");
-        pax = yetiskin + cocuk + bebek;
+        var yetiskin = r.Tam("yetiskin");
+        var cocuk = r.Tam("cocuk");
+        var bebek = r.Tam("bebek");
+        var pax = yetiskin + cocuk + bebek;
         if (pax < 1) throw new Hata("Rezervasyonda en az bir yolcu olmalı.");
-        durum = r.MetinVeyaNull("durum") ?? "kesin";
+        var durum = r.MetinVeyaNull("durum") ?? "kesin";
 
         // Dolu sefere sessizce yazılan rezervasyon overbooking demek.
         if (Aktif.Contains(durum))
@@ -81,8 +76,8 @@ public static partial class Pt
                 if (SeferKapali.Contains(sefer.Metin("durum"))) throw new Hata("Seçilen sefer satışa kapalı (" + app.Goster("sefer", "durum", sefer["durum"]!) + ").");
                 // The booking's own current seats are excluded through eski.Id, so an edit is not
                 // counted against itself.
-                var izinli2 = IzinliPax(app, sefer, r.Tam("satis_kanali_id") == 0 ? null : r.Tam("satis_kanali_id"), eski?.Id);
-                if (pax > izinli2) throw new Hata($"Kapasite / kanal kontenjanı yetersiz: bu satış için kalan koltuk {izinli2}, istenen {pax}.");
+                var izinli = IzinliPax(app, sefer, r.Tam("satis_kanali_id") == 0 ? null : r.Tam("satis_kanali_id"), eski?.Id);
+                if (pax > izinli) throw new Hata($"Kapasite / kanal kontenjanı yetersiz: bu satış için kalan koltuk {izinli}, istenen {pax}.");
             }
             if (durum == "opsiyon" && r["opsiyon_bitis"].Bos())
             {
@@ -94,12 +89,12 @@ public static partial class Pt
             }
         }
 
-        kanal = r["satis_kanali_id"].Bos() ? null : app.Bul("satis_kanali", r.Tam("satis_kanali_id"));
+        var kanal = r["satis_kanali_id"].Bos() ? null : app.Bul("satis_kanali", r.Tam("satis_kanali_id"));
         // Who collects payment defaults from the channel's collection model. Without a channel,
         // the boat collects.
         if (r["tahsil_eden"].Bos()) r["tahsil_eden"] = kanal?.Metin("tahsilat_modeli") == "kanal_tahsil" ? "kanal" : "tekne";
-        brut = yetiskin * r.Ondalik("yetiskin_fiyat") + cocuk * r.Ondalik("cocuk_fiyat") + bebek * r.Ondalik("bebek_fiyat");
-        noShowUcretsiz = durum == "no_show" && !app.SektorAyarBool("noshow_ucretli", true);
+        var brut = yetiskin * r.Ondalik("yetiskin_fiyat") + cocuk * r.Ondalik("cocuk_fiyat") + bebek * r.Ondalik("bebek_fiyat");
+        var noShowUcretsiz = durum == "no_show" && !app.SektorAyarBool("noshow_ucretli", true);
         r["ucretsiz"] = noShowUcretsiz ? 1 : 0;
         // The discount can bring net down to 0 but never below it.
         var brutNet = noShowUcretsiz ? 0m : Math.Max(0m, brut - r.Ondalik("indirim"));
@@ -161,14 +156,14 @@ public static partial class Pt
         var firma = app.Ayar("firma_adi", "GalvaTro") ?? "GalvaTro";
         var dilEn = (r.MetinVeyaNull("dil") ?? "tr") == "en";
         var adUrun = dilEn ? (urun?.MetinVeyaNull("ad_en") ?? urun?.Metin("ad") ?? string.Empty) : urun?.Metin("ad") ?? string.Empty;
-        var piki = r["pickup_noktasi"].Bos() ? string.Empty : (dilEn ? "Pick-up: " : "Alınış: ") + r.Metin("pickup_noktasi") + (r["pickup_saati"].Bos() ? string.Empty : " " + r.Metin("pickup_saati")) + "\n";
+        var pickup = r["pickup_noktasi"].Bos() ? string.Empty : (dilEn ? "Pick-up: " : "Alınış: ") + r.Metin("pickup_noktasi") + (r["pickup_saati"].Bos() ? string.Empty : " " + r.Metin("pickup_saati")) + "\n";
         var odeme = r.Metin("tahsil_eden") == "kanal" ? string.Empty : (dilEn ? "Amount due on board: " : "Teknede ödenecek: ") + Para(r["teknede_tahsil"], r.Metin("doviz")) + "\n";
         var tarih = Tr.TarihBicim(sefer?["tarih"]) + " " + sefer?.Metin("kalkis_saati");
         var tekne = app.GorunumAdi("tekne", sefer?.Tam("tekne_id") ?? 0);
         var iskele = sefer?.Metin("iskele") ?? string.Empty;
         if (dilEn)
-            return $"Dear {r.Metin("lider_yolcu")},\nYour booking {r.Metin("rez_no")} is confirmed.\n{adUrun} — {tarih}\nBoat: {tekne} · Pier: {iskele}\nGuests: {r.Tam("pax")}\n{piki}{odeme}{firma}";
-        return $"Sayın {r.Metin("lider_yolcu")},\n{r.Metin("rez_no")} numaralı rezervasyonunuz onaylandı.\n{adUrun} — {tarih}\nTekne: {tekne} · İskele: {iskele}\nKişi: {r.Tam("pax")}\n{piki}{odeme}{firma}";
+            return $"Dear {r.Metin("lider_yolcu")},\nYour booking {r.Metin("rez_no")} is confirmed.\n{adUrun} — {tarih}\nBoat: {tekne} · Pier: {iskele}\nGuests: {r.Tam("pax")}\n{pickup}{odeme}{firma}";
+        return $"Sayın {r.Metin("lider_yolcu")},\n{r.Metin("rez_no")} numaralı rezervasyonunuz onaylandı.\n{adUrun} — {tarih}\nTekne: {tekne} · İskele: {iskele}\nKişi: {r.Tam("pax")}\n{pickup}{odeme}{firma}";
     }
 
     // ---------- Yolcu ----------

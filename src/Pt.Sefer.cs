@@ -82,12 +82,12 @@ public static partial class Pt
         if (urun is not null && !s["tarih"].Bos())
         {
             Fiyat? fiyat = null; // fiyat yalnız bir kez çekilir
-            foreach (var (alan, sure) in new[] { ("yetiskin_fiyat", "yetiskin"), ("cocuk_fiyat", "cocuk"), ("bebek_fiyat", "bebek") })
+            foreach (var (alan, tip) in new[] { ("yetiskin_fiyat", "yetiskin"), ("cocuk_fiyat", "cocuk"), ("bebek_fiyat", "bebek") })
                 if (s[alan].NullVeyaBos())
                 {
                     // The price is looked up only once, and only if some price field is blank.
                     fiyat ??= FiyatBul(app, urun.Id, Gun(s["tarih"]));
-                    s[alan] = sure == "yetiskin" ? fiyat.Yetiskin : sure == "cocuk" ? fiyat.Cocuk : fiyat.Bebek;
+                    s[alan] = tip == "yetiskin" ? fiyat.Yetiskin : tip == "cocuk" ? fiyat.Cocuk : fiyat.Bebek;
                     if (s["doviz"].Bos()) s["doviz"] = fiyat.Doviz;
                 }
         }

@@ -225,23 +225,23 @@ public static class PtArayuz
             Ui.Istatistik("Kanal komisyonu", Pt.Para(r["komisyon_tutari"], dv), "yuzde", "mor"),
         ];
 
-        Yigin b = Ui.Dikey(10, Ui.Izgara(istatistikler, bolme: 2));
+        Yigin icerik = Ui.Dikey(10, Ui.Izgara(istatistikler, bolme: 2));
 
         if (sefer is not null)
         {
             // Remaining seats are clamped at 0 for the same overbooking reason as on the
             // dashboard.
-            b.Children.Add(Ui.Ipucu("Sefer: " + Pt.SeferAdi(app, sefer) + " · kalan koltuk " + Math.Max(0, sefer.Tam("kapasite") - sefer.Tam("satilan_pax"))));
+            icerik.Children.Add(Ui.Ipucu("Sefer: " + Pt.SeferAdi(app, sefer) + " · kalan koltuk " + Math.Max(0, sefer.Tam("kapasite") - sefer.Tam("satilan_pax"))));
         }
         if (!Cevir.Bos(r["onceki_sefer_id"]))
         {
-            b.Children.Add(Ui.Uyari("Bu rezervasyon hava muhalefeti nedeniyle " + Pt.SeferAdi(app, app.Bul("sefer", r.Tam("onceki_sefer_id"))) + " seferinden ertelendi.", "bilgi"));
+            icerik.Children.Add(Ui.Uyari("Bu rezervasyon hava muhalefeti nedeniyle " + Pt.SeferAdi(app, app.Bul("sefer", r.Tam("onceki_sefer_id"))) + " seferinden ertelendi.", "bilgi"));
         }
         // The refund warning needs both a cancelled status and a positive refund amount. A
         // cancelled booking with nothing to refund shows no warning.
         if (Pt.Iptal.Contains(r.Metin("durum")) && r.Ondalik("iade_tutari") > 0)
         {
-            b.Children.Add(Ui.Uyari("İade edilecek tutar: " + Pt.Para(r["iade_tutari"], dv) + ". İade ödemesi Kasa › Kasa hareketleri ekranından \"İade\" olarak işlenir.", "uyari"));
+            icerik.Children.Add(Ui.Uyari("İade edilecek tutar: " + Pt.Para(r["iade_tutari"], dv) + ". İade ödemesi Kasa › Kasa hareketleri ekranından \"İade\" olarak işlenir.", "uyari"));
         }
 
         List<UIElement> dugmeler = [];
@@ -279,10 +279,10 @@ public static class PtArayuz
         // The button strip is added only when at least one button passed its permission checks.
         if (dugmeler.Count > 0)
         {
-            b.Children.Add(Dugmeler(dugmeler));
+            icerik.Children.Add(Dugmeler(dugmeler));
         }
 
-        return Ui.Bolum("Özet", b);
+        return Ui.Bolum("Özet", icerik);
     }
 
     /// <summary>Charter detayı: ödeme planı, broker komisyonu, depozito/APA özeti.</summary>
