@@ -230,10 +230,10 @@ public static class CheckinSayfasi
             string seciliMetin = Pt.Metin(b.Al("rez"));
             // The previous selection is kept only if it is still a valid choice. Otherwise the
             // first booking is used, so the selection is never empty while options exist.
-            string ad = rezSecenek.Any(x => x.Deger == seciliMetin) ? seciliMetin : rezSecenek[0].Deger;
+            string seciliRez = rezSecenek.Any(x => x.Deger == seciliMetin) ? seciliMetin : rezSecenek[0].Deger;
             icerik.Children.Add(Ui.Izgara([
-                Ui.Kart(MrzFormu(app, b, sefer, rezSecenek, ad, islem, RezBul), "Kimlik / pasaport okut"),
-                Ui.Kart(ElleForm(app, b, rezSecenek, ad, islem, RezBul), "Elle yolcu ekle"),
+                Ui.Kart(MrzFormu(app, b, sefer, rezSecenek, seciliRez, islem, RezBul), "Kimlik / pasaport okut"),
+                Ui.Kart(ElleForm(app, b, rezSecenek, seciliRez, islem, RezBul), "Elle yolcu ekle"),
             ], 2));
         }
         else if (kesinler.Count == 0)

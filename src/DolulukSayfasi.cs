@@ -26,8 +26,8 @@ public static class DolulukSayfasi
 
         var seferler = app.Listele("sefer", new Kosul { ["tarih"] = tarih }, "kalkis_saati ASC, id ASC");
         string seciliMetin = Pt.Metin(b.Al("sefer"));
-        // A non-numeric or empty departure parameter becomes 0. No departure has that id, so line
-        // 112 picks the first sellable one.
+        // A non-numeric or empty departure parameter becomes 0. No departure has that id, so the
+        // quick-sale form below falls back to the first sellable one.
         long secili = Cevir.SayisalMi(seciliMetin) ? Cevir.Tam(seciliMetin) : 0;
         var kanallar = app.Listele("satis_kanali", izinliKanallar is null ? new Kosul { ["aktif"] = 1 } : new Kosul { ["id"] = izinliKanallar }, "unvan ASC");
 
@@ -174,7 +174,7 @@ public static class DolulukSayfasi
         var pickupSaat = Metin("Pick-up saati", null, "SS:DD");
         var durum = Secim("Durum", [new("kesin", "Kesin"), new("opsiyon", "Opsiyon (24 saat)")], "kesin");
         // Only operations and sales roles see the payment fields. For everyone else the amount and
-        // till are forced to empty at lines 198–199, whatever the hidden controls hold.
+        // till are forced to empty when the booking is saved, whatever the hidden controls hold.
         bool odemeVar = app.Kimlik.RolIzinli(new[] { "operasyon", "satis" });
         var odeme = Sayi("Alınan ödeme", null, 2, null, false, null, null, 0, null);
         var kasa = Secim("Ödeme kasası", new[] { new SecimOgesi(string.Empty, "Ödeme alınmadı") }.Concat(Pt.KasaListesi.Select(k => new SecimOgesi(k.Kod, k.Ad))), string.Empty);

@@ -35,9 +35,9 @@ public static class HavaIptaliSayfasi
         if (sefer.Metin("durum") == "iptal_hava") return Sonuc(app, sefer, seferAd);
         if (sefer.Metin("durum") is "tamamlandi" or "iptal_diger")
         {
-            var sid2 = sefer.Id;
+            var sid = sefer.Id;
             return Ui.Kart(Ui.Bos("Bu sefer tamamlanmış ya da iptal edilmiş; hava iptali yapılamaz.", "uyari",
-                Ui.Buton("Sefere dön", "ikincil", "geri", () => Gezgin.Ac("sefer", sid2))));
+                Ui.Buton("Sefere dön", "ikincil", "geri", () => Gezgin.Ac("sefer", sid))));
         }
 
         // The preview uses the money already collected (tahsil_edilen), not the gross amount,
@@ -53,16 +53,16 @@ public static class HavaIptaliSayfasi
         var hedefler = new List<SecimOgesi>();
         // Candidates are capped at 60, ordered by date and departure time, so the earliest open
         // trips are listed first.
-        foreach (var h2 in app.Listele("sefer", new Kosul
+        foreach (var aday in app.Listele("sefer", new Kosul
         {
             ["tarih >="] = Tr.Bugun(), ["id !="] = sefer.Id, ["durum not in"] = Pt.SeferKapali
         }, orderBy: "tarih ASC, kalkis_saati ASC", limit: 60))
         {
             // The pool figure beside each candidate is only a hint. The real capacity and channel
             // quota checks run inside Pt.HavaIptali for each booking.
-            var d = Pt.SeferDurum(app, h2, null);
-            hedefler.Add(new SecimOgesi(h2.Id.ToString(Inv),
-                Pt.SeferAdi(app, h2) + $" (havuz {d.Havuz})"));
+            var d = Pt.SeferDurum(app, aday, null);
+            hedefler.Add(new SecimOgesi(aday.Id.ToString(Inv),
+                Pt.SeferAdi(app, aday) + $" (havuz {d.Havuz})"));
         }
 
         var icerik = Ui.Dikey(16,
@@ -107,7 +107,7 @@ public static class HavaIptaliSayfasi
             // The id is copied out before the lambda so the button handler captures a plain value
             // instead of the record.
             var sid = sefer.Id;
-            var by = Ui.Buton("Hava iptalini uygula", "tehlike", "uyari", () =>
+            var uygula = Ui.Buton("Hava iptalini uygula", "tehlike", "uyari", () =>
             {
                 if (PtArayuz.Dene(app, () =>
                 {
@@ -137,7 +137,7 @@ public static class HavaIptaliSayfasi
             });
             icerik.Children.Add(Ui.Kart(Ui.Dikey(12,
                 Ui.Form((hedef, AlanGenisligi.Yari), (onay, AlanGenisligi.Yari)),
-                Ui.Yatay(8, by),
+                Ui.Yatay(8, uygula),
                 PtArayuz.Not("Erteleme seçilirse her rezervasyon için hedef seferde kapasite ve kanal kontenjanı "
                     + "yeniden denetlenir; koltuğu yetmeyenler iptal edilir. İptal edilen rezervasyonlarda komisyon "
                     + "sıfırlanır, iade tutarı tahsil edilen tutardır (kanalın tahsil ettiği tutar kanal bakiyesinden düşer).")),
@@ -211,9 +211,9 @@ public static class HavaIptaliSayfasi
         // Cancelled bookings stay on this trip with status iptal_hava. Postponed ones are
         // collected separately, and concatenating the two keeps the table rows aligned with
         // etkilenen[i] for navigation.
-        var dv = app.Listele("rezervasyon", new Kosul { ["sefer_id"] = sefer.Id, ["durum"] = "iptal_hava" });
+        var iptaller = app.Listele("rezervasyon", new Kosul { ["sefer_id"] = sefer.Id, ["durum"] = "iptal_hava" });
         // Ertelenen rezervasyonlar artık yeni seferdedir; onceki_sefer_id ile bulunurlar
-        var etkilenen = dv.Concat(app.Listele("rezervasyon", new Kosul { ["onceki_sefer_id"] = sefer.Id })).ToList();
+        var etkilenen = iptaller.Concat(app.Listele("rezervasyon", new Kosul { ["onceki_sefer_id"] = sefer.Id })).ToList();
         var iade = new List<(string, decimal)>();
         var kanalGruplari = new List<(long, List<Kayit>)>();
         var tablo = new List<object[]>();
@@ -271,17 +271,17 @@ public static class HavaIptaliSayfasi
             }, tablo, siraSec: i => Gezgin.Ac("rezervasyon", etkilenen[i].Id)), "Yolcular"));
 
         var kanalTablo = new List<object[]>();
-        foreach (var (kid, kicinde) in kanalGruplari)
+        foreach (var (kid, kanalRezleri) in kanalGruplari)
         {
             var kanal = app.Bul("satis_kanali", kid);
             // A channel id whose record cannot be found is skipped, so its bookings still appear
             // in the passenger table but get no channel row.
             if (kanal == null) continue;
-            var mesaj = Pt.Wa(kanal.Metin("telefon"), Pt.KanalIptalMesaji(app, kanal, sefer, kicinde));
+            var mesaj = Pt.Wa(kanal.Metin("telefon"), Pt.KanalIptalMesaji(app, kanal, sefer, kanalRezleri));
             kanalTablo.Add(new object[]
             {
-                kanal.Metin("unvan"), app.Goster("satis_kanali", "tur", kanal["tur"]), kicinde.Count,
-                kicinde.Sum(r => r.Tam("pax")),
+                kanal.Metin("unvan"), app.Goster("satis_kanali", "tur", kanal["tur"]), kanalRezleri.Count,
+                kanalRezleri.Sum(r => r.Tam("pax")),
                 mesaj == null ? Ui.Yazi("telefon yok", true) : PtArayuz.WhatsApp("WhatsApp", mesaj)
             });
         }

@@ -71,9 +71,9 @@ public static class KasaSayfasi
                 // leading "+". For example, a count of 1,250.00 against a balance of 1,200.00
                 // shows +50.00 in the danger colour, and any nonzero difference is coloured the
                 // same way.
-                var fk = Pt.Yuvarla(girdi.Deger.Value - bakiye);
-                fark.Text = (fk > 0 ? "+" : "") + Tr.SayiBicim(fk);
-                fark.SetResourceReference(System.Windows.Controls.TextBlock.ForegroundProperty, fk == 0 ? "OkBrush" : "DangerBrush");
+                var farkTutari = Pt.Yuvarla(girdi.Deger.Value - bakiye);
+                fark.Text = (farkTutari > 0 ? "+" : "") + Tr.SayiBicim(farkTutari);
+                fark.SetResourceReference(System.Windows.Controls.TextBlock.ForegroundProperty, farkTutari == 0 ? "OkBrush" : "DangerBrush");
             };
             sayilan[o.Kasa] = girdi;
             // Users without write permission get the same row with null cells, so the Sayılan and
@@ -92,8 +92,8 @@ public static class KasaSayfasi
         {
             // A stored count with no difference entries is shown as "no difference". Any entry at
             // all switches the banner to the warning style.
-            var ayniFark = sayim.Fark.Count == 0;
-            sayimIcerik.Children.Add(Ui.Uyari("Bu günün sayımı yapıldı: " + sayim.Zaman + " · " + sayim.Kullanici + (ayniFark ? " · fark yok." : " · sayım farkı işlendi."), ayniFark ? "basari" : "uyari"));
+            var farkYok = sayim.Fark.Count == 0;
+            sayimIcerik.Children.Add(Ui.Uyari("Bu günün sayımı yapıldı: " + sayim.Zaman + " · " + sayim.Kullanici + (farkYok ? " · fark yok." : " · sayım farkı işlendi."), farkYok ? "basari" : "uyari"));
         }
         sayimIcerik.Children.Add(sayimTablosu);
         if (yaz)
@@ -131,7 +131,7 @@ public static class KasaSayfasi
                 kurlar[dvKodu] = alan;
             }
             var kurTarihi = app.SektorAyarMetin("kur_tarihi", "");
-            var kurKartii = Ui.Dikey(12,
+            var kurKarti = Ui.Dikey(12,
                 Ui.Form((kurlar["eur"], AlanGenisligi.UcteBir), (kurlar["usd"], AlanGenisligi.UcteBir), (kurlar["gbp"], AlanGenisligi.UcteBir)),
                 Ui.Yatay(8,
                     Ui.Buton("Kurları kaydet", "ikincil", "kaydet", delegate
@@ -183,7 +183,7 @@ public static class KasaSayfasi
                     });
                 })),
                 PtArayuz.Not("İki hareket oluşur: kaynak kasadan çıkış ve hedef kasaya giriş, aynı bağlı işlem numarasıyla. Kur farkı TCMB kuruna göre hesaplanır."));
-            icerik.Children.Add(Ui.Izgara(new UIElement[] { Ui.Kart(kurKartii, "Döviz kurları"), Ui.Kart(bozdurCubugu, "Döviz bozdurma") }, 2, 16, 380));
+            icerik.Children.Add(Ui.Izgara(new UIElement[] { Ui.Kart(kurKarti, "Döviz kurları"), Ui.Kart(bozdurCubugu, "Döviz bozdurma") }, 2, 16, 380));
         }
 
         UIElement hareketTablosu = hareketler.Count > 0

@@ -19,21 +19,21 @@ public static class PtRaporlar
     private static UIElement DonemCubugu(SayfaBaglami b, string bas, string bit, string dugme,
         string simge, Action<Dictionary<string, string>>? ekParametre = null, params UIElement[] ekler)
     {
-        var iki = Ui.Tarih("Dönem başı", Tr.TarihCoz(bas));
-        var iki2 = Ui.Tarih("Dönem sonu", Tr.TarihCoz(bit));
-        iki.Width = 170; iki2.Width = 170;
+        var basTarih = Ui.Tarih("Dönem başı", Tr.TarihCoz(bas));
+        var bitTarih = Ui.Tarih("Dönem sonu", Tr.TarihCoz(bit));
+        basTarih.Width = 170; bitTarih.Width = 170;
         var goster = Ui.Buton(dugme, "ikincil", simge, () =>
         {
             // An empty date field stores null, and Pt.TarihAralik then supplies the page's
             // default.
-            b.Parametreler["bas"] = iki.Deger?.ToString("yyyy-MM-dd", Inv);
-            b.Parametreler["bit"] = iki2.Deger?.ToString("yyyy-MM-dd", Inv);
+            b.Parametreler["bas"] = basTarih.Deger?.ToString("yyyy-MM-dd", Inv);
+            b.Parametreler["bit"] = bitTarih.Deger?.ToString("yyyy-MM-dd", Inv);
             // Extra parameters are written before the reload so that the reload reads them.
             ekParametre?.Invoke(b.Parametreler);
             b.Yenile();
         });
         goster.VerticalAlignment = VerticalAlignment.Bottom;
-        var y = Ui.Yatay(10, iki, iki2);
+        var y = Ui.Yatay(10, basTarih, bitTarih);
         foreach (var e in ekler) y.Children.Add(e);
         y.Children.Add(goster);
         return Ui.Kart(y);
@@ -181,7 +181,7 @@ public static class PtRaporlar
     /// Builds everything the statement needs in one pass so the screen and the PDF show the same
     /// numbers; bookings are limited to the Pt.Gelir statuses and sorted by trip date then id.
     /// </summary>
-    private static Mutabakatv MutabakatVerisi(Uygulama app, Kayit kanal, string bas, string bit)
+    private static MutabakatVerileri MutabakatVerisi(Uygulama app, Kayit kanal, string bas, string bit)
     {
         var rezler = app.Listele("rezervasyon", new Kosul
         {
@@ -209,10 +209,10 @@ public static class PtRaporlar
         var donemOzet = Pt.KanalOzet(app, kanal.Id, bas, bit);
         // Null bounds ask for the all-time summary, shown beside the period balance.
         var genelBak = Pt.KanalOzet(app, kanal.Id, null, null).Bakiye;
-        return new Mutabakatv(rezler, dovizler, donemOzet, genelBak);
+        return new MutabakatVerileri(rezler, dovizler, donemOzet, genelBak);
     }
 
-    private sealed record Mutabakatv(List<Kayit> Rezler, List<DovizToplami> Dovizler, Pt.KanalOzeti Ozet, decimal GenelBakiye);
+    private sealed record MutabakatVerileri(List<Kayit> Rezler, List<DovizToplami> Dovizler, Pt.KanalOzeti Ozet, decimal GenelBakiye);
 
     /// <summary>
     /// Recomputes the data when the PDF is requested, so the file reflects the database at export
@@ -276,44 +276,43 @@ public static class PtRaporlar
 
         var tekneler = Pt.TekneKarlilik(app, bas, bit);
         var kurEur = Pt.Kur(app, "eur");
-        // Running totals for the footer row: expEur is ticket brut, expArt extras, expToplam fuel,
-        // expTop labour, expTop2 other costs.
-        decimal expEur = 0, expArt = 0, expTop = 0, expTop2 = 0, expNet = 0, expToplam = 0, expKom = 0, expCharter = 0;
+        // Running totals for the footer row.
+        decimal toplamBilet = 0, toplamEkstra = 0, toplamEmek = 0, toplamDiger = 0, toplamNet = 0, toplamYakit = 0, toplamKomisyon = 0, toplamCharter = 0;
         var satirlar = new List<object[]>();
         var disa = new List<IReadOnlyList<object>>();
         foreach (var k in tekneler)
         {
             decimal yakit = k.GiderTuru("yakit");
-            decimal emekC = k.GiderTuru("yevmiye") + k.GiderTuru("prim");
+            decimal emek = k.GiderTuru("yevmiye") + k.GiderTuru("prim");
             // Other costs are whatever remains after fuel and labour, so a new expense type lands
             // here automatically.
-            decimal digerC = k.Gider - yakit - emekC;
-            expEur += k.Bilet; expKom += k.Komisyon; expCharter += k.CharterGelir; expArt += k.Ekstra; expNet += k.Net;
-            expToplam += yakit; expTop += emekC; expTop2 += digerC;
+            decimal diger = k.Gider - yakit - emek;
+            toplamBilet += k.Bilet; toplamKomisyon += k.Komisyon; toplamCharter += k.CharterGelir; toplamEkstra += k.Ekstra; toplamNet += k.Net;
+            toplamYakit += yakit; toplamEmek += emek; toplamDiger += diger;
             // Cost per pax is shown only when pax is positive, which avoids dividing by zero.
-            var pb = k.Pax > 0 ? Tr.ParaBicim(k.Gider / k.Pax, "₺") : "—";
+            var paxBasi = k.Pax > 0 ? Tr.ParaBicim(k.Gider / k.Pax, "₺") : "—";
             // Profit per job divides by trips plus charters; a boat with neither shows a dash.
-            var ij = k.Sefer + k.Charter > 0 ? Tr.ParaBicim(k.Net / Math.Max(1, k.Sefer + k.Charter), "₺") : "—";
+            var isBasi = k.Sefer + k.Charter > 0 ? Tr.ParaBicim(k.Net / Math.Max(1, k.Sefer + k.Charter), "₺") : "—";
             satirlar.Add(new object[]
             {
                 k.Ad, $"{k.Sefer} / {k.Charter}", k.Pax, Tr.ParaBicim(k.Bilet, "₺"), Tr.ParaBicim(k.Komisyon, "₺"),
                 Tr.ParaBicim(k.CharterGelir, "₺"), Tr.ParaBicim(k.Ekstra, "₺"),
-                Tr.ParaBicim(yakit, "₺"), Tr.ParaBicim(emekC, "₺"), Tr.ParaBicim(digerC, "₺"),
-                Ui.IkiSatir(Tr.ParaBicim(k.Net, "₺"), Pt.Para(k.Net / kurEur, "eur"), true), pb, ij,
+                Tr.ParaBicim(yakit, "₺"), Tr.ParaBicim(emek, "₺"), Tr.ParaBicim(diger, "₺"),
+                Ui.IkiSatir(Tr.ParaBicim(k.Net, "₺"), Pt.Para(k.Net / kurEur, "eur"), true), paxBasi, isBasi,
             });
             disa.Add(new object[]
             {
                 k.Ad, k.Sefer, k.Charter, k.Pax, k.Bilet, k.Komisyon,
-                k.CharterGelir, k.Ekstra, yakit, emekC, digerC, k.Net, Pt.Yuvarla(k.Net / kurEur, 2),
+                k.CharterGelir, k.Ekstra, yakit, emek, diger, k.Net, Pt.Yuvarla(k.Net / kurEur, 2),
             });
         }
 
         object[] toplam =
         {
             Ui.Kalin("Toplam"), string.Empty, string.Empty,
-            Tr.ParaBicim(expEur, "₺"), Tr.ParaBicim(expKom, "₺"), Tr.ParaBicim(expCharter, "₺"), Tr.ParaBicim(expArt, "₺"),
-            Tr.ParaBicim(expToplam, "₺"), Tr.ParaBicim(expTop, "₺"), Tr.ParaBicim(expTop2, "₺"),
-            Ui.IkiSatir(Tr.ParaBicim(expNet, "₺"), Pt.Para(expNet / kurEur, "eur"), true), string.Empty, string.Empty,
+            Tr.ParaBicim(toplamBilet, "₺"), Tr.ParaBicim(toplamKomisyon, "₺"), Tr.ParaBicim(toplamCharter, "₺"), Tr.ParaBicim(toplamEkstra, "₺"),
+            Tr.ParaBicim(toplamYakit, "₺"), Tr.ParaBicim(toplamEmek, "₺"), Tr.ParaBicim(toplamDiger, "₺"),
+            Ui.IkiSatir(Tr.ParaBicim(toplamNet, "₺"), Pt.Para(toplamNet / kurEur, "eur"), true), string.Empty, string.Empty,
         };
         var tablo = Ui.Tablo(new[]
         {

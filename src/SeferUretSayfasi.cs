@@ -111,8 +111,8 @@ public static class SeferUretSayfasi
 		var icerik = Ui.Dikey(16, Ui.Kart(Ui.Dikey(12, form, Ui.Yatay(8, onizle)), "Sefer planı"));
 		// Warns for critical documents whose date falls on or before the last day of the range.
 		// Ordinal comparison works because both values use the ISO date form.
-		foreach (var no in Pt.TekneBelgeListesi(tekne, bas).Where(x => Pt.KritikBelgeler.Contains(x.Alan) && string.CompareOrdinal(x.Tarih, bit) <= 0))
-			icerik.Children.Add(Ui.Uyari(tekne.Metin("ad") + ": " + no.Ad + " " + Tr.TarihBicim(no.Tarih) + " tarihinde bitiyor; bu tarihten sonraki seferlerden önce yenileyin.", "uyari"));
+		foreach (var belge in Pt.TekneBelgeListesi(tekne, bas).Where(x => Pt.KritikBelgeler.Contains(x.Alan) && string.CompareOrdinal(x.Tarih, bit) <= 0))
+			icerik.Children.Add(Ui.Uyari(tekne.Metin("ad") + ": " + belge.Ad + " " + Tr.TarihBicim(belge.Tarih) + " tarihinde bitiyor; bu tarihten sonraki seferlerden önce yenileyin.", "uyari"));
 
 		if (plan.Count == 0)
 		{
