@@ -27,13 +27,13 @@ public static class PtDemo
 
     public static void Yukle(Uygulama app)
     {
-        // Merges two records where the first one wins. A key already in agu is kept, and only the
-        // keys it lacks are copied from agw. A trip's own fields therefore can never be
-        // overwritten by the crew template. agu is changed in place and returned.
-        Kayit Birlestir(Kayit agu, Kayit agw)
+        // Merges two records where the first one wins. A key already in hedef is kept, and only the
+        // keys it lacks are copied from kaynak. A trip's own fields therefore can never be
+        // overwritten by the crew template. hedef is changed in place and returned.
+        Kayit Birlestir(Kayit hedef, Kayit kaynak)
         {
-            foreach (var ahb in agw) { if (!agu.ContainsKey(ahb.Key)) agu[ahb.Key] = ahb.Value; }
-            return agu;
+            foreach (var alan in kaynak) { if (!hedef.ContainsKey(alan.Key)) hedef[alan.Key] = alan.Value; }
+            return hedef;
         }
 
         // The fixed seed makes every later Demo call (names, counts, probabilities, choices)
@@ -61,7 +61,7 @@ public static class PtDemo
         var kAcenteKullanici = app.KullaniciOlustur("Okan Tuna (Likya Seyahat)", "acente@demo.local", "Demo1234", "acente");
 
         // Filo
-        long fethiyeTinaKorfezi = Ekle("tekne", new Kayit
+        long tKaptanAli = Ekle("tekne", new Kayit
         {
             ["ad"] = "Kaptan Ali 3", ["tur"] = "gunluk_tur", ["bayrak"] = "Türk",
             ["bagli_liman"] = "Fethiye", ["ruhsat_no"] = "FTH-1287",
@@ -77,7 +77,7 @@ public static class PtDemo
         // The document dates on each boat mix far-off, near and already passed offsets. For
         // example, one boat's life raft date is G(-6) and another's fire extinguisher date is
         // G(12), so both expired and soon-to-expire states exist in the data.
-        long olu_deniz = Ekle("tekne", new Kayit
+        long tYildizGulu = Ekle("tekne", new Kayit
         {
             ["ad"] = "Yıldız Gülü", ["tur"] = "gunluk_tur", ["bayrak"] = "Türk",
             ["bagli_liman"] = "Fethiye", ["ruhsat_no"] = "FTH-0944",
@@ -89,7 +89,7 @@ public static class PtDemo
             ["can_sali_bitis"] = G(-6), ["yangin_tupu_bitis"] = G(120),
             ["mavi_kart_son_bosaltma"] = G(-5), ["aktif"] = 1
         });
-        long goceneklerBasi = Ekle("tekne", new Kayit
+        long tDenizYildizi = Ekle("tekne", new Kayit
         {
             ["ad"] = "Deniz Yıldızı", ["tur"] = "gulet", ["bayrak"] = "Türk",
             ["bagli_liman"] = "Göcek", ["ruhsat_no"] = "GCK-0412",
@@ -102,7 +102,7 @@ public static class PtDemo
             ["mavi_kart_son_bosaltma"] = G(-9), ["aktif"] = 1,
             ["not"] = "6 kabin (2 master, 3 çift kişilik, 1 twin), klima, jeneratör, deniz oyuncakları."
         });
-        long fethiyeMarina = Ekle("tekne", new Kayit
+        long tMaviRuzgar = Ekle("tekne", new Kayit
         {
             ["ad"] = "Mavi Rüzgar", ["tur"] = "motoryat", ["bayrak"] = "Türk",
             ["bagli_liman"] = "Fethiye", ["ruhsat_no"] = "FTH-2210",
@@ -143,7 +143,7 @@ public static class PtDemo
         long urun12Ada = Ekle("urun", new Kayit
         {
             ["ad"] = "12 Adalar Tekne Turu", ["ad_en"] = "12 Islands Boat Trip",
-            ["kategori"] = "gunluk_tur", ["tekne_id"] = fethiyeTinaKorfezi,
+            ["kategori"] = "gunluk_tur", ["tekne_id"] = tKaptanAli,
             ["kalkis_saati"] = "10:30", ["donus_saati"] = "17:30",
             ["iskele"] = "Fethiye Belediye İskelesi",
             ["rota"] = "Yassıca Adaları – Akvaryum Koyu – Kızılada – Tersane Adası – Göbün Koyu (5 yüzme molası)",
@@ -153,7 +153,7 @@ public static class PtDemo
         long urunOludeniz = Ekle("urun", new Kayit
         {
             ["ad"] = "Ölüdeniz – Kelebekler Vadisi Turu", ["ad_en"] = "Oludeniz & Butterfly Valley Boat Trip",
-            ["kategori"] = "gunluk_tur", ["tekne_id"] = olu_deniz,
+            ["kategori"] = "gunluk_tur", ["tekne_id"] = tYildizGulu,
             ["kalkis_saati"] = "10:00", ["donus_saati"] = "17:00",
             ["iskele"] = "Ölüdeniz Belcekız İskelesi",
             ["rota"] = "Mavi Mağara – Kelebekler Vadisi – Soğuk Su Koyu – Deve Plajı – St. Nicholas Adası",
@@ -163,7 +163,7 @@ public static class PtDemo
         long urunGunBatimi = Ekle("urun", new Kayit
         {
             ["ad"] = "Gün Batımı Turu", ["ad_en"] = "Sunset Cruise",
-            ["kategori"] = "gun_batimi", ["tekne_id"] = olu_deniz,
+            ["kategori"] = "gun_batimi", ["tekne_id"] = tYildizGulu,
             ["kalkis_saati"] = "18:00", ["donus_saati"] = "20:30",
             ["iskele"] = "Fethiye Belediye İskelesi",
             ["rota"] = "Fethiye Körfezi – Şövalye Adası – Kızılada feneri",
@@ -173,7 +173,7 @@ public static class PtDemo
         Ekle("urun", new Kayit
         {
             ["ad"] = "Özel Tekne Turu (tüm tekne, günlük)", ["ad_en"] = "Private Boat Trip (whole boat)",
-            ["kategori"] = "ozel_tur", ["tekne_id"] = fethiyeMarina,
+            ["kategori"] = "ozel_tur", ["tekne_id"] = tMaviRuzgar,
             ["kalkis_saati"] = "10:00", ["donus_saati"] = "18:00", ["iskele"] = "Fethiye Marina",
             ["doviz"] = "eur", ["yetiskin_fiyat"] = 1300, ["cocuk_fiyat"] = 0, ["aktif"] = 1
         });
@@ -227,19 +227,19 @@ public static class PtDemo
         // per-person prices. This boat's two periods meet at G(20) and G(21).
         Ekle("fiyat_donemi", new Kayit
         {
-            ["donem_adi"] = "Sonbahar sezonu", ["tekne_id"] = goceneklerBasi,
+            ["donem_adi"] = "Sonbahar sezonu", ["tekne_id"] = tDenizYildizi,
             ["baslangic"] = G(-60), ["bitis"] = G(20), ["doviz"] = "eur",
             ["gunluk_kiralama"] = 1600, ["haftalik_kiralama"] = 9800, ["min_gun"] = 3
         });
         Ekle("fiyat_donemi", new Kayit
         {
-            ["donem_adi"] = "Kış ve erken bahar", ["tekne_id"] = goceneklerBasi,
+            ["donem_adi"] = "Kış ve erken bahar", ["tekne_id"] = tDenizYildizi,
             ["baslangic"] = G(21), ["bitis"] = G(200), ["doviz"] = "eur",
             ["gunluk_kiralama"] = 1200, ["haftalik_kiralama"] = 7000, ["min_gun"] = 3
         });
         Ekle("fiyat_donemi", new Kayit
         {
-            ["donem_adi"] = "Sonbahar sezonu", ["tekne_id"] = fethiyeMarina,
+            ["donem_adi"] = "Sonbahar sezonu", ["tekne_id"] = tMaviRuzgar,
             ["baslangic"] = G(-60), ["bitis"] = G(60), ["doviz"] = "eur",
             ["gunluk_kiralama"] = 1300, ["haftalik_kiralama"] = 8400, ["min_gun"] = 1
         });
@@ -331,7 +331,7 @@ public static class PtDemo
             seferler.Add(new DemoSefer(Ekle("sefer", Birlestir(new Kayit
             {
                 ["tarih"] = G(gun), ["urun_id"] = urun12Ada,
-                ["tekne_id"] = fethiyeTinaKorfezi, ["durum"] = "satista"
+                ["tekne_id"] = tKaptanAli, ["durum"] = "satista"
             }, EkipA())), gun, "A"));
         }
         foreach (int gun in new[] { 5, 2, 0, -2, -6, -13, -20 })
@@ -339,7 +339,7 @@ public static class PtDemo
             seferler.Add(new DemoSefer(Ekle("sefer", Birlestir(new Kayit
             {
                 ["tarih"] = G(gun), ["urun_id"] = urunOludeniz,
-                ["tekne_id"] = olu_deniz, ["durum"] = "satista"
+                ["tekne_id"] = tYildizGulu, ["durum"] = "satista"
             }, EkipB())), gun, "B"));
         }
         // The sunset trips reuse the second boat and crew but cap capacity at 60 of the boat's 80
@@ -349,7 +349,7 @@ public static class PtDemo
             seferler.Add(new DemoSefer(Ekle("sefer", Birlestir(new Kayit
             {
                 ["tarih"] = G(gun), ["urun_id"] = urunGunBatimi,
-                ["tekne_id"] = olu_deniz, ["durum"] = "satista", ["kapasite"] = 60
+                ["tekne_id"] = tYildizGulu, ["durum"] = "satista", ["kapasite"] = 60
             }, EkipB())), gun, "C"));
         }
         // The trips are put in date order, oldest first, with Id as the tiebreak. Engine hours
@@ -440,21 +440,21 @@ public static class PtDemo
                 // The booking is read back after saving because fields such as tahsil_eden,
                 // brut_tutar and rez_no come from the stored record, not from the values sent.
                 var r = app.Bul("rezervasyon", id);
-                if (!rezUcret.TryGetValue(s.Id, out var l))
+                if (!rezUcret.TryGetValue(s.Id, out var rezler))
                 {
-                    rezUcret[s.Id] = l = new List<Kayit>();
+                    rezUcret[s.Id] = rezler = new List<Kayit>();
                 }
-                l.Add(r);
+                rezler.Add(r);
                 // Teknede tahsil edilenlere kasa hareketi
-                var kr = app.Bul("sefer", s.Id);
+                var sefer = app.Bul("sefer", s.Id);
                 // A checked-in booking collected on board is paid in full at the trip's departure
                 // time, with 10:00 used when the trip has no departure time. For today's and
                 // future trips, only the first booking gets a deposit of half its gross amount,
                 // dated one day ago. For example, a gross of 75 gives a deposit of 37.50.
                 if (r.Metin("tahsil_eden") == "tekne" && durum == "check_in")
                 {
-                    TeknedeTahsilat(r, kr.Metin("tarih") + " " +
-                    (kr.MetinVeyaNull("kalkis_saati") ?? "10:00") + ":00",
+                    TeknedeTahsilat(r, sefer.Metin("tarih") + " " +
+                    (sefer.MetinVeyaNull("kalkis_saati") ?? "10:00") + ":00",
                     null);
                 }
                 else if (r.Metin("tahsil_eden") == "tekne" && s.Gun >= 0 && k == 0)
@@ -506,34 +506,34 @@ public static class PtDemo
 
         // Geçmiş seferlerin kapanışı, motor saatleri ve yakıt giderleri
         var motor = new Dictionary<long, decimal>
-            { [fethiyeTinaKorfezi] = 4150m, [olu_deniz] = 6320m };
+            { [tKaptanAli] = 4150m, [tYildizGulu] = 6320m };
 
         foreach (var s in seferler)
         {
             // Only past trips are closed. Today's and future trips keep the status "satista".
             if (s.Gun >= 0) { continue; }
-            var r = app.Bul("sefer", s.Id);
-            long tid = r.Tam("tekne_id");
+            var sefer = app.Bul("sefer", s.Id);
+            long tekneId = sefer.Tam("tekne_id");
             // Trip length in engine hours is 2.5 for sunset trips and 6.5 otherwise. It sets the
             // end reading, which is also the next start reading for the same boat.
-            var sa = s.Tur == "C" ? 2.5m : 6.5m;
+            var sure = s.Tur == "C" ? 2.5m : 6.5m;
             Guncelle("sefer", new Kayit
             {
                 ["durum"] = "tamamlandi",
-                ["motor_saati_bas"] = motor[tid],
-                ["motor_saati_bit"] = motor[tid] + sa,
+                ["motor_saati_bas"] = motor[tekneId],
+                ["motor_saati_bit"] = motor[tekneId] + sure,
                 ["liman_bildirimi"] = 1,
-                ["liman_bildirim_zamani"] = r.Metin("tarih") + " "
-                    + Tr.AltMetin(r.Metin("kalkis_saati"), 0, 5) + ":00"
+                ["liman_bildirim_zamani"] = sefer.Metin("tarih") + " "
+                    + Tr.AltMetin(sefer.Metin("kalkis_saati"), 0, 5) + ":00"
             }, s.Id);
-            motor[tid] += sa;
+            motor[tekneId] += sure;
             // The fuel litres per closed trip depend on the trip type: 165–200 for A, 130–160 for
             // B and 50–65 for C. The price is a fixed 51.40 TRY per litre.
             long lit = s.Tur == "A" ? Demo.Sayi(165, 200) : s.Tur == "B"
                 ? Demo.Sayi(130, 160) : Demo.Sayi(50, 65);
             Ekle("gider", new Kayit
             {
-                ["tarih"] = r["tarih"], ["tur"] = "yakit", ["sefer_id"] = s.Id,
+                ["tarih"] = sefer["tarih"], ["tur"] = "yakit", ["sefer_id"] = s.Id,
                 ["litre"] = lit, ["birim_fiyat"] = 51.40m, ["doviz"] = "try",
                 ["tedarikci"] = "Marina akaryakıt", ["odendi"] = 1
             });
@@ -550,37 +550,37 @@ public static class PtDemo
         });
 
         // Diğer giderler
-        var crtpz = new Kayit[]
+        var giderler = new Kayit[]
         {
-            new() { ["tarih"] = G(-20), ["tur"] = "bakim", ["tekne_id"] = fethiyeTinaKorfezi,
+            new() { ["tarih"] = G(-20), ["tur"] = "bakim", ["tekne_id"] = tKaptanAli,
                 ["tutar"] = 18500, ["tedarikci"] = "Fethiye Tekne Servis", ["odendi"] = 1,
                 ["aciklama"] = "Motor bakımı, yağ ve filtre değişimi" },
-            new() { ["tarih"] = G(-35), ["tur"] = "bakim", ["tekne_id"] = olu_deniz,
+            new() { ["tarih"] = G(-35), ["tur"] = "bakim", ["tekne_id"] = tYildizGulu,
                 ["tutar"] = 9800, ["tedarikci"] = "Fethiye Tekne Servis", ["odendi"] = 1,
                 ["aciklama"] = "Pervane ve şaft kontrolü" },
-            new() { ["tarih"] = G(-50), ["tur"] = "sigorta", ["tekne_id"] = olu_deniz,
+            new() { ["tarih"] = G(-50), ["tur"] = "sigorta", ["tekne_id"] = tYildizGulu,
                 ["tutar"] = 24000, ["tedarikci"] = "Sigorta acentesi", ["odendi"] = 1,
                 ["aciklama"] = "Yolcu ferdi kaza sigortası yenileme" },
-            new() { ["tarih"] = G(-25), ["tur"] = "yemek", ["tekne_id"] = fethiyeTinaKorfezi,
+            new() { ["tarih"] = G(-25), ["tur"] = "yemek", ["tekne_id"] = tKaptanAli,
                 ["tutar"] = 14500, ["tedarikci"] = "Toptan gıda", ["odendi"] = 1,
                 ["aciklama"] = "Öğle yemeği malzemesi (tavuk, makarna, salata)" },
-            new() { ["tarih"] = G(-11), ["tur"] = "yemek", ["tekne_id"] = fethiyeTinaKorfezi,
+            new() { ["tarih"] = G(-11), ["tur"] = "yemek", ["tekne_id"] = tKaptanAli,
                 ["tutar"] = 13200, ["tedarikci"] = "Toptan gıda", ["odendi"] = 1 },
-            new() { ["tarih"] = G(-4), ["tur"] = "yemek", ["tekne_id"] = olu_deniz,
+            new() { ["tarih"] = G(-4), ["tur"] = "yemek", ["tekne_id"] = tYildizGulu,
                 ["tutar"] = 8900, ["tedarikci"] = "Toptan gıda", ["odendi"] = 0 },
-            new() { ["tarih"] = G(-16), ["tur"] = "icecek", ["tekne_id"] = fethiyeTinaKorfezi,
+            new() { ["tarih"] = G(-16), ["tur"] = "icecek", ["tekne_id"] = tKaptanAli,
                 ["tutar"] = 11200, ["tedarikci"] = "Toptan içecek", ["odendi"] = 1,
                 ["aciklama"] = "Bar stoğu" },
-            new() { ["tarih"] = G(-30), ["tur"] = "liman_marina", ["tekne_id"] = goceneklerBasi,
+            new() { ["tarih"] = G(-30), ["tur"] = "liman_marina", ["tekne_id"] = tDenizYildizi,
                 ["tutar"] = 650, ["doviz"] = "eur", ["tedarikci"] = "Göcek Belediye Marina", ["odendi"] = 1,
                 ["aciklama"] = "Aylık bağlama ücreti" },
-            new() { ["tarih"] = G(-2), ["tur"] = "liman_marina", ["tekne_id"] = fethiyeMarina,
+            new() { ["tarih"] = G(-2), ["tur"] = "liman_marina", ["tekne_id"] = tMaviRuzgar,
                 ["tutar"] = 420, ["doviz"] = "eur", ["tedarikci"] = "Fethiye Marina", ["odendi"] = 0,
                 ["aciklama"] = "Aylık bağlama ücreti" },
-            new() { ["tarih"] = G(-40), ["tur"] = "belge_harc", ["tekne_id"] = fethiyeTinaKorfezi,
+            new() { ["tarih"] = G(-40), ["tur"] = "belge_harc", ["tekne_id"] = tKaptanAli,
                 ["tutar"] = 3200, ["tedarikci"] = "Liman Başkanlığı", ["odendi"] = 1,
                 ["aciklama"] = "Denize elverişlilik harcı" },
-            new() { ["tarih"] = G(-27), ["tur"] = "temizlik", ["tekne_id"] = goceneklerBasi,
+            new() { ["tarih"] = G(-27), ["tur"] = "temizlik", ["tekne_id"] = tDenizYildizi,
                 ["tutar"] = 2500, ["tedarikci"] = "Göcek yat temizlik", ["odendi"] = 1,
                 ["aciklama"] = "Charter sonrası temizlik ve çamaşır" },
             new() { ["tarih"] = G(-14), ["tur"] = "reklam", ["tutar"] = 6000,
@@ -588,7 +588,7 @@ public static class PtDemo
         };
         // Any expense without a currency defaults to TRY. The two marina fees already set EUR, and
         // setting the default here keeps them from being overwritten.
-        foreach (var d in crtpz)
+        foreach (var d in giderler)
         {
             if (!d.ContainsKey("doviz")) { d["doviz"] = "try"; }
             Ekle("gider", d);
@@ -601,13 +601,13 @@ public static class PtDemo
             // trip gets one cash sale and one card sale.
             if (s.Tur != "A" || s.Gun is not(-9 or -6 or -3 or -1 or 0)) { continue; }
             string tarih = app.Bul("sefer", s.Id).Metin("tarih");
-            foreach ((int md, string odm, long sat) in new[]
+            foreach ((int sira, string odeme, long satan) in new[]
                      { (0, "nakit", pDerya), (1, "kart", pCem) })
             {
                 // The water-and-beer list is always built, so its two Demo.Sayi calls always run.
                 // For the card sale it is then replaced by photos and cocktails. Removing this
                 // apparently wasted list would shift the seeded values that follow.
-                var dl = new List<Kayit>
+                var kalemler = new List<Kayit>
                 {
                     new()
                     {
@@ -618,9 +618,9 @@ public static class PtDemo
                         ["urun_id"] = urunId["Bira (50 cl)"], ["adet"] = Demo.Sayi(4, 12),
                         ["birim_fiyat"] = 180
                     }
-                }; if (md == 1)
+                }; if (sira == 1)
                 {
-                    dl = new List<Kayit>
+                    kalemler = new List<Kayit>
                     {
                         new()
                         {
@@ -638,19 +638,19 @@ public static class PtDemo
                 // to "kart" for the second sale and to "nakit" for the first.
                 Ekle("ekstra_satis", new Kayit
                     {
-                        ["tarih_saat"] = tarih + (md == 1 ? " 15:30:00" : " 13:10:00"),
-                        ["sefer_id"] = s.Id, ["satan_id"] = sat,
-                        ["odeme_sekli"] = md == 1 ? "kart" : odm,
+                        ["tarih_saat"] = tarih + (sira == 1 ? " 15:30:00" : " 13:10:00"),
+                        ["sefer_id"] = s.Id, ["satan_id"] = satan,
+                        ["odeme_sekli"] = sira == 1 ? "kart" : odeme,
                         ["doviz"] = "try"
-                    }, dl);
+                    }, kalemler);
             }
         }
 
         // Charter'lar
-        long akt = Ekle("charter",
+        long cThompson = Ekle("charter",
             new Kayit
             {
-                ["tekne_id"] = goceneklerBasi, ["tur"] = "murettebatli",
+                ["tekne_id"] = tDenizYildizi, ["tur"] = "murettebatli",
                 ["satis_kanali_id"] = kBroker,
                 ["kiraci_ad"] = "Mark Thompson (Thompson ailesi)", ["kiraci_uyruk"] = "GBR",
                 ["kiraci_belge_no"] = "533401872",
@@ -669,10 +669,10 @@ public static class PtDemo
         // Like the first charter, this one is saved as ongoing. Only the first charter and the
         // last one are later marked as completed, after their extras and passengers have been
         // added.
-        long akn = Ekle("charter",
+        long cMuller = Ekle("charter",
             new Kayit
             {
-                ["tekne_id"] = goceneklerBasi, ["tur"] = "murettebatli",
+                ["tekne_id"] = tDenizYildizi, ["tur"] = "murettebatli",
                 ["kiraci_ad"] = "Thomas Müller (Familie Müller)", ["kiraci_uyruk"] = "DEU",
                 ["kiraci_belge_no"] = "C01X00T47",
                 ["kiraci_telefon"] = Demo.Telefon(), ["kiraci_eposta"] = "mueller.familie@demo.local",
@@ -688,10 +688,10 @@ public static class PtDemo
             });
         // This future charter gets only a partial down payment below, so the stored totals are not
         // used for it.
-        long asl = Ekle("charter",
+        long cKowalski = Ekle("charter",
             new Kayit
             {
-                ["tekne_id"] = goceneklerBasi, ["tur"] = "murettebatli",
+                ["tekne_id"] = tDenizYildizi, ["tur"] = "murettebatli",
                 ["satis_kanali_id"] = kBroker,
                 ["kiraci_ad"] = "Jan Kowalski (Kowalski Group)", ["kiraci_uyruk"] = "POL",
                 ["kiraci_telefon"] = Demo.Telefon(), ["kiraci_eposta"] = "jan.kowalski@demo.local",
@@ -702,7 +702,7 @@ public static class PtDemo
             });
         Ekle("charter", new Kayit
             {
-                ["tekne_id"] = fethiyeMarina, ["tur"] = "gunluk_ozel",
+                ["tekne_id"] = tMaviRuzgar, ["tur"] = "gunluk_ozel",
                 ["kiraci_ad"] = "Ayşe Korkmaz (doğum günü)", ["kiraci_uyruk"] = "TUR",
                 ["kiraci_telefon"] = Demo.Telefon(), ["baslangic"] = G(2), ["bitis"] = G(2),
                 ["binis_limani"] = "Fethiye Marina", ["misafir_sayisi"] = 8, ["pansiyon"] = "yarim",
@@ -712,17 +712,17 @@ public static class PtDemo
             });
         Ekle("charter", new Kayit
             {
-                ["tekne_id"] = fethiyeMarina, ["tur"] = "murettebatli",
+                ["tekne_id"] = tMaviRuzgar, ["tur"] = "murettebatli",
                 ["kiraci_ad"] = "Erik Lindqvist", ["kiraci_uyruk"] = "SWE",
                 ["kiraci_eposta"] = "erik.lindqvist@demo.local", ["baslangic"] = G(40),
                 ["bitis"] = G(47), ["binis_limani"] = "Fethiye Marina",
                 ["donus_limani"] = "Göcek", ["misafir_sayisi"] = 6, ["pansiyon"] = "kahvalti",
                 ["dil"] = "en", ["doviz"] = "eur", ["durum"] = "teklif"
             });
-        long bts = Ekle("charter",
+        long cYilmaz = Ekle("charter",
             new Kayit
             {
-                ["tekne_id"] = fethiyeMarina, ["tur"] = "murettebatli",
+                ["tekne_id"] = tMaviRuzgar, ["tur"] = "murettebatli",
                 ["kiraci_ad"] = "Hakan Yılmaz (Yılmaz ailesi)", ["kiraci_uyruk"] = "TUR",
                 ["kiraci_telefon"] = Demo.Telefon(),
                 ["baslangic"] = G(-12), ["bitis"] = G(-10),
@@ -733,7 +733,7 @@ public static class PtDemo
             });
         // The bar sales on two nights of each crewed charter are charged to the charter's account.
         // Their unit prices are small whole numbers, and no currency is set on these sales.
-        foreach ((long cid, int gun) in new[] { (akt, -33), (akt, -30), (akn, -2), (akn, -1) })
+        foreach ((long cid, int gun) in new[] { (cThompson, -33), (cThompson, -30), (cMuller, -2), (cMuller, -1) })
         {
             Ekle("ekstra_satis",
                 new Kayit
@@ -767,7 +767,7 @@ public static class PtDemo
         {
             Ekle("yolcu", new Kayit
             {
-                ["charter_id"] = akn, ["ad"] = ad, ["soyad"] = soyad, ["cinsiyet"] = cins,
+                ["charter_id"] = cMuller, ["ad"] = ad, ["soyad"] = soyad, ["cinsiyet"] = cins,
                 ["uyruk"] = "DEU", ["belge_turu"] = "pasaport", ["belge_no"] = "C" + Demo.Sayi(10000000, 99999999),
                 ["dogum_tarihi"] = G(dog - (int)Demo.Sayi(0, 300)),
                 ["belge_gecerlilik"] = G((int)Demo.Sayi(400, 3000)), ["checkin"] = 1,
@@ -776,49 +776,49 @@ public static class PtDemo
         }
         // The first charter is completed only after its bar sales exist. Its stored deposit refund
         // below is read after this update.
-        Guncelle("charter", new Kayit { ["durum"] = "tamamlandi" }, akt);
-        Guncelle("charter", new Kayit { ["durum"] = "tamamlandi" }, bts);
+        Guncelle("charter", new Kayit { ["durum"] = "tamamlandi" }, cThompson);
+        Guncelle("charter", new Kayit { ["durum"] = "tamamlandi" }, cYilmaz);
 
         // Kasa hareketleri
-        var cr1 = app.Bul("charter", akt);
+        var cr1 = app.Bul("charter", cThompson);
         // The down payment, the balance, the refund and the broker commission are all taken from
         // the stored charter. The balance is the total minus the down payment, rounded to two
         // decimals, so the two payments add up to the total.
         Kasa(G(-95) + " 11:00:00", "banka_eur", "charter_tahsilat", cr1.Ondalik("on_odeme_tutari"),
-            new Kayit { ["charter_id"] = akt, ["aciklama"] = "Ön ödeme (broker üzerinden)" });
+            new Kayit { ["charter_id"] = cThompson, ["aciklama"] = "Ön ödeme (broker üzerinden)" });
         Kasa(G(-40) + " 11:00:00", "banka_eur", "charter_tahsilat",
             Pt.Yuvarla(cr1.Ondalik("toplam") - cr1.Ondalik("on_odeme_tutari"), 2),
-            new Kayit { ["charter_id"] = akt, ["aciklama"] = "Bakiye" });
+            new Kayit { ["charter_id"] = cThompson, ["aciklama"] = "Bakiye" });
         // The deposit is taken in EUR cash at the start of the charter and partly returned at its
         // end. The amount returned is the record's depozito_iade, after the damage charge and the
         // bar bill are taken off.
         Kasa(G(-35) + " 14:00:00", "nakit_eur", "depozito_alis", 1000m,
-            new Kayit { ["charter_id"] = akt, ["aciklama"] = "Hasar depozitosu" });
+            new Kayit { ["charter_id"] = cThompson, ["aciklama"] = "Hasar depozitosu" });
         Kasa(G(-28) + " 10:30:00", "nakit_eur", "depozito_iade",
-            app.Bul("charter", akt).Ondalik("depozito_iade"),
+            app.Bul("charter", cThompson).Ondalik("depozito_iade"),
             new Kayit
             {
-                ["charter_id"] = akt,
+                ["charter_id"] = cThompson,
                 ["aciklama"] = "Depozito iadesi (kesinti ve bar hesabı düşüldü)"
             });
         Kasa(G(-26) + " 12:00:00", "banka_eur", "komisyon_odeme", cr1.Ondalik("broker_komisyonu"),
-            new Kayit { ["charter_id"] = akt, ["aciklama"] = "Broker komisyonu – Aegean Blue" });
-        var cr2 = app.Bul("charter", akn);
+            new Kayit { ["charter_id"] = cThompson, ["aciklama"] = "Broker komisyonu – Aegean Blue" });
+        var cr2 = app.Bul("charter", cMuller);
         Kasa(G(-60) + " 10:00:00", "banka_eur", "charter_tahsilat", cr2.Ondalik("on_odeme_tutari"),
-            new Kayit { ["charter_id"] = akn, ["aciklama"] = "Ön ödeme" });
+            new Kayit { ["charter_id"] = cMuller, ["aciklama"] = "Ön ödeme" });
         Kasa(G(-5) + " 16:00:00", "banka_eur", "charter_tahsilat",
             Pt.Yuvarla(cr2.Ondalik("toplam") - cr2.Ondalik("on_odeme_tutari"), 2),
-            new Kayit { ["charter_id"] = akn, ["aciklama"] = "Bakiye" });
+            new Kayit { ["charter_id"] = cMuller, ["aciklama"] = "Bakiye" });
         Kasa(G(-3) + " 12:30:00", "nakit_eur", "depozito_alis", 1000m,
-            new Kayit { ["charter_id"] = akn, ["aciklama"] = "Hasar depozitosu" });
+            new Kayit { ["charter_id"] = cMuller, ["aciklama"] = "Hasar depozitosu" });
         Kasa(G(-2) + " 09:00:00", "banka_eur", "charter_tahsilat", 3000m,
-            new Kayit { ["charter_id"] = asl, ["aciklama"] = "Ön ödeme (kısmi)" });
-        var cr3 = app.Bul("charter", bts);
+            new Kayit { ["charter_id"] = cKowalski, ["aciklama"] = "Ön ödeme (kısmi)" });
+        var cr3 = app.Bul("charter", cYilmaz);
         // The short charter is paid by card in TRY: its EUR total times the rate, rounded to two
         // decimals.
         Kasa(G(-14) + " 15:00:00", "pos", "charter_tahsilat",
             Pt.Yuvarla(cr3.Ondalik("toplam") * eur, 2),
-            new Kayit { ["charter_id"] = bts, ["aciklama"] = "Kredi kartı – tamamı peşin" });
+            new Kayit { ["charter_id"] = cYilmaz, ["aciklama"] = "Kredi kartı – tamamı peşin" });
         Kasa(G(-14) + " 11:00:00", "banka_eur", "kanal_tahsilat", 520m,
             new Kayit
             {
@@ -847,7 +847,7 @@ public static class PtDemo
         // the EUR cash moved into TRY at 48.65.
         Pt.Bozdur(app, "nakit_eur", "nakit_try", 800m, 48.65m, "Fethiye döviz bürosu");
         // The summary is for yesterday, the day closed below.
-        var ksm = Pt.KasaOzet(app, G(-1));
+        var kasaOzeti = Pt.KasaOzet(app, G(-1));
         // Yesterday is closed with the TRY cash counted exactly at its book balance and the EUR
         // cash counted 5 below its book balance. This leaves a small shortfall recorded with the
         // given reason.
@@ -856,9 +856,9 @@ public static class PtDemo
             new Dictionary<string, object?>
             {
                 ["nakit_eur"] = Pt.KasaOzetBul(
-                    ksm, "nakit_eur").Bakiye - 5,
+                    kasaOzeti, "nakit_eur").Bakiye - 5,
                 ["nakit_try"] = Pt.KasaOzetBul(
-                    ksm, "nakit_try").Bakiye
+                    kasaOzeti, "nakit_try").Bakiye
             },
             "Bozuk para / yuvarlama farkı");
 
@@ -889,7 +889,7 @@ public static class PtDemo
                 gorev == "tayfa" ||
                 gorev == "asci" ||
                 gorev == "hostes";
-            var aig = new Kayit
+            var kayit = new Kayit
             {
                 ["ad_soyad"] = adSoyad,
                 ["gorev"] = gorev,
@@ -903,18 +903,18 @@ public static class PtDemo
             };
             if (gemiadami)
             {
-                aig["gemiadami_cuzdan_no"] =
+                kayit["gemiadami_cuzdan_no"] =
                     $"FTH-{Demo.Sayi(100000, 999999)}";
-                aig["gemiadami_cuzdan_bitis"] =
+                kayit["gemiadami_cuzdan_bitis"] =
                     G((int)Demo.Sayi(300, 1500));
-                aig["yeterlik_bitis"] =
+                kayit["yeterlik_bitis"] =
                     G((int)Demo.Sayi(300, 1200));
-                aig["saglik_raporu_bitis"] =
+                kayit["saglik_raporu_bitis"] =
                     G((int)Demo.Sayi(90, 600));
                 // The captain and second-captain roles get the 149 GT grade, the engineer gets
                 // "Motorcu" and every other crew role gets "Gemici". A grade passed in ekAlanlar
                 // replaces this, as for Murat.
-                aig["yeterlik_derecesi"] = gorev == "kaptan" ||
+                kayit["yeterlik_derecesi"] = gorev == "kaptan" ||
                     gorev == "ikinci_kaptan"
                     ? "Kaptan (149 GT)" :
                     gorev == "makinist" ? "Motorcu" : "Gemici";
@@ -924,9 +924,9 @@ public static class PtDemo
             // which fields are overridden.
             if (ekAlanlar != null)
             {
-                foreach (var tbz in ekAlanlar) { aig[tbz.Key] = tbz.Value; }
+                foreach (var alan in ekAlanlar) { kayit[alan.Key] = alan.Value; }
             }
-            return Ekle("personel", aig);
+            return Ekle("personel", kayit);
         }
 
         // A new record is returned on each call, so the crew fields merged into one trip are never
@@ -947,17 +947,17 @@ public static class PtDemo
         // Id so that Yolcular can use it later.
         long Rezervasyon(long seferId, string durum, long? kanal, Kayit? ekAlanlar = null)
         {
-            var (ad, ufj) = Demo.Sec(isimler);
-            var (otelekn, pickup, pickupSaat) = Demo.Sec(noktalar);
-            var ekub = new Kayit
+            var (ad, uyruk) = Demo.Sec(isimler);
+            var (otel, pickup, pickupSaat) = Demo.Sec(noktalar);
+            var kayit = new Kayit
             {
                 ["sefer_id"] = seferId,
                 ["lider_yolcu"] = ad,
                 ["telefon"] = Demo.Telefon(),
-                ["dil"] = ufj == "TUR" ? "tr" : "en",
+                ["dil"] = uyruk == "TUR" ? "tr" : "en",
                 ["satis_kanali_id"] = kanal,
-                ["otel"] = otelekn,
-                ["oda_no"] = otelekn == null
+                ["otel"] = otel,
+                ["oda_no"] = otel == null
                 ? null : Demo.Sayi(101, 420).ToString(Inv),
                 ["pickup_noktasi"] = pickup,
                 ["pickup_saati"] = pickupSaat,
@@ -971,57 +971,57 @@ public static class PtDemo
             // above.
             if (kanal == kOtel)
             {
-                ekub["otel"] = "Çalış Mavi Otel";
-                ekub["pickup_noktasi"] = "Çalış Mavi Otel önü";
-                ekub["pickup_saati"] = "09:40";
+                kayit["otel"] = "Çalış Mavi Otel";
+                kayit["pickup_noktasi"] = "Çalış Mavi Otel önü";
+                kayit["pickup_saati"] = "09:40";
             }
             else if (kanal == kAcente || kanal == kPazar)
             {
                 // Voucher numbers are a channel prefix followed by a five-digit number.
-                ekub["kanal_voucher_no"] = (kanal == kAcente ? "LKY-" : "TP-")
+                kayit["kanal_voucher_no"] = (kanal == kAcente ? "LKY-" : "TP-")
                     + Demo.Sayi(10000, 99999);
             }
             else if (kanal == kSokak)
             {
                 // Walk-up stand sales are credited to Burak twice as often as to Kemal. They have
                 // no pickup.
-                ekub["satici_id"] = Demo.Sec(new[]
+                kayit["satici_id"] = Demo.Sec(new[]
                     { pBurak, pBurak, pKemal });
-                ekub["pickup_noktasi"] = null;
-                ekub["pickup_saati"] = null;
+                kayit["pickup_noktasi"] = null;
+                kayit["pickup_saati"] = null;
             }
             // Fields passed in, such as the option expiry or a fixed lead passenger, override
             // everything set above, including the status.
             if (ekAlanlar != null)
             {
-                foreach (var goc in ekAlanlar) { ekub[goc.Key] = goc.Value; }
+                foreach (var alan in ekAlanlar) { kayit[alan.Key] = alan.Value; }
             }
-            var rezId = Ekle("rezervasyon", ekub);
-            uyruklar[rezId] = ufj;
+            var rezId = Ekle("rezervasyon", kayit);
+            uyruklar[rezId] = uyruk;
             return rezId;
         }
 
         // Records a cash collection for a booking. With no amount given, the booking's full gross
         // amount is used. A zero or negative amount records nothing.
-        void TeknedeTahsilat(Kayit rez, string zaman, decimal? brzit = null)
+        void TeknedeTahsilat(Kayit rez, string zaman, decimal? verilenTutar = null)
         {
-            decimal tutar = brzit != null
-            ? brzit.Value
+            decimal tutar = verilenTutar != null
+            ? verilenTutar.Value
             : rez.Ondalik("brut_tutar");
             if (tutar <= 0) { return; }
             // The cash till is picked with EUR cash three times in five. For the POS and the TRY
             // cash till, the EUR amount is converted with the rate and rounded to two decimals.
             // EUR cash keeps the original amount.
-            var sei = Demo.Sec(new[] { "nakit_eur", "nakit_eur",
+            var kasa = Demo.Sec(new[] { "nakit_eur", "nakit_eur",
                 "nakit_eur", "pos", "nakit_try" });
             Ekle(
                 "kasa_hareket",
                 new Kayit
                 {
                     ["tarih_saat"] = zaman,
-                    ["kasa"] = sei,
+                    ["kasa"] = kasa,
                     ["tur"] = "rezervasyon_tahsilat",
-                    ["tutar"] = sei == "pos" || sei == "nakit_try"
+                    ["tutar"] = kasa == "pos" || kasa == "nakit_try"
                     ? Pt.Yuvarla(tutar * eur, 2) : tutar,
                     ["rezervasyon_id"] = rez.Id,
                     ["aciklama"] = "Teknede tahsilat " + rez.Metin("rez_no")
