@@ -33,18 +33,18 @@ namespace GalvaTro
         public static void Voucher(BelgeYazici b, Kayit r, Uygulama app)
         {
             var en = ((r.MetinVeyaNull("dil") ?? "tr") == "en");
-            string gs(string tr, string eng)
+            string Dil(string tr, string eng)
             {
                 return en ? eng : tr;
             }
             // Trip, boat and product lookups stay null when the booking has no matching trip, and
             // every later use goes through ?. or a null check, so the voucher still prints with
             // blank trip fields.
-            var c = app.Bul("sefer", r.Tam("sefer_id"));
-            var tekneKayit = c != null ? app.Bul("tekne", c.Tam("tekne_id")) : null;
-            var urun2 = c != null ? app.Bul("urun", c.Tam("urun_id")) : null;
+            var sefer = app.Bul("sefer", r.Tam("sefer_id"));
+            var tekneKayit = sefer != null ? app.Bul("tekne", sefer.Tam("tekne_id")) : null;
+            var urun = sefer != null ? app.Bul("urun", sefer.Tam("urun_id")) : null;
             // The English product name falls back to the Turkish "ad" when "ad_en" is missing.
-            var urunAd = urun2 != null ? (en ? (urun2.MetinVeyaNull("ad_en") ?? urun2.Metin("ad")) : urun2.Metin("ad")) : string.Empty;
+            var urunAd = urun != null ? (en ? (urun.MetinVeyaNull("ad_en") ?? urun.Metin("ad")) : urun.Metin("ad")) : string.Empty;
             var durumlar = new Dictionary<string, (string, string)> {
                 { "kesin", ("Kesin", "Confirmed") },
                 { "opsiyon", ("Opsiyon", "On option") },
@@ -61,75 +61,75 @@ namespace GalvaTro
             var satisKanaliAd = r.Tam("satis_kanali_id") != 0L ? app.GorunumAdi("satis_kanali", r.Tam("satis_kanali_id")) : string.Empty;
             // When the channel collected the money, a fixed sentence replaces the amount due on
             // board, so the guest is not shown a sum to pay twice.
-            var odenecek = r.Metin("tahsil_eden") == "kanal" ? gs("Ödeme satış kanalına yapılmıştır", "Paid to the selling agent") : Pt.Para(r["teknede_tahsil"], r.Metin("doviz"));
+            var odenecek = r.Metin("tahsil_eden") == "kanal" ? Dil("Ödeme satış kanalına yapılmıştır", "Paid to the selling agent") : Pt.Para(r["teknede_tahsil"], r.Metin("doviz"));
             // Children and infants are added only when above zero; for example 2 adults, 1 child
             // and 0 infants gives "2 adult + 1 child".
-            var kisi = r.Tam("yetiskin") + " " + gs("yetişkin", "adult") + (r.Tam("cocuk") > 0 ? (" + " + r.Tam("cocuk") + " " + gs("çocuk", "child")) : string.Empty) + (r.Tam("bebek") > 0 ? (" + " + r.Tam("bebek") + " " + gs("bebek", "infant")) : string.Empty);
+            var kisi = r.Tam("yetiskin") + " " + Dil("yetişkin", "adult") + (r.Tam("cocuk") > 0 ? (" + " + r.Tam("cocuk") + " " + Dil("çocuk", "child")) : string.Empty) + (r.Tam("bebek") > 0 ? (" + " + r.Tam("bebek") + " " + Dil("bebek", "infant")) : string.Empty);
             List<(string, string)> rez = new List<(string, string)>() {
-                (gs("Voucher no", "Voucher no"), "**" + K(r.Metin("rez_no")) + "**")
+                (Dil("Voucher no", "Voucher no"), "**" + K(r.Metin("rez_no")) + "**")
             };
             // Optional rows are added only when the field has a value, so the table has no empty
             // labels.
             if (!Cevir.Bos(r["kanal_voucher_no"]))
             {
-                rez.Add((gs("Kanal voucher", "Agent ref."), K(r.Metin("kanal_voucher_no"))));
+                rez.Add((Dil("Kanal voucher", "Agent ref."), K(r.Metin("kanal_voucher_no"))));
             }
-            rez.Add((gs("Lider yolcu", "Lead guest"), K(r.Metin("lider_yolcu"))));
+            rez.Add((Dil("Lider yolcu", "Lead guest"), K(r.Metin("lider_yolcu"))));
             if (!Cevir.Bos(r["telefon"]))
             {
-                rez.Add((gs("Telefon", "Phone"), Tr.TelefonBicim(r.Metin("telefon"))));
+                rez.Add((Dil("Telefon", "Phone"), Tr.TelefonBicim(r.Metin("telefon"))));
             }
-            rez.Add((gs("Kişi", "Guests"), kisi));
-            rez.Add((gs("Durum", "Status"), durum));
+            rez.Add((Dil("Kişi", "Guests"), kisi));
+            rez.Add((Dil("Durum", "Status"), durum));
             if (satisKanaliAd.Length > 0)
             {
-                rez.Add((gs("Satış kanalı", "Sold by"), K(satisKanaliAd)));
+                rez.Add((Dil("Satış kanalı", "Sold by"), K(satisKanaliAd)));
             }
             var tur = new List<(string, string)>() {
-                (gs("Tur", "Trip"), "**" + K(urunAd) + "**"),
-                (gs("Tarih", "Date"), "**" + Tr.TarihBicim(c?["tarih"]) + "**"),
-                (gs("Kalkış / dönüş", "Departure / return"), (c?.Metin("kalkis_saati") ?? string.Empty) + (((c?.Metin("donus_saati") ?? string.Empty).Length > 0) ? " – " + (c?.Metin("donus_saati") ?? string.Empty) : string.Empty)),
-                (gs("Tekne", "Boat"), K(tekneKayit?.Metin("ad"))),
-                (gs("İskele", "Pier"), K(c?.Metin("iskele")))
+                (Dil("Tur", "Trip"), "**" + K(urunAd) + "**"),
+                (Dil("Tarih", "Date"), "**" + Tr.TarihBicim(sefer?["tarih"]) + "**"),
+                (Dil("Kalkış / dönüş", "Departure / return"), (sefer?.Metin("kalkis_saati") ?? string.Empty) + (((sefer?.Metin("donus_saati") ?? string.Empty).Length > 0) ? " – " + (sefer?.Metin("donus_saati") ?? string.Empty) : string.Empty)),
+                (Dil("Tekne", "Boat"), K(tekneKayit?.Metin("ad"))),
+                (Dil("İskele", "Pier"), K(sefer?.Metin("iskele")))
             };
-            if (urun2 != null && urun2.Bool("yemek_dahil"))
+            if (urun != null && urun.Bool("yemek_dahil"))
             {
-                tur.Add((gs("Dahil", "Included"), gs("Öğle yemeği", "Lunch")));
+                tur.Add((Dil("Dahil", "Included"), Dil("Öğle yemeği", "Lunch")));
             }
             b.IkiSutun(delegate (BelgeIcerigi sol) {
-                sol.Kutu(gs("Rezervasyon", "Booking"), delegate (BelgeIcerigi k) {
+                sol.Kutu(Dil("Rezervasyon", "Booking"), delegate (BelgeIcerigi k) {
                     k.TanimTablosu(rez, 1);
                 });
             }, delegate (BelgeIcerigi sag) {
-                sag.Kutu(gs("Tur", "Trip"), delegate (BelgeIcerigi k) {
+                sag.Kutu(Dil("Tur", "Trip"), delegate (BelgeIcerigi k) {
                     k.TanimTablosu(tur, 1);
                 });
             });
             // The room number is appended only when present, and Trim removes stray spaces when
             // the hotel name is empty.
-            var otel = (r.Metin("otel") + (!Cevir.Bos(r["oda_no"]) ? " · " + gs("oda", "room") + " " + r.Metin("oda_no") : string.Empty)).Trim();
+            var otel = (r.Metin("otel") + (!Cevir.Bos(r["oda_no"]) ? " · " + Dil("oda", "room") + " " + r.Metin("oda_no") : string.Empty)).Trim();
             b.IkiSutun(delegate (BelgeIcerigi sol) {
-                sol.Kutu(gs("Transfer", "Pick-up"), delegate (BelgeIcerigi k) {
+                sol.Kutu(Dil("Transfer", "Pick-up"), delegate (BelgeIcerigi k) {
                     k.TanimTablosu(new List<(string, string)>() {
-                        (gs("Otel", "Hotel"), K(otel)),
-                        (gs("Alınış noktası", "Pick-up point"), K(r.MetinVeyaNull("pickup_noktasi") ?? gs("İskelede buluşma", "Meet at the pier"))),
-                        (gs("Alınış saati", "Pick-up time"), "**" + ((r.MetinVeyaNull("pickup_saati")) ?? "—") + "**")
+                        (Dil("Otel", "Hotel"), K(otel)),
+                        (Dil("Alınış noktası", "Pick-up point"), K(r.MetinVeyaNull("pickup_noktasi") ?? Dil("İskelede buluşma", "Meet at the pier"))),
+                        (Dil("Alınış saati", "Pick-up time"), "**" + ((r.MetinVeyaNull("pickup_saati")) ?? "—") + "**")
                     }, 1);
                 });
             }, delegate (BelgeIcerigi sag) {
-                sag.Kutu(gs("Ödeme", "Payment"), delegate (BelgeIcerigi k) {
+                sag.Kutu(Dil("Ödeme", "Payment"), delegate (BelgeIcerigi k) {
                     k.TanimTablosu(new List<(string, string)>() {
-                        (gs("Toplam", "Total"), Pt.Para(r["brut_tutar"], r.Metin("doviz"))),
-                        (gs("Ödenen", "Paid"), Pt.Para(r["tahsil_edilen"], r.Metin("doviz"))),
-                        (gs("Teknede ödenecek", "Due on board"), "**" + odenecek + "**")
+                        (Dil("Toplam", "Total"), Pt.Para(r["brut_tutar"], r.Metin("doviz"))),
+                        (Dil("Ödenen", "Paid"), Pt.Para(r["tahsil_edilen"], r.Metin("doviz"))),
+                        (Dil("Teknede ödenecek", "Due on board"), "**" + odenecek + "**")
                     }, 1);
                 });
             });
-            b.Not(gs(
+            b.Not(Dil(
                 "Lütfen alınış saatinden 5 dakika önce otel önünde hazır olun. Kalkıştan sonra gelen yolcu no-show sayılır. Hava muhalefetinde tur iptal edilir ya da ertelenir; ödemeniz iade edilir. Teknede kimlik / pasaport ile yolcu listesine kayıt zorunludur (Liman Başkanlığı).",
                 "Please be ready in front of your hotel 5 minutes before the pick-up time. Guests arriving after departure are treated as no-show. In adverse weather the trip is cancelled or rescheduled and your payment is refunded. An ID or passport is required for the passenger list (Harbour Master)."
             ));
-            b.Imzalar(gs("Düzenleyen", "Issued by"), gs("Yolcu", "Guest"));
+            b.Imzalar(Dil("Düzenleyen", "Issued by"), Dil("Yolcu", "Guest"));
         }
 
         /// <summary>
@@ -286,13 +286,13 @@ namespace GalvaTro
         public static void CharterSozlesme(BelgeYazici b, Kayit c, Uygulama app)
         {
             var en = (c.MetinVeyaNull("dil") ?? "en") == "en";
-            string hj(string tr, string eng)
+            string Dil(string tr, string eng)
             {
                 return en ? eng : tr;
             }
             // Looks up the translated label for a code and prints the code itself when it is not
             // in the table.
-            string hk(Dictionary<string, (string, string)> liste, string k)
+            string Etiket(Dictionary<string, (string, string)> liste, string k)
             {
                 return liste.TryGetValue(k, out var v) ? (en ? v.Item2 : v.Item1) : k;
             }
@@ -319,26 +319,26 @@ namespace GalvaTro
             // 10,000.00 − 3,000.00 gives 7,000.00. It is computed and not read from the record.
             var bakiye = Pt.Yuvarla(c.Ondalik("toplam") - c.Ondalik("on_odeme_tutari"), 2);
             // The day count is labelled as nights.
-            var sure = c.Tam("gun_sayisi") + " " + hj("gece", "nights");
+            var sure = c.Tam("gun_sayisi") + " " + Dil("gece", "nights");
 
             var taraflar = new List<(string, string)>() {
-                (hj("Kiraya veren", "Owner / operator"), "**" + K(firma) + "**"),
-                (hj("Kiracı", "Charterer"), "**" + K(c.Metin("kiraci_ad")) + "**"),
-                (hj("Uyruk / belge", "Nationality / ID"), K((c.Metin("kiraci_uyruk") + " " + c.Metin("kiraci_belge_no")).Trim())),
-                (hj("İletişim", "Contact"), K((Tr.TelefonBicim(c.Metin("kiraci_telefon")) + " " + c.Metin("kiraci_eposta")).Trim()))
+                (Dil("Kiraya veren", "Owner / operator"), "**" + K(firma) + "**"),
+                (Dil("Kiracı", "Charterer"), "**" + K(c.Metin("kiraci_ad")) + "**"),
+                (Dil("Uyruk / belge", "Nationality / ID"), K((c.Metin("kiraci_uyruk") + " " + c.Metin("kiraci_belge_no")).Trim())),
+                (Dil("İletişim", "Contact"), K((Tr.TelefonBicim(c.Metin("kiraci_telefon")) + " " + c.Metin("kiraci_eposta")).Trim()))
             };
             if (c.Tam("satis_kanali_id") != 0L)
             {
-                taraflar.Add((hj("Broker", "Broker"), K(app.GorunumAdi("satis_kanali", c.Tam("satis_kanali_id")))));
+                taraflar.Add((Dil("Broker", "Broker"), K(app.GorunumAdi("satis_kanali", c.Tam("satis_kanali_id")))));
             }
             var yat = new List<(string, string)>() {
-                (hj("Tekne", "Yacht"), "**" + K(tekne.Metin("ad")) + "** (" + app.Goster("tekne", "tur", tekne["tur"]) + ")"),
-                (hj("Bayrak / boy", "Flag / length"), K(tekne.Metin("bayrak")) + " · " + Tr.SayiKisa(tekne["uzunluk_m"], 1) + " m"),
-                (hj("Charter türü", "Charter type"), hk(turler, c.Metin("tur"))),
-                (hj("Misafir", "Guests"), c.Tam("misafir_sayisi") + " (" + hj("azami", "max.") + " " + tekne.Metin("yolcu_kapasitesi") + ")"),
-                (hj("Pansiyon", "Board"), hk(pansiyonlar, c.Metin("pansiyon")))
+                (Dil("Tekne", "Yacht"), "**" + K(tekne.Metin("ad")) + "** (" + app.Goster("tekne", "tur", tekne["tur"]) + ")"),
+                (Dil("Bayrak / boy", "Flag / length"), K(tekne.Metin("bayrak")) + " · " + Tr.SayiKisa(tekne["uzunluk_m"], 1) + " m"),
+                (Dil("Charter türü", "Charter type"), Etiket(turler, c.Metin("tur"))),
+                (Dil("Misafir", "Guests"), c.Tam("misafir_sayisi") + " (" + Dil("azami", "max.") + " " + tekne.Metin("yolcu_kapasitesi") + ")"),
+                (Dil("Pansiyon", "Board"), Etiket(pansiyonlar, c.Metin("pansiyon")))
             };
-            b.Kutu(hj("Yat kiralama sözleşmesi", "Yacht charter agreement") + " · " + c.Metin("sozlesme_no"), delegate (BelgeIcerigi k) {
+            b.Kutu(Dil("Yat kiralama sözleşmesi", "Yacht charter agreement") + " · " + c.Metin("sozlesme_no"), delegate (BelgeIcerigi k) {
                 k.IkiSutun(delegate (BelgeIcerigi sol) {
                     sol.TanimTablosu(taraflar, 1);
                 }, delegate (BelgeIcerigi sag) {
@@ -346,21 +346,21 @@ namespace GalvaTro
                 });
             });
             var sureler = new List<(string, string)>() {
-                (hj("Biniş", "Embarkation"), "**" + Tr.TarihBicim(c["baslangic"]) + "** · " + K(c.Metin("binis_limani"))),
-                (hj("Dönüş", "Disembarkation"), "**" + Tr.TarihBicim(c["bitis"]) + "** · " + K(c.MetinVeyaNull("donus_limani") ?? c.Metin("binis_limani"))),
-                (hj("Süre", "Duration"), sure)
+                (Dil("Biniş", "Embarkation"), "**" + Tr.TarihBicim(c["baslangic"]) + "** · " + K(c.Metin("binis_limani"))),
+                (Dil("Dönüş", "Disembarkation"), "**" + Tr.TarihBicim(c["bitis"]) + "** · " + K(c.MetinVeyaNull("donus_limani") ?? c.Metin("binis_limani"))),
+                (Dil("Süre", "Duration"), sure)
             };
             if (!Cevir.Bos(c["rota"]))
             {
-                sureler.Add((hj("Rota", "Itinerary"), K(c.Metin("rota"))));
+                sureler.Add((Dil("Rota", "Itinerary"), K(c.Metin("rota"))));
             }
-            b.Kutu(hj("Süre ve rota", "Period and itinerary"), delegate (BelgeIcerigi k) {
+            b.Kutu(Dil("Süre ve rota", "Period and itinerary"), delegate (BelgeIcerigi k) {
                 k.TanimTablosu(sureler, 1);
             });
 
-            var kalemlerRows = new List<IReadOnlyList<string>> {
+            var kalemler = new List<IReadOnlyList<string>> {
                 new string[] {
-                    hj("Kiralama bedeli", "Charter fee") + " (" + sure + ")",
+                    Dil("Kiralama bedeli", "Charter fee") + " (" + sure + ")",
                     Pt.Para(c["kiralama_bedeli"], doviz)
                 }
             };
@@ -368,27 +368,27 @@ namespace GalvaTro
             // positive amount and a minus sign is added only for display.
             if (c.Ondalik("ek_hizmetler") != 0m)
             {
-                kalemlerRows.Add(new string[] {
-                    hj("Ek hizmetler (yemek, içecek paketi, transfer)", "Extras (food, drinks package, transfer)"),
+                kalemler.Add(new string[] {
+                    Dil("Ek hizmetler (yemek, içecek paketi, transfer)", "Extras (food, drinks package, transfer)"),
                     Pt.Para(c["ek_hizmetler"], doviz)
                 });
             }
             if (c.Ondalik("indirim") != 0m)
             {
-                kalemlerRows.Add(new string[] {
-                    hj("İndirim", "Discount"),
+                kalemler.Add(new string[] {
+                    Dil("İndirim", "Discount"),
                     "−" + Pt.Para(c["indirim"], doviz)
                 });
             }
             b.Tablo(new List<string>() {
-                hj("Kalem", "Item"), hj("Tutar", "Amount")
-            }, kalemlerRows, new List<int>() {
+                Dil("Kalem", "Item"), Dil("Tutar", "Amount")
+            }, kalemler, new List<int>() {
                 1
             });
 
             var toplamlar = new List<(string, string)> {
                 (
-                    hj("Ön ödeme", "Advance payment") + " (%" + Tr.SayiKisa(c["on_odeme_orani"], 4) + ") · " + Tr.TarihBicim(c["on_odeme_vade"]),
+                    Dil("Ön ödeme", "Advance payment") + " (%" + Tr.SayiKisa(c["on_odeme_orani"], 4) + ") · " + Tr.TarihBicim(c["on_odeme_vade"]),
                     Pt.Para(c["on_odeme_tutari"], doviz)
                 )
             };
@@ -397,7 +397,7 @@ namespace GalvaTro
             if (bakiye > 0m)
             {
                 toplamlar.Add((
-                    hj("Bakiye", "Balance") + " · " + Tr.TarihBicim(c["bakiye_vade"]),
+                    Dil("Bakiye", "Balance") + " · " + Tr.TarihBicim(c["bakiye_vade"]),
                     Pt.Para(bakiye, doviz)
                 ));
             }
@@ -406,19 +406,19 @@ namespace GalvaTro
             if (c.Ondalik("depozito") != 0m)
             {
                 toplamlar.Add((
-                    hj("Hasar depozitosu (iade edilir)", "Security deposit (refundable)"),
+                    Dil("Hasar depozitosu (iade edilir)", "Security deposit (refundable)"),
                     Pt.Para(c["depozito"], doviz)
                 ));
             }
             if (c.Ondalik("apa_tutari") != 0m)
             {
                 toplamlar.Add((
-                    hj("APA avansı", "APA (advance provisioning allowance)"),
+                    Dil("APA avansı", "APA (advance provisioning allowance)"),
                     Pt.Para(c["apa_tutari"], doviz)
                 ));
             }
             toplamlar.Add((
-                hj("Sözleşme toplamı", "Total charter price"),
+                Dil("Sözleşme toplamı", "Total charter price"),
                 Pt.Para(c["toplam"], doviz)
             ));
             b.Toplamlar(toplamlar);
@@ -436,7 +436,7 @@ namespace GalvaTro
                 "APA yakıt, liman ve kumanya giderleri için kiracı adına harcanır; dönüşte bakiyesi iade edilir ya da ek tahsil edilir.",
                 "Kaptan emniyet ve hava koşulları nedeniyle rotayı değiştirebilir. Liman Başkanlığına verilecek yolcu listesi için kimlik / pasaport bilgisi zorunludur."
             };
-            b.Kutu(hj("Koşullar", "Terms"), delegate (BelgeIcerigi k) {
+            b.Kutu(Dil("Koşullar", "Terms"), delegate (BelgeIcerigi k) {
                 // The terms are numbered from 1 using the index overload of Select, and joined
                 // with newlines into one paragraph.
                 k.Paragraf(string.Join("\n", kosullar.Select((x, i) => (i + 1).ToString(Inv) + ". " + x)), Hiza.Iki, false);
@@ -446,7 +446,7 @@ namespace GalvaTro
                     k.Paragraf(K(c.Metin("not")), Hiza.Sol, false);
                 }
             });
-            b.Imzalar(new Imza(hj("Kiraya veren", "Owner / operator"), firma, null), new Imza(hj("Kiracı", "Charterer"), c.Metin("kiraci_ad"), null));
+            b.Imzalar(new Imza(Dil("Kiraya veren", "Owner / operator"), firma, null), new Imza(Dil("Kiracı", "Charterer"), c.Metin("kiraci_ad"), null));
         }
     }
 }
