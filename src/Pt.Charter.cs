@@ -13,7 +13,6 @@ public static partial class Pt
     /// </summary>
     public sealed record CharterFiyati(decimal Tutar, List<string> Eksik, long MinGun, string? Doviz);
 
-    /// <summary>pruva_charter_aralik.</summary>
     public static (string Bas, string Bit) CharterAralik(Kayit c)
     {
         var bas = Gun(c["baslangic"]);
@@ -23,7 +22,6 @@ public static partial class Pt
         return (bas, string.CompareOrdinal(bit, bas) > 0 ? bit : Tr.TarihEkle(bas, 1)!);
     }
 
-    /// <summary>pruva_charter_cakisma.</summary>
     public static string? CharterCakisma(Uygulama app, long tekneId, string bas, string bit, long? haricId)
     {
         // The SQL picks candidates that start before the end. The exact half-open overlap test is
@@ -41,7 +39,6 @@ public static partial class Pt
         return null;
     }
 
-    /// <summary>pruva_charter_fiyat.</summary>
     public static CharterFiyati CharterFiyat(Uygulama app, long tekneId, string bas, long gun)
     {
         // Charters of 7 days or more use the weekly rate divided by 7 where it is set.
@@ -57,7 +54,7 @@ public static partial class Pt
         {
             var gunTarih = Tr.TarihEkle(bas, g)!;
             // When periods overlap, the last match in start/id order sets the price for the night.
-            Kayit? eslesen = null; // pruva_charter_donem: gece başına son eşleşme, sıra: baslangic ASC, id ASC
+            Kayit? eslesen = null; // Gece başına son eşleşme, sıra: baslangic ASC, id ASC
             foreach (var d in donemler)
                 if (string.CompareOrdinal(d.Metin("baslangic"), gunTarih) <= 0 && string.CompareOrdinal(d.Metin("bitis"), gunTarih) >= 0
                     && (d.Ondalik("gunluk_kiralama") > 0 || d.Ondalik("haftalik_kiralama") > 0)) eslesen = d;
@@ -138,7 +135,7 @@ public static partial class Pt
         YevmiyeOlustur(app, [c.Tam("kaptan_id"), c.Tam("tayfa1_id"), c.Tam("tayfa2_id")], Gun(c["bitis"]), c.Tam("tekne_id"), null, c.Id, c.Tam("gun_sayisi"));
     }
 
-    /// <summary>Charter kasa → pruva_charter_kasa (charter para birimi + kayıtlı kur).</summary>
+    /// <summary>Charter kasa (charter para birimi + kayıtlı kur).</summary>
     public static decimal CharterKasa(Uygulama app, Kayit c, string[] turler)
     {
         if (c.Id == 0) return 0;

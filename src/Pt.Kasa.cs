@@ -25,7 +25,6 @@ public static partial class Pt
         return e;
     }
 
-    /// <summary>pruva_ekstra_after_insert.</summary>
     public static void EkstraSonra(Kayit e, Kayit? eski, Uygulama app)
     {
         var hareketId = app.Db.DegerTam("SELECT `id` FROM `kasa_hareket` WHERE `ekstra_satis_id` = ? ORDER BY `id` LIMIT 1", e.Id);
@@ -91,7 +90,7 @@ public static partial class Pt
 
     public sealed record KasaOzeti(string Kasa, string Ad, string Doviz, decimal Acilis, decimal Giris, decimal Cikis, decimal Bakiye);
 
-    /// <summary>pruva_kasa_ozet — kasa başına açılış, gün içi giriş/çıkış ve gün sonu bakiyesi.</summary>
+    /// <summary>Kasa başına açılış, gün içi giriş/çıkış ve gün sonu bakiyesi.</summary>
     public static List<KasaOzeti> KasaOzet(Uygulama app, string gun)
     {
         var bas = gun + " 00:00:00";
@@ -116,7 +115,7 @@ public static partial class Pt
 
     public sealed record BozdurmaSonucu(string No, decimal HedefTutar, decimal KurFarkiTl, List<long> Idler);
 
-    /// <summary>pruva_bozdur — iki kasa arasında döviz bozdurma; bağlı iki hareket ve TL kur farkı.</summary>
+    /// <summary>İki kasa arasında döviz bozdurma; bağlı iki hareket ve TL kur farkı.</summary>
     public static BozdurmaSonucu Bozdur(Uygulama app, string kaynak, string hedef, decimal tutar, decimal kur, string aciklama = "")
     {
         if (!Kasalar.ContainsKey(kaynak) || !Kasalar.ContainsKey(hedef) || KasaDoviz[kaynak] == KasaDoviz[hedef])
@@ -145,7 +144,7 @@ public static partial class Pt
 
     // ---------- TCMB kur otomatiği ----------
 
-    /// <summary>pruva_tcmb_cek — TCMB gün kuru XML'i; EUR/USD/GBP çeker, ayarlara işler (kur_tarihi = bugün).</summary>
+    /// <summary>TCMB gün kuru XML'i; EUR/USD/GBP çeker, ayarlara işler (kur_tarihi = bugün).</summary>
     public static Dictionary<string, decimal> TcmbCek(Uygulama app)
     {
         string xml;

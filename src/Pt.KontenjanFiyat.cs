@@ -11,7 +11,6 @@ public static partial class Pt
 {
     public sealed record SeferDurumu(long Kapasite, long Satilan, long Kalan, List<Kontenjan> Kontenjan, long Bloke, long Havuz);
 
-    /// <summary>pruva_kontenjan_state.</summary>
     public sealed record Kontenjan(long KontenjanId, long KanalId, long Gunluk, long Satilan, long Kalan, string Release, bool Serbest, long Bloke);
 
     public static List<Kontenjan> Kontenjanlar(Uygulama app, Kayit sefer, long? haric = null)
@@ -58,7 +57,6 @@ public static partial class Pt
         return new SeferDurumu(kap, toplam, Math.Max(0, kap - toplam), kont, bloke, Math.Max(0, kap - toplam - bloke));
     }
 
-    /// <summary>pruva_izinli_pax.</summary>
     public static long IzinliPax(Uygulama app, Kayit sefer, long? kanalId, long? haric = null)
     {
         var d = SeferDurum(app, sefer, haric);
@@ -76,7 +74,6 @@ public static partial class Pt
 
     public sealed record Fiyat(decimal Yetiskin, decimal Cocuk, decimal Bebek, string Doviz, string Kaynak);
 
-    /// <summary>pruva_fiyat_bul.</summary>
     public static Fiyat FiyatBul(Uygulama app, long urunId, string tarih)
     {
         var urun = urunId != 0 ? app.Bul("urun", urunId) : null;
@@ -91,7 +88,6 @@ public static partial class Pt
         return new Fiyat(urun?.Ondalik("yetiskin_fiyat") ?? 0, urun?.Ondalik("cocuk_fiyat") ?? 0, urun?.Ondalik("bebek_fiyat") ?? 0, doviz, "Ürün fiyatı");
     }
 
-    /// <summary>pruva_komisyon_hesap.</summary>
     public static decimal Komisyon(Kayit? kanal, long yetiskin, long cocuk, decimal brut) => kanal?.Metin("komisyon_tipi") switch
     {
         "yuzde" => Yuvarla(brut * kanal.Ondalik("komisyon_orani") / 100m, 2),

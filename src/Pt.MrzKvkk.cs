@@ -25,7 +25,6 @@ public static partial class Pt
         return toplam % 10;
     }
 
-    /// <summary>pruva_mrz_tarih.</summary>
     public static string? MrzTarih(string yymmdd, bool dogum)
     {
         if (!Regex.IsMatch(yymmdd, @"^\d{6}$")) return null;
@@ -39,7 +38,6 @@ public static partial class Pt
         return y.ToString("0000", Inv) + "-" + mo.ToString("00", Inv) + "-" + d.ToString("00", Inv);
     }
 
-    /// <summary>pruva_mrz_isim.</summary>
     public static (string Soyad, string Ad) MrzIsim(string s)
     {
         // "<<" separates the surname from the given names. Single '<' characters become spaces.
@@ -66,7 +64,7 @@ public static partial class Pt
     }
 
     /// <summary>
-    /// pruva_mrz_coz — MRZ (TD3 pasaport 2×44 / TD1 kimlik 3×30).
+    /// MRZ (TD3 pasaport 2×44 / TD1 kimlik 3×30).
     /// Kontrol rakamı 7-3-1 ağırlıklı mod 10.
     /// </summary>
     public static MrzSonuc MrzCoz(string ham)
@@ -155,7 +153,7 @@ public static partial class Pt
     }
 
     /// <summary>
-    /// pruva_kvkk_anonimlestir — süresi geçmiş yolcuların kimlik/iletişim alanlarını siler.
+    /// Süresi geçmiş yolcuların kimlik/iletişim alanlarını siler.
     /// Ad / soyad / uyruk / KVKK kaydı kalır (adet ve uyruk hesapları bozulmasın).
     /// </summary>
     public static int KvkkAnonimlestir(Uygulama app)

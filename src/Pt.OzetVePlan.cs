@@ -18,7 +18,7 @@ public static partial class Pt
         return string.CompareOrdinal(bit, bas) >= 0 ? (bas, bit) : (bit, bas);
     }
 
-    /// <summary>Kanal portalı özet (pruva_kanal_ozet) — bakiye = kanalın gerçek paradan net hakkı.</summary>
+    /// <summary>Kanal portalı özet — bakiye = kanalın gerçek paradan net hakkı.</summary>
     public sealed record KanalOzeti(decimal KanalTahsilliNet, decimal TeknedeKomisyon, decimal KanalOdedi, decimal KomisyonOdendi, decimal Bakiye);
 
     public static KanalOzeti KanalOzet(Uygulama app, long kanalId, string? bas = null, string? bit = null)
@@ -49,7 +49,7 @@ public static partial class Pt
         public decimal GiderTuru(string tur) => Giderler.TryGetValue(tur, out var t) ? t : 0m;
     }
 
-    /// <summary>pruva_rapor_tekne — teknelerin karlılığı; tümü hareket gününde.</summary>
+    /// <summary>Teknelerin karlılığı; tümü hareket gününde.</summary>
     public static List<TekneKarliligi> TekneKarlilik(Uygulama app, string bas, string bit)
     {
         var sonuc = new List<TekneKarliligi>();
@@ -76,7 +76,7 @@ public static partial class Pt
 
     public sealed record PlanGunu(string Tarih, string Durum, string Not);
 
-    /// <summary>pruva_sefer_plani — tarih aralığındaki yeni sefer günleri; çakışan gün atlanır.</summary>
+    /// <summary>Tarih aralığındaki yeni sefer günleri; çakışan gün atlanır.</summary>
     public static List<PlanGunu> SeferPlani(Uygulama app, long urunId, long tekneId, string bas, string bit, IReadOnlyCollection<string> gunler, string saat)
     {
         var plan = new List<PlanGunu>();
@@ -98,7 +98,7 @@ public static partial class Pt
         return plan;
     }
 
-    /// <summary>pruva_sefer_uret — plandaki yeni günler için tek işlemde sefer oluşturur.</summary>
+    /// <summary>Plandaki yeni günler için tek işlemde sefer oluşturur.</summary>
     public static int SeferUret(Uygulama app, IEnumerable<PlanGunu> plan, Kayit ortak)
     {
         var uretilen = 0;
@@ -139,7 +139,7 @@ public static partial class Pt
         catch (JsonException) { return null; }
     }
 
-    /// <summary>pruva_gunsonu_sayim: sayılan ile beklenen bakiye arasındaki fark kadar sayım farkı hareketi yazar, sayımı saklar.</summary>
+    /// <summary>Sayılan ile beklenen bakiye arasındaki fark kadar sayım farkı hareketi yazar, sayımı saklar.</summary>
     public static Dictionary<string, decimal> GunSonu(Uygulama app, string gun, IReadOnlyDictionary<string, object?> sayilan, string aciklama)
     {
         var ozet = KasaOzet(app, gun);

@@ -113,7 +113,6 @@ public static partial class Pt
         if (eski is not null && eski.Tam("sefer_id") != r.Tam("sefer_id")) SeferYenile(app, eski.Tam("sefer_id"));
     }
 
-    /// <summary>pruva_rez_tahsil_net.</summary>
     public static decimal RezTahsil(Uygulama app, Kayit r)
     {
         if (r.Id == 0) return 0;
@@ -134,7 +133,6 @@ public static partial class Pt
     public static decimal TeknedeTahsil(Kayit k) =>
         k.Metin("tahsil_eden") != "kanal" && Gelir.Contains(k.Metin("durum")) ? Math.Max(0m, Yuvarla(k.Ondalik("brut_tutar") - k.Ondalik("tahsil_edilen"), 2)) : 0m;
 
-    /// <summary>pruva_opsiyon_temizle.</summary>
     public static int OpsiyonTemizle(Uygulama app)
     {
         var sayi = 0;
@@ -148,7 +146,6 @@ public static partial class Pt
         return sayi;
     }
 
-    /// <summary>pruva_voucher_mesaj.</summary>
     public static string VoucherMesaj(Uygulama app, Kayit r)
     {
         var sefer = app.Bul("sefer", r.Tam("sefer_id"));

@@ -21,7 +21,6 @@ public static partial class Pt
 
     public sealed record Belge(string Alan, string Ad, string Tarih, int Kalan, string Durum);
 
-    /// <summary>pruva_tekne_belge_listesi.</summary>
     public static List<Belge> TekneBelgeListesi(Kayit tekne, string? tarih = null)
     {
         tarih = string.IsNullOrEmpty(tarih) ? Tr.Bugun() : Gun(tarih);
@@ -49,7 +48,7 @@ public static partial class Pt
         return "Geçerli";
     }
 
-    /// <summary>pruva_personel_belge_sorun — verilen tarihte süresi dolmuş personel belgeleri.</summary>
+    /// <summary>Verilen tarihte süresi dolmuş personel belgeleri.</summary>
     public static string? PersonelBelgeSorun(Kayit p, string? tarih = null)
     {
         tarih = string.IsNullOrEmpty(tarih) ? Tr.Bugun() : Gun(tarih);
@@ -132,7 +131,6 @@ public static partial class Pt
         SeferYenile(app, s.Id);
     }
 
-    /// <summary>pruva_sefer_tamamla.</summary>
     public static void SeferTamamla(Uygulama app, Kayit s)
     {
         foreach (var r in app.Listele("rezervasyon", new Kosul { ["sefer_id"] = s.Id, ["durum"] = new[] { "kesin", "opsiyon" } }))
@@ -153,7 +151,6 @@ public static partial class Pt
 
     public static readonly (string Alan, string Ad)[] EkipAlanlari = [("kaptan_id", "Kaptan"), ("tayfa1_id", "Ekip"), ("tayfa2_id", "Ekip"), ("tayfa3_id", "Ekip")];
 
-    /// <summary>pruva_yevmiye_olustur.</summary>
     public static int YevmiyeOlustur(Uygulama app, IEnumerable<long> ekip, string tarih, long tekneId, long? seferId, long? charterId, long carpan)
     {
         var sayi = 0;
@@ -179,7 +176,7 @@ public static partial class Pt
         return sayi;
     }
 
-    /// <summary>pruva_hava_iptali — erteleme (hedef varsa) ya da toplu iptal.</summary>
+    /// <summary>Erteleme (hedef varsa) ya da toplu iptal.</summary>
     public static (int Ertelenen, int IptalSayi) HavaIptali(Uygulama app, long seferId, long? hedefId = null)
     {
         var sefer = app.Bul("sefer", seferId) ?? throw new Hata("Sefer bulunamadı.");
@@ -214,7 +211,7 @@ public static partial class Pt
         return (ertelenen, iptalSayi);
     }
 
-    /// <summary>pruva_iptal_mesaj — erteleme ya da iptal (varsa iade tutarıyla) mesajı.</summary>
+    /// <summary>Erteleme ya da iptal (varsa iade tutarıyla) mesajı.</summary>
     public static string IptalMesaji(Uygulama app, Kayit r, Kayit sefer)
     {
         var firma = app.Ayar("firma_adi", "GalvaTro") ?? "GalvaTro";
@@ -238,7 +235,6 @@ public static partial class Pt
             : $"Sayın {lider}, {sefTarih} tarihli {adUrun} turumuz hava muhalefeti nedeniyle iptal edilmiştir." + (iade.Length > 0 ? " " + iade + " tutarındaki ödemeniz iade edilecektir." : string.Empty) + " Anlayışınız için teşekkür ederiz. " + firma;
     }
 
-    /// <summary>pruva_kanal_iptal_mesaj.</summary>
     public static string KanalIptalMesaji(Uygulama app, Kayit kanal, Kayit sefer, IEnumerable<Kayit> rezler)
     {
         var baslik = "Sayın " + (kanal.MetinVeyaNull("yetkili") ?? kanal.Metin("unvan")) + ", " + Tr.TarihBicim(sefer["tarih"]) + " " + sefer.Metin("kalkis_saati") + " " + app.GorunumAdi("urun", sefer.Tam("urun_id")) + " seferimiz hava muhalefeti nedeniyle iptal edilmiştir. Etkilenen rezervasyonlarınız:";

@@ -37,7 +37,6 @@ public static partial class Pt
     public static readonly (string Kod, string Ad)[] Dovizler = [("eur", "EUR (€)"), ("usd", "USD ($)"), ("gbp", "GBP (£)"), ("try", "TL (₺)")];
     public static readonly IReadOnlyDictionary<string, string> Simge = new Dictionary<string, string> { ["eur"] = "€", ["usd"] = "$", ["gbp"] = "£", ["try"] = "₺" };
 
-    /// <summary>pruva_kasa_tanim.</summary>
     public static readonly (string Kod, string Ad)[] KasaListesi =
     [
         ("nakit_try", "Nakit TL"), ("nakit_eur", "Nakit Euro"), ("nakit_usd", "Nakit Dolar"), ("nakit_gbp", "Nakit Sterlin"),
@@ -108,10 +107,8 @@ public static partial class Pt
 
     public static string Rol(Uygulama app) => app.Kimlik.Rol ?? string.Empty;
 
-    /// <summary>pruva_yetkili.</summary>
     public static bool Yetkili(Uygulama app) => app.Kimlik.Kullanici is null || app.Kimlik.Yonetici;
 
-    /// <summary>para_biçimi.</summary>
     public static string Para(object? tutar, string? doviz)
     {
         // An empty currency falls back to TL. An unknown code is shown in upper case instead of a
@@ -147,7 +144,6 @@ public static partial class Pt
     /// </summary>
     public static string GunAdi(string kod) => Gunler.FirstOrDefault(g => g.Kod == kod).Ad ?? kod;
 
-    /// <summary>pruva_yas.</summary>
     public static int Yas(string dogum, string tarih)
     {
         // A missing or unparseable birth date gives 99, so the passenger is classed as an adult.
@@ -200,7 +196,6 @@ public static partial class Pt
         return n <= 4 ? new string('*', Math.Max(0, n)) : Tr.AltMetin(s, 0, 3) + new string('*', Math.Max(2, n - 5)) + Tr.AltMetin(s, n - 2)!;
     }
 
-    /// <summary>pruva_sefer_kalkis.</summary>
     public static DateTime Kalkis(Kayit sefer)
     {
         var saat = sefer.Metin("kalkis_saati");
@@ -210,7 +205,6 @@ public static partial class Pt
         return Cevir.Tarih(Gun(sefer["tarih"]) + " " + saat) ?? Tr.TarihCoz(Gun(sefer["tarih"])) ?? Saat.Bugun;
     }
 
-    /// <summary>pruva_personel_id.</summary>
     public static long PersonelId(Uygulama app)
     {
         var k = app.Kimlik.KullaniciId ?? 0;
@@ -218,25 +212,21 @@ public static partial class Pt
         return k == 0 ? 0 : app.Db.DegerTam("SELECT `id` FROM `personel` WHERE `kullanici_id` = ? ORDER BY `id` LIMIT 1", k);
     }
 
-    /// <summary>pruva_acente_kanallar.</summary>
     public static List<long> AcenteKanallari(Uygulama app)
     {
         var k = app.Kimlik.KullaniciId ?? 0;
         return k == 0 ? [] : app.Db.KolonTam("SELECT `id` FROM `satis_kanali` WHERE `portal_kullanici` = ? ORDER BY `id`", k);
     }
 
-    /// <summary>pruva_kaptan_seferler.</summary>
     public static List<long> KaptanSeferleri(Uygulama app)
     {
         var p = PersonelId(app);
         return p == 0 ? [] : app.Db.KolonTam("SELECT `id` FROM `sefer` WHERE `kaptan_id` = ? OR `tayfa1_id` = ? OR `tayfa2_id` = ? OR `tayfa3_id` = ?", p, p, p, p);
     }
 
-    /// <summary>pruva_sefer_adi.</summary>
     public static string SeferAdi(Uygulama app, Kayit? s) =>
         s is null ? string.Empty : Tr.TarihBicim(s["tarih"]) + " " + s.Metin("kalkis_saati") + " · " + app.GorunumAdi("urun", s.Tam("urun_id")) + " · " + app.GorunumAdi("tekne", s.Tam("tekne_id"));
 
-    /// <summary>pruva_sefer_yenile.</summary>
     public static void SeferYenile(Uygulama app, long? id)
     {
         if (id is null or 0) return;
