@@ -77,7 +77,7 @@ public static class SeferUretSayfasi
 			kutular.Add((k, cb));
 			gunPan.Children.Add(cb);
 		}
-		var gunNot = Ui.Dikey(4, Ui.UstBaslik("Haftanın günleri (hiçbiri seçilmezse her gün)"), gunPan);
+		var gunAlani = Ui.Dikey(4, Ui.UstBaslik("Haftanın günleri (hiçbiri seçilmezse her gün)"), gunPan);
 
 		// The upper bound is the boat's document capacity. A higher value is also rejected again
 		// on save.
@@ -91,7 +91,7 @@ public static class SeferUretSayfasi
 		var form = Ui.Form(
 			(urunSec, AlanGenisligi.YariGenis), (tekneSec, AlanGenisligi.YariGenis),
 			(basT, AlanGenisligi.Dort), (bitT, AlanGenisligi.Dort), (saatM, AlanGenisligi.Dort), (donusM, AlanGenisligi.Dort),
-			(gunNot, AlanGenisligi.Tam),
+			(gunAlani, AlanGenisligi.Tam),
 			(kapS, AlanGenisligi.Uc), (kaptanSec, AlanGenisligi.Uc), (durumSec, AlanGenisligi.Uc));
 		var onizle = Ui.Buton("Önizle", "ikincil", "ara", () => { b.Parametreler.Clear();
 			b.Parametreler["urun"] = urunSec.SeciliDeger;
