@@ -193,9 +193,7 @@ public class Pencere
     }
 
     private void Pano() => Goster(null, () => ("Pano", _app.Ayar("firma_adi"), [],
-        Ui.Dikey(16, _app.Davranis.Panolar.OrderBy(p => p.Sira).Select(p => (UIElement?)Oge(p.Ciz(_app))).ToArray())));
-
-    private static UIElement Oge(object? o) => o as UIElement ?? Ui.Yazi(Cevir.Metin(o));
+        Ui.Dikey(16, _app.Davranis.Panolar.OrderBy(p => p.Sira).Select(p => (UIElement?)Ui.Oge(p.Ciz(_app))).ToArray())));
 
     public void Bildir(string tur, string mesaj)
     {
@@ -288,7 +286,7 @@ public class Pencere
             }
             var alanlar = t.Kolonlar.Where(c => c.Ad != "id").Select(c => c.Ad).Concat(Sanallar(tablo))
                 .Select(a => (t.Kolon(a)?.Etiket ?? Baslikla(a), (object)Bicimle(t, a, k[a]))).ToArray();
-            var bolumler = _app.Davranis.DetayEkleri.Where(x => x.Tablo == tablo).Select(x => (UIElement?)Ui.Kart(Oge(x.Ciz(k, _app))));
+            var bolumler = _app.Davranis.DetayEkleri.Where(x => x.Tablo == tablo).Select(x => (UIElement?)Ui.Kart(Ui.Oge(x.Ciz(k, _app))));
             return (t.Baslik + " · " + _app.GorunumAdi(tablo, id), null, aksiyonlar,
                 Ui.Dikey(16, new UIElement?[] { Ui.Kart(Ui.TanimListesi(alanlar)) }.Concat(bolumler).ToArray()));
         });
@@ -414,7 +412,7 @@ public class Pencere
     }
 
     private static (UIElement Icerik, string? Baslik, string? Alt, List<UIElement> Aksiyonlar) Cerceve(object sonuc) =>
-        sonuc is SayfaIcerigi s ? (s.Icerik, s.Baslik, s.AltBaslik, s.Aksiyonlar) : (Oge(sonuc), null, null, []);
+        sonuc is SayfaIcerigi s ? (s.Icerik, s.Baslik, s.AltBaslik, s.Aksiyonlar) : (Ui.Oge(sonuc), null, null, []);
 
     /// <summary>A yes/no question with the given button texts.</summary>
     public bool Sor(string mesaj, string baslik, string evet, string hayir)

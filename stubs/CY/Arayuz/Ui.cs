@@ -181,7 +181,7 @@ public static class Ui
     }
 
     /// <summary>An element as it is, anything else as text.</summary>
-    private static UIElement Oge(object? deger) => deger as UIElement ?? Yazi(deger is decimal d ? Tr.SayiKisa(d, 2) : Cevir.Metin(deger));
+    internal static UIElement Oge(object? deger) => deger as UIElement ?? Yazi(deger is decimal d ? Tr.SayiKisa(d, 2) : Cevir.Metin(deger));
 
     // ---------- Buttons and tables ----------
 
