@@ -125,9 +125,11 @@ public static partial class Pt
         // A gap of up to 0.009 is tolerated for rounding.
         if (tutar - bakiye > 0.009m) throw new Hata(Kasalar[kaynak] + " kasasında yeterli bakiye yok (bakiye " + Para(bakiye, KasaDoviz[kaynak]) + ").");
         var hedefTutar = Yuvarla(tutar * kur, 2);
-        // The number links the two movements. The random suffix keeps bozdurmas in the same second
-        // apart.
-        var no = "BZ-" + Saat.Simdi.ToString("yyMMdd-HHmmss", Inv) + "-" + Random.Shared.Next(10, 100).ToString(Inv);
+        // The number links the two movements. A suffix already in use is drawn again, so bozdurmas in
+        // the same second stay apart.
+        string no;
+        do no = "BZ-" + Saat.Simdi.ToString("yyMMdd-HHmmss", Inv) + "-" + Random.Shared.Next(10, 100).ToString(Inv);
+        while (app.Say("kasa_hareket", new Kosul { ["bagli_islem_no"] = no }) > 0);
         var zaman = Tr.Simdi();
         var ids = new List<long>();
         app.Db.Islem(() =>

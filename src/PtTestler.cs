@@ -240,6 +240,12 @@ public static class PtTestler
             decimal nakitTry = Pt.KasaOzetBul(Pt.KasaOzet(app, Tr.Bugun()), "nakit_try")!.Bakiye;
             app.Dogrula(Math.Abs(nakitTry - (olmasiGereken + 10m)) < 0.01m,
                 "Sayım farkı işlendikten sonra sistem bakiyesi sayılan tutara eşit olmalı.");
+
+            // Forty bozdurmas within a second or two would share a 2-digit suffix by chance; each
+            // number must still link exactly its own two movements.
+            var numaralar = Enumerable.Range(0, 40).Select(_ => Pt.Bozdur(app, "nakit_eur", "nakit_try", 1m, 48.5m).No).ToList();
+            app.Dogrula(numaralar.All(n => app.Say("kasa_hareket", new Kosul { ["bagli_islem_no"] = n }) == 2),
+                "Aynı saniyedeki bozdurmalar ayrı numara almalı.");
         });
 
         // ------------------------------------------------------- hava iptali
